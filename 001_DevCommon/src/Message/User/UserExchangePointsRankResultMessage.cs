@@ -1,0 +1,59 @@
+using ProtoBuf;
+using System.Collections.Generic;
+
+namespace DevCommon.Message.User
+{
+    /// <summary>
+    /// Exchange points leaderboard reply; each entry carries both exchange points and points.
+    /// </summary>
+    [ProtoContract]
+    public class UserExchangePointsRankResultMessage : MessageBase<UserExchangePointsRankRequestMessage>
+    {
+        [ProtoContract]
+        public class PointsRankUser
+        {
+            [ProtoMember(1)] public uint UserId { get; set; }
+            [ProtoMember(2)] public string PlayerName { get; set; }
+            [ProtoMember(3)] public uint Level { get; set; }
+            [ProtoMember(4)] public uint Sex { get; set; }
+            /// <summary>
+            /// Signed, so values may be negative.
+            /// </summary>
+            [ProtoMember(5)] public int ExchangePoints { get; set; }
+            [ProtoMember(6)] public int Points { get; set; }
+        }
+
+        [ProtoContract]
+        public class MyRank
+        {
+            [ProtoMember(1)] public uint Rank { get; set; }
+            [ProtoMember(2)] public int ExchangePoints { get; set; }
+            [ProtoMember(3)] public int Points { get; set; }
+        }
+
+        [ProtoMember(1)]
+        public uint MessageId { get; set; }
+
+        /// <summary>
+        /// Null when no entries are sent.
+        /// </summary>
+        [ProtoMember(2)]
+        public List<PointsRankUser> PointsRankUsers { get; set; }
+
+        /// <summary>
+        /// Null when the field is absent; the caller's own position otherwise.
+        /// </summary>
+        [ProtoMember(3)]
+        public MyRank Rank { get; set; }
+
+        public override void SetMessageId(uint messageId)
+        {
+            MessageId = messageId;
+        }
+
+        public override uint GetMessageId()
+        {
+            return MessageId;
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using DevCommon.Message.Battle;
+using Module.Logic;
+using DevCommon.Net;
+
+namespace Snake.Module.Battle
+{
+    /// <summary>
+    /// Handles quitting a battle. Its result reaches only the callback given with the request, and
+    /// no broadcast or cached data is kept.
+    /// </summary>
+    public class BattleSnakeQuitLogic : NetLogic<Entry.User, BattleSnakeQuitMessgaeRequest, BattleSnakeQuitMessgaeResult>
+    {
+         public BattleSnakeQuitLogic(Entry.User user)
+            : base(user)
+        {
+        }
+
+        protected override void OnReceiveBroadcastMsg(BattleSnakeQuitMessgaeResult result)
+        {
+        }
+
+        protected override void SetCacheData(BattleSnakeQuitMessgaeResult result)
+        {
+        }
+        
+        protected override OperationCode SetOperationCode()
+        {
+            return OperationCode.BattleSnakeQuit;
+        }
+    }
+}
