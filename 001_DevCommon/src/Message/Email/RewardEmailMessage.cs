@@ -1,5 +1,3 @@
-using DevCommon.Entity.Email;
-using DevCommon.Storage.Email;
 using ProtoBuf;
 
 namespace DevCommon.Message.Email

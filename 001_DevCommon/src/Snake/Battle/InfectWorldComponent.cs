@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using DevCommon.Common.App;
 using DevCommon.Common.Lib;
 using DevCommon.Snake.Config.Snake;
-using DevCommon.Common.Log;
 using System.Linq;
 
 namespace DevCommon.Snake.Battle

@@ -1,9 +1,6 @@
 using System;
 using DevCommon.Common.Lib;
-using DevCommon.Common.Command;
 using DevCommon.Common.Behavior;
-using DevCommon.Common.Proto;
-using DevCommon.Template.Variable;
 using DevCommon.Snake.Config;
 
 namespace DevCommon.Snake.Battle {

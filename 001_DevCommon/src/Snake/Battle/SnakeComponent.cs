@@ -1,6 +1,5 @@
 using DevCommon.Common.Behavior;
 using DevCommon.Common.Lib;
-using DevCommon.Common.Log;
 using DevCommon.Snake.Battle.BuffEnery;
 using DevCommon.Snake.Config.Snake;
 using DevCommon.Snake.Battle.FlyEnery;

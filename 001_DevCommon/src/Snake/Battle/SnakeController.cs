@@ -5,13 +5,13 @@ namespace DevCommon.Snake.Battle
    public class SnakeController
     {
         // 当前方向.
-        FVector2 m_dir = null;
+        FVector2 m_dir;
         // 目标角度.
         float m_targetAngle = 0f;
         // 当前头的角度
         float m_headCurrentAngle = 0f;
         // 当前头的坐标
-        FVector2 m_headCurrentPosition = null;
+        FVector2 m_headCurrentPosition;
 
         /// <summary>
         /// 当前方向

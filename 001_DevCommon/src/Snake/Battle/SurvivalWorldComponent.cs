@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using DevCommon.Common.Lib;
 using DevCommon.Snake.Config.Snake;
-using DevCommon.Common.Log;
 
 namespace DevCommon.Snake.Battle
 {

@@ -8,7 +8,6 @@ using DevCommon.Message.Login;
 using DevCommon.Snake.Config.GameEntry;
 using DevCommon.Message.User;
 using DevCommon.Message.Pay;
-using DevCommon.Message.Rank;
 using DevCommon.Message.Follower;
 using DevCommon.Message.Email;
 
