@@ -379,5 +379,9 @@ namespace DevCommon.Net
         /// 会话标识[UInt32](可空)
         /// </summary>
         LeaveRoom = 254,
+        /// <summary>
+        /// Room traffic that the client receives and ignores.
+        /// </summary>
+        RoomMsgOptionCode = 255,
     }
 }

@@ -22,7 +22,7 @@ namespace ProtocolBufferSerializer {
             }
         }
 
-        public static T Deserialize<T>(byte[] buffer)
+        public static T Deserialize<T>(this byte[] buffer)
             where T : class{
             if (!IsRegisterAction)
                 throw new ArgumentException("first of all register action");

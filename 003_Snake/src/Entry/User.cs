@@ -13,9 +13,10 @@ using System;
 using System.Linq;
 using DevCommon.Message;
 using DevCommon.Snake.Config;
+using GameEntry = DevCommon.Snake.Config.GameEntry;
 using DevCommon.Snake.User;
 using Module.Login;
-using Net.PhotonClient;
+using static Net.PhotonClient;
 using ProtocolBufferSerializer;
 using Module.Logic;
 using Snake.Entry;
@@ -57,11 +58,11 @@ namespace Entry{
         }
 
         /// <summary>
-        /// Called with no arguments when the server sends LoginSucceedOkMessage.
+        /// Called with no arguments when the server sends EnterGameServer.
         /// </summary>
         public delegate void OnEnterGameServerCallback();
         /// <summary>
-        /// Called for every GetAchievementNtf, with the deserialized message.
+        /// Called for every GetAchievement notice, with the deserialized message.
         /// </summary>
         public delegate void OnGetAnchieveCallback(GetAchievementMessgae messgae);
         #endregion
@@ -208,450 +209,450 @@ namespace Entry{
             switch (code)
             {
                 // A ping reply carries no payload, so the buffer is not read.
-                case OperationCode.PingRsp:
+                case OperationCode.Ping:
                     m_pingLogic.OnExecutePingMessage();
                     break;
 
-                case OperationCode.LoginRsp:
+                case OperationCode.Login:
                     m_loginModule.OnExecuteLoginResultMessage(
                             buffer.Deserialize<LoginResultMessage>()
                             );
                     break;
 
                 // Goes straight to the external handler. No module keeps indulge state.
-                case OperationCode.IndulgeRsp:
+                case OperationCode.Indulge:
                     m_handler.OnIndulge(buffer.Deserialize<IndulgeMessage>());
                     break;
 
-                case OperationCode.BattleConnectRsp:
+                case OperationCode.ConnectBattleServer:
                     m_battleModule.OnExecuteConnectBattleServerResultMeesage(
                             buffer.Deserialize<ConnectBattleServerResultMessage>()
                         );
                     break;
 			
-				case OperationCode.GetAllAchievementRsp:
+				case OperationCode.GetAllAchievement:
                     m_getAllAchievementLogic.OnExecuteResultMessage(
                         buffer.Deserialize<GetAllAchievementResultMessage>());
                     break;
                 // A notification, not a reply. It is dropped when no callback is registered.
-                case OperationCode.GetAchievementNtf:
+                case OperationCode.GetAchievement:
                     if (m_onGetAnchieveCallback != null)
                         m_onGetAnchieveCallback(
                             buffer.Deserialize<GetAchievementMessgae>());
                     break;
-                case OperationCode.TakeRewardAchievementRsp:
+                case OperationCode.TakenRewardFromAchievement:
                     m_takeRewardAchievementLogic.OnExecuteResultMessage(
                         buffer.Deserialize<TakeRewardAchievementResultMessage>());
                     break;
-                case OperationCode.YouFollowerRsp:
+                case OperationCode.YouFollow:
                     m_followerModule.YouFollowerLogic.OnExecuteResultMessage(
                         buffer.Deserialize<YouFollowerResultMessage>());
                     break;
-                case OperationCode.FollowInfoRsp:
+                case OperationCode.FollowInfo:
                     m_followerModule.FollowInfoLogic.OnExecuteResultMessage(
                         buffer.Deserialize<FollowInfoResultMessage>());
                     break;
-                case OperationCode.CancelFollowRsp:
+                case OperationCode.CancelFollow:
                     m_followerModule.CancelFollowLogic.OnExecuteResultMessage(
                         buffer.Deserialize<CancelFollowResultMessage>());
                     break;
 				
-                case OperationCode.SignRsp:
+                case OperationCode.Sign:
                     m_signLogic.OnExecuteResultMessage(
                             buffer.Deserialize<SignResultMessgae>()
                             );
                     break;
-                case OperationCode.SignAccumulateRsp:
+                case OperationCode.SignAccumulate:
                     m_signAccumulateLogic.OnExecuteResultMessage(
                             buffer.Deserialize<SignAccumulateResultMessgae>()
                             );
                     break;
-                case OperationCode.BuyShopItemRsp:
+                case OperationCode.BuyShopItem:
                     m_buyShopItemLogic.OnExecuteResultMessage(
                             buffer.Deserialize<BuyShopItemResultMessgae>()
                             );
                     break;
 
-                case OperationCode.UserSnakeSkinRsp:
+                case OperationCode.UserSnakeSkin:
                     m_userSnakeSkinLogic.OnExecuteResultMessage(
                             buffer.Deserialize<UserSnakeSkinResultMessage>()
                         );
                     break;
 
-                case OperationCode.RemoveSnakeSkinRsp:
+                case OperationCode.RemoveSnakeSkin:
                     m_removeSnakeSkinLogic.OnExecuteResultMessage(
                         buffer.Deserialize<RemoveSnakeSkinResultMessage>()
                         );
                     break;
 					
-                case OperationCode.ChangeUserDataRsp:
+                case OperationCode.ChangePlayerData:
                     m_changeNameLogic.OnExecuteResultMessage(
                             buffer.Deserialize<ChangeUserDataResultMessgae>()
                         );
                     break;
 				
-                case OperationCode.EmailSystemRsp:
+                case OperationCode.GetAllEmailSystem:
                     m_emailModule.EmailSystemLogic.OnExecuteResultMessage(
                             buffer.Deserialize<EmailSystemResultMessage>()
                             );
                     break;
-                case OperationCode.TakenRewardEmailSystemRsp:
+                case OperationCode.TakenRewardEmailSystem:
                     m_emailModule.TakenEmailSystemLogic.OnExecuteResultMessage(
                             buffer.Deserialize<TakenRewardEmailSystemResultMessage>()
                             );
                     break;
-                case OperationCode.ReadEmailRsp:
+                case OperationCode.ReadEmail:
                     m_emailModule.ReadEmailLogic.OnExecuteResultMessage(
                             buffer.Deserialize<ReadEmailResultMessage>()
                             );
                     break;
-                case OperationCode.DeleteEmailRsp:
+                case OperationCode.DeleteEmail:
                     m_emailModule.DeleteEmailLogic.OnExecuteResultMessage(
                             buffer.Deserialize<DeleteEmailResultMessage>()
                             );
                     break;
-                case OperationCode.AllTakenEmailRewardRsp:
+                case OperationCode.AllTakenEmailReward:
                     m_emailModule.AllTakenEmailRewardLogic.OnExecuteResultMessage(
                             buffer.Deserialize<AllTakenEmailRewardResultMessage>()
                             );
                     break;
 				
-				case OperationCode.UserBaseInfoRsp:
+				case OperationCode.UserBaseInfo:
                     m_userBaseInfoLogic.OnExecuteResultMessage(
                         buffer.Deserialize<UserBaseInfoResultMessage>());
                     break;
-                case OperationCode.PayRsp:
+                case OperationCode.Pay:
                     m_payModule.PayLogic.OnExecuteResultMessage(
                             buffer.Deserialize<PayResultMessage>()
                             );
                     break;
-                case OperationCode.PayInAppleRsp:
+                case OperationCode.InApplePay:
                     m_payModule.PayInAppleLogic.OnExecuteResultMessage(
                             buffer.Deserialize<PayInAppleResultMessage>()
                             );
                     break;
-                case OperationCode.ReceiptWithAppStoreRsp:
+                case OperationCode.ReceiptWithAppStore:
                     m_payModule.ReceiptWithAppStoreLogic.OnExecuteResultMessage(
                             buffer.Deserialize<ReceiptWithAppStoreResultMessage>()
                             );
                     break;
-                case OperationCode.PayOkRsp:
+                case OperationCode.PayOk:
                     m_payModule.OnExecutePayOkResultMessage(
                             buffer.Deserialize<PayOkResultMessage>()
                             );
                     break;
                     
-                case OperationCode.UserPointsRankRsp:
+                case OperationCode.UserPointsRank:
                     m_userPointsRankLogic.OnExecuteResultMessage(
                             buffer.Deserialize<UserPointsRankResultMessage>()
                             );
                     break;
                     
-                case OperationCode.UserExchangePointsRankRsp:
+                case OperationCode.UserExchangePointsRank:
                     m_userExchangePointsRankLogic.OnExecuteResultMessage(
                             buffer.Deserialize<UserExchangePointsRankResultMessage>()
                             );
                     break;
                     
                 // Carries no payload. It only fires the enter-game-server callbacks.
-                case OperationCode.LoginSucceedOkMessage:
+                case OperationCode.EnterGameServer:
                     if (m_onEnterGameServerCallback != null)
                         m_onEnterGameServerCallback();
                     break;
-                case OperationCode.RegisterGameServerMessageRsp:
+                case OperationCode.RegisterGameServer:
                     m_registerGameServerModule.OnExecuteRegisterGameServerResultMessage(
                             buffer.Deserialize<RegisterGameServerResultMessage>()
                             );
                     break;
                 // Received but deliberately ignored. This case only stops the default branch from
                 // throwing.
-                case OperationCode.BattleMsgOperationCode:
+                case OperationCode.Battling:
                     break;
-                case OperationCode.BattleWatchRsp:
+                case OperationCode.BattleWatch:
                     m_battleModule.BattleWatchLogic.OnExecuteResultMessage(
                             buffer.Deserialize<BattleWatchResultMessage>()
                             );
                     break;
-                case OperationCode.BattleReEnterRsp:
+                case OperationCode.BattleReEnter:
                     m_battleModule.BattleReEnterLogic.OnExecuteReEnterBattle(
                         buffer.Deserialize<BattleReEnterMessage>()
                         );
                     break;
-                case OperationCode.BattlePreRsp:
+                case OperationCode.BattlePre:
                     m_battleModule.OnExecuteBattlePreResultMessage(
                             buffer.Deserialize<BattlePreResultMessage>()
                             );
                     break;
-                case OperationCode.BattlePreOkRsp:
+                case OperationCode.BattlePreOk:
                     m_battleModule.OnExecuteBattlePreOkResultMessage(
                             buffer.Deserialize<BattlePreOkResultMessage>()
                             );
                     break;
-                case OperationCode.BattleCreatMapPointNtf:
+                case OperationCode.BattlingCreatMapPoint:
                     m_battleModule.BattlingLogic.OnExecuteBattleCreatWorldPointMessage(
                             buffer.Deserialize<CreatMapPointMessage>()
                             );
                     break;
-                case OperationCode.BattleWaitBattleOkNtf:
+                case OperationCode.BattlingWaitOk:
                     m_battleModule.BattlingLogic.OnExecuteBattleWaitBattleOkMessage(
                             buffer.Deserialize<WaitBattleOkMessage>()
                             );
                     break;
-                case OperationCode.BattleStartNtf:
+                case OperationCode.BattlingStart:
                     m_battleModule.BattlingLogic.OnExecuteBattlingStartMessage(
                             buffer.Deserialize<BattlingStartMessage>()
                             );
                     break;
-                case OperationCode.BattleStartWatchBattleNtf:
+                case OperationCode.BattlingWatch:
                     m_battleModule.BattlingLogic.OnExecuteBattleStartWatchBattleMessage(
                             buffer.Deserialize<StartWatchBattleMessage>()
                             );
                     break;
-                case OperationCode.BattleSyncInjectDataInfoNtf:
+                case OperationCode.BattlingSyncInject:
                     m_battleModule.BattlingLogic.OnExecuteBattleSyncInjectDataInfoMessage(
                             buffer.Deserialize<SyncInjectDataInfoMessage>()
                             );
                     break;
-                case OperationCode.BattleSyncSurvivalDataInfoNtf:
+                case OperationCode.BattlingSyncSurvival:
                     m_battleModule.BattlingLogic.OnExecuteBattleSyncSurvivalDataInfoMessage(
                             buffer.Deserialize<SyncSurvivalDataInfoMessage>()
                             );
                     break;
-                case OperationCode.BattleSyncVipDataInfoNtf:
+                case OperationCode.BattlingSyncVip:
                     m_battleModule.BattlingLogic.OnExecuteBattleSyncVipDataInfoMessage(
                             buffer.Deserialize<SyncVipDataInfoMessage>()
                             );
                     break;
-                case OperationCode.BattleRemoveMapPointNtf:
+                case OperationCode.BattlingRemoveMapPoint:
                     m_battleModule.BattlingLogic.OnExecuteBattleRemoveWorldPointMessage(
                             buffer.Deserialize<RemoveMapPointMessage>()
                             );
                     break;
-                case OperationCode.BattleRefreshMapPointNtf:
+                case OperationCode.BattlingRefreshMapPoint:
                     m_battleModule.BattlingLogic.OnExecuteBattleRefreshWorldPointMessage(
                             buffer.Deserialize<RefreshMapPointMessage>()
                             );
                     break;
-                case OperationCode.BattleCreatSnakeNtf:
+                case OperationCode.BattlingCreatSnake:
                     m_battleModule.BattlingLogic.OnExecuteBattleCreatSnakeMessage(
                             buffer.Deserialize<CreatSnakeMessage>()
                             );
                     break;
-                case OperationCode.BattleYourSnakeNtf:
+                case OperationCode.BattlingYourSnake:
                     m_battleModule.BattlingLogic.OnExecuteBattleYourSnakeMessage(
                             buffer.Deserialize<YourSnakeMessage>()
                             );
                     break;
-                case OperationCode.BattleYourSnakeUserIdNtf:
+                case OperationCode.BattlingUserId:
                     m_battleModule.BattlingLogic.OnExecuteYourSnakeUserIdMessage(
                             buffer.Deserialize<YourSnakeUserIdMessage>()
                             );
                     break;
-                case OperationCode.BattleSnakeMoveNtf:
+                case OperationCode.BattlingSnakeMove:
                     m_battleModule.BattlingLogic.OnExecuteBattleSnakeMoveMessage(
                             buffer.Deserialize<SnakeMoveMessage>()
                             );
                     break;
-                case OperationCode.BattleSnakeHeadDataNtf:
+                case OperationCode.BattlingSnakeHeadData:
                     m_battleModule.BattlingLogic.OnExecuteBattleSnakeHeadDataMessage(
                             buffer.Deserialize<SnakeHeadDataMessage>()
                             );
                     break;
-                case OperationCode.BattleSnakeHeadHeadDirPosNtf:
+                case OperationCode.BattlingSnakeHeadDirPos:
                     m_battleModule.BattlingLogic.OnExecuteBattleSnakeHeadHeadDirPosMessage(
                             buffer.Deserialize<SnakeHeadHeadDirPosMessage>()
                             );
                     break;
-                case OperationCode.BattleSnakeJointNumNtf:
+                case OperationCode.BattlingAddNewPoint:
                     m_battleModule.BattlingLogic.OnExecuteBattleSnakeJointNumMessage(
                             buffer.Deserialize<SnakeJointNumMessage>()
                             );
                     break;
-                case OperationCode.BattleSnakeScaleChangeNtf:
+                case OperationCode.BattlingSnakeScaleChange:
                     m_battleModule.BattlingLogic.OnExecuteBattleSnakeScaleChangeMessage(
                             buffer.Deserialize<SnakeScaleChangeMessage>()
                             );
                     break;
-                case OperationCode.BattleSnakeSpeedChangeNtf:
+                case OperationCode.SpeedUp:
                     m_battleModule.BattlingLogic.OnExecuteBattleSnakeSpeedChangeMessage(
                             buffer.Deserialize<SnakeSpeedUpChangeMessage>()
                             );
                     break;
-                case OperationCode.BattleSnakeEnergyChangeNtf:
+                case OperationCode.BattlingSnakeEnergyChange:
                     m_battleModule.BattlingLogic.OnExecuteBattleSnakeEnergyChangeMessage(
                             buffer.Deserialize<SnakeEnergyChangeMessage>()
                             );
                     break;
-                case OperationCode.BattleSnakeInfectChangeNtf:
+                case OperationCode.BattlingSnakeInfectChange:
                     m_battleModule.BattlingLogic.OnExecuteBattleSnakeInfectChangeMessage(
                             buffer.Deserialize<SnakeInfectChangeMessage>()
                             );
                     break;
-                case OperationCode.BattleSnakeRootInfectChangeNtf:
+                case OperationCode.BattlingSnakeRootInfectChange:
                     m_battleModule.BattlingLogic.OnExecuteBattleSnakeRootInfectChangeMessage(
                             buffer.Deserialize<SnakeInfectRootChangeMessage>()
                             );
                     break;
-                case OperationCode.BattleSnakeIsEatAntidoteChangeNtf:
+                case OperationCode.BattlingSnakeIsEatAntidoteChange:
                     m_battleModule.BattlingLogic.OnExecuteBattleSnakeIsEatAntidoteChangeMessage(
                             buffer.Deserialize<SnakeIsEatAntidoteChangeMessage>()
                             );
                     break;
-                case OperationCode.BattleSnakeHpChangeNtf:
+                case OperationCode.BattlingSnakeHpChange:
                     m_battleModule.BattlingLogic.OnExecuteBattleSnakeHpChangeMessage(
                             buffer.Deserialize<SnakeHpChangeMessage>()
                             );
                     break;
-                case OperationCode.BattleSnakeIsVipChangeNtf:
+                case OperationCode.BattlingSnakeIsVipChange:
                     m_battleModule.BattlingLogic.OnExecuteBattleSnakeIsVipChangeMessage(
                             buffer.Deserialize<SnakeVipChangeMessage>()
                             );
                     break;
-                // Reuses the joint-number handler and message type of BattleSnakeJointNumNtf, so
+                // Reuses the joint-number handler and message type of BattlingAddNewPoint, so
                 // both codes update the joint count in the same way.
-                case OperationCode.BattleSnakeCurJointNumNtf:
+                case OperationCode.BattlingReducePoint:
                     m_battleModule.BattlingLogic.OnExecuteBattleSnakeJointNumMessage(
                             buffer.Deserialize<SnakeJointNumMessage>()
                             );
                     break;
-                case OperationCode.BattleCreatSnakeDeadPointNtf:
+                case OperationCode.BattlingCreatSnakeDeadPoint:
                     m_battleModule.BattlingLogic.OnExecuteBattleCreatSnakeDeadPointMessage(
                             buffer.Deserialize<CreatSnakeDeadPointMessage>()
                             );
                     break;
-                case OperationCode.BattleRemoveSnakeDeadPointNtf:
+                case OperationCode.BattlingRemoveSnakeDeadPoint:
                     m_battleModule.BattlingLogic.OnExecuteBattleRemoveSnakeDeadPointMessgae(
                             buffer.Deserialize<RemoveSnakeDeadPointMessgae>()
                             );
                     break;
-                case OperationCode.BattleRecvSnakeNtf:
+                case OperationCode.BattlingRecvSnake:
                     m_battleModule.BattlingLogic.OnExecuteBattleRecvSnakeMessage(
                             buffer.Deserialize<RecvSnakeMessage>()
                             );
                     break;
-                case OperationCode.BattleSnakeWhoKillWhoNtf:
+                case OperationCode.BattlingSnakeWhoKillWho:
                     m_battleModule.BattlingLogic.OnExecuteBattleSnakeWhoKillWhoMessage(
                             buffer.Deserialize<SnakeWhoKillWhoMessage>()
                             );
                     break;
-                case OperationCode.BattleSnakeSetItemNtf:
+                case OperationCode.BattlingSnakeSetItem:
                     m_battleModule.BattlingLogic.OnExecuteBattlingSnakeSetItemMeesage(
                             buffer.Deserialize<SnakeSetItemMessage>()
                             );
                     break;
-                case OperationCode.BattleSnakeBuffItemStartNtf:
+                case OperationCode.BattlingSnakeBuffItemStart:
                     m_battleModule.BattlingLogic.OnExecuteBattlingSnakeBuffItemStartMeesage(
                             buffer.Deserialize<SnakeBuffItemStartMessage>()
                             );
                     break;
-                case OperationCode.BattleSnakeBuffItemEndNtf:
+                case OperationCode.BattlingSnakeBuffItemEnd:
                     m_battleModule.BattlingLogic.OnExecuteBattlingSnakeBuffItemEndMeesage(
                             buffer.Deserialize<SnakeBuffItemEndMessage>()
                             );
                     break;
-                case OperationCode.BattleSnakeFlyItemStartNtf:
+                case OperationCode.BattlingSnakeFlyItemStart:
                     m_battleModule.BattlingLogic.OnExecuteBattlingSnakeFlyItemStartMeesage(
                             buffer.Deserialize<SnakeFlyItemStartMessage>()
                             );
                     break;
-                case OperationCode.BattleSnakeFlyItemEndNtf:
+                case OperationCode.BattlingSnakeFlyItemEnd:
                     m_battleModule.BattlingLogic.OnExecuteBattlingSnakeFlyItemEndMeesage(
                             buffer.Deserialize<SnakeFlyItemEndMessage>()
                             );
                     break;
-                case OperationCode.BattleSnakeInvincibleNtf:
+                case OperationCode.BattlingInvincible:
                     m_battleModule.BattlingLogic.OnExecuteBattleSnakeInvincibleMessage(
                             buffer.Deserialize<SnakeInvincibleMessage>()
                             );
                     break;
-                // Despite the trap code, the payload is read as SurvivalYourSnakeQuitMessage and
-                // is handled as a survival quit.
-                case OperationCode.BattleSnakeTrapNtf:
+                // The own snake's quit notice is read as SurvivalYourSnakeQuitMessage and is
+                // handled as a survival quit.
+                case OperationCode.BattlingYourSnakeQuit:
                     m_battleModule.BattlingLogic.OnExecuteBattleSurvivalYourSnakeQuitMessage(
                             buffer.Deserialize<SurvivalYourSnakeQuitMessage>()
                             );
                     break;
-                case OperationCode.BattleMatchingYourSnakeQuitNtf:
+                case OperationCode.BattlingWhoseSnakeQuit:
                     m_battleModule.BattlingLogic.OnExecuteBattleMatchingWhoseSnakeQuitMessage(
                             buffer.Deserialize<WhoseSnakeQuitMessage>()
                             );
                     break;
-                case OperationCode.BattleReduceMapRadiusNtf:
+                case OperationCode.BattlingReduceMapRadius:
                     m_battleModule.BattlingLogic.OnExecuteBattleReduceMapRadiusMessage(
                             buffer.Deserialize<ReduceMapRadiusMessage>()
                             );
                     break;
                 // Uses the same ReduceMapRadiusMessage type as the start notice, but a separate
                 // handler for completion.
-                case OperationCode.BattleReduceMapRadiusOkNtf:
+                case OperationCode.BattlingReduceMapRadiusOk:
                     m_battleModule.BattlingLogic.OnExecuteBattleReduceMapRadiusOkMessage(
                             buffer.Deserialize<ReduceMapRadiusMessage>()
                             );
                     break;
-                case OperationCode.BattleTraditionEndNtf:
+                case OperationCode.TraditionBattleEnd:
                     m_battleModule.BattlingLogic.OnExecuteBattleTraditionEndMessage(
                             buffer.Deserialize<TraditionBattleEndMessage>()
                             );
                     break;
-                case OperationCode.BattleSurvivalEndNtf:
+                case OperationCode.SurvivalBattleEnd:
                     m_battleModule.BattlingLogic.OnExecuteBattleSurvivalEndMessage(
                             buffer.Deserialize<SurvivalBattleEndMessage>()
                             );
                     break;
-                case OperationCode.BattleInfectEndNtf:
+                case OperationCode.InfectBattleEnd:
                     m_battleModule.BattlingLogic.OnExecuteBattleInfectEndMessage(
                             buffer.Deserialize<InfectBattleEndMessage>()
                             );
                     break;
-                case OperationCode.BattleVipEndNtf:
+                case OperationCode.VipBattlEnd:
                     m_battleModule.BattlingLogic.OnExecuteBattleVipEndMessage(
                             buffer.Deserialize<VipBattleEndMessage>()
                             );
                     break;
-                case OperationCode.BattleAntidoteUpdateNtf:
+                case OperationCode.BattlingAntidoteUpdatePoint:
                     m_battleModule.BattlingLogic.OnExecuteBattleAntidoteUpdatePointMessage(
                             buffer.Deserialize<AntidoteUpdatePointMessgae>()
                             );
                     break;
-                case OperationCode.BattleAntidoteRemoveNtf:
+                case OperationCode.BattlingAntidoteRemove:
                     m_battleModule.BattlingLogic.OnExecuteBattleAntidoteRemoveMessage(
                             buffer.Deserialize<AntidoteRemoveMessage>()
                             );
                     break;
-                case OperationCode.BattleShowVipItemNtf:
+                case OperationCode.BattlingShowVipItem:
                     m_battleModule.BattlingLogic.OnExecuteBattleShowVipItemMessage(
                             buffer.Deserialize<ShowVipItemMessage>()
                             );
                     break;
-                case OperationCode.BattleActiveVipItemNtf:
+                case OperationCode.BattlingActiveVipItem:
                     m_battleModule.BattlingLogic.OnExecuteBattleActiveVipMessage(
                             buffer.Deserialize<ActiveVipItemMessage>()
                             );
                     break;
-                case OperationCode.BattleTrapNtf:
+                case OperationCode.BattlingTrap:
                     m_battleModule.BattlingLogic.OnExecuteBattlingTrapMessage(
                             buffer.Deserialize<BattlingTrapMessage>()
                             );
                     break;
                     
-                case OperationCode.BattleSnakeQuitRsp:
+                case OperationCode.BattlingSnakeQuitRequest:
                     m_battleModule.BattleSnakeQuitLogic.OnExecuteResultMessage(
                             buffer.Deserialize<BattleSnakeQuitMessgaeResult>()
                             );
                     break;
                     
-                // Received but deliberately ignored, in the same way as BattleMsgOperationCode.
+                // Received but deliberately ignored, in the same way as Battling.
                 case OperationCode.RoomMsgOptionCode:
                     break;
-                case OperationCode.CreatRoomRsp:
+                case OperationCode.CreatRoom:
                     m_roomModule.OnExecuteCreatRoomResultMessage(
                         buffer.Deserialize<CreatRoomResultMessage>());
                     break;
-                case OperationCode.JoinRoomRsp:
+                case OperationCode.JoinRoom:
                     m_roomModule.OnExecuteJoinRoomResultMessage(
                         buffer.Deserialize<JoinRoomResultMessage>());
                     break;
-                case OperationCode.LeaveRoomRsp:
+                case OperationCode.LeaveRoom:
                     m_roomModule.OnExecuteLeaveRoomResultMessage(
                         buffer.Deserialize<LeaveRoomResultMessage>());
                     break;
@@ -765,7 +766,7 @@ namespace Entry{
         public void StartSnakeSkinRequest(UserSnakeSkinRequestMessage request, Action<UserSnakeSkinResultMessage> executeResultMessage)
         {
             var result = m_entry.StartUserSnakeSkinRequest(request);
-            if (result.R != ResultCode.NOT_ERROR) { 
+            if (result.R != UserSnakeSkinResultMessage.Result.Ok) { 
 
                 result.SetRequest(request); executeResultMessage(result);
             }
@@ -778,7 +779,7 @@ namespace Entry{
         public void StartRemoveSnakeSkinRequest(RemoveSnakeSkinRequestMessage request, Action<RemoveSnakeSkinResultMessage> executeResultMessage)
         {
             var result = m_entry.StartRemoveSnakeSkinRequest(request);
-            if (result.R != ResultCode.NOT_ERROR) {
+            if (result.R != RemoveSnakeSkinResultMessage.Result.Ok) {
 
                 result.SetRequest(request); executeResultMessage(result);
             }
@@ -799,7 +800,7 @@ namespace Entry{
             GameEntry.DropItemTemplate template = null;
             GameEntry.DropItemTemplate cost = null;
             var result = m_entry.StartBuyShopItemRequest(request, out template,out cost);
-            if (result.R != ResultCode.NOT_ERROR)
+            if (result.R != BuyShopItemResultMessgae.Result.Ok)
             {
 
                 result.SetRequest(request); executeResultMessage(result);
@@ -817,7 +818,7 @@ namespace Entry{
         public void StartChangeNameRequest(ChangeUserDataRequestMessgae request, Action<ChangeUserDataResultMessgae> executeResultMessage)
         {
             var result = m_entry.StartChangeNameRequest(request);
-            if (result.R != ResultCode.NOT_ERROR) {
+            if (result.R != ChangeUserDataResultMessgae.Result.Ok) {
                 result.SetRequest(request); executeResultMessage(result);
             }
             else {
@@ -828,7 +829,7 @@ namespace Entry{
         public void StartSignRequest(SignRequestMessgae request, Action<SignResultMessgae> executeResultMessage)
         {
             var result = m_entry.StartSignRequest(request);
-            if (result.R != ResultCode.NOT_ERROR) { 
+            if (result.R != SignResultMessgae.Result.Ok) { 
 
                 result.SetRequest(request);
                 executeResultMessage(result);
@@ -842,7 +843,7 @@ namespace Entry{
         public void StartSignAccumulateRequest(SignAccumulateRequestMessgae request, Action<SignAccumulateResultMessgae> executeResultMessage)
         {
             var result = m_entry.StartSignAccumulateRequest(request);
-            if (result.R != ResultCode.NOT_ERROR) { 
+            if (result.R != SignAccumulateResultMessgae.Result.Ok) { 
 
                 result.SetRequest(request);
                 executeResultMessage(result);
@@ -854,7 +855,7 @@ namespace Entry{
         public void StartTakeRewardAchievementRequest(TakeRewardAchievementRequestMessage request, Action<TakeRewardAchievementResultMessage> executeResultMessage)
         {
             var result = m_entry.StartTakeRewardAchievementRequest(request);
-            if (result.R != ResultCode.NOT_ERROR) { 
+            if (result.R != TakeRewardAchievementResultMessage.Result.Ok) { 
 
                 result.SetRequest(request);
                 executeResultMessage(result);
@@ -867,7 +868,7 @@ namespace Entry{
         public void StartGetAllAchievementRequest(GetAllAchievementRequestMessage request, Action<GetAllAchievementResultMessage> executeResultMessage)
         {
             var result = m_entry.StartGetAllAchievementRequestMessage(request);
-            if (result.R != ResultCode.NOT_ERROR) { 
+            if (result.R != GetAllAchievementResultMessage.Result.Ok) { 
 
                 result.SetRequest(request);
                 executeResultMessage(result);
@@ -890,7 +891,7 @@ namespace Entry{
         public void StartTakenRewardEmailRequest(TakenRewardEmailSystemRequestMessage request, Action<TakenRewardEmailSystemResultMessage> executeResultMessage)
         {
             var result = m_entry.StartTakenRewardEmailSystemRequestMessage(request);
-            if (result.R != ResultCode.NOT_ERROR)
+            if (result.R != TakenRewardEmailSystemResultMessage.Result.Ok)
             {
                 result.SetRequest(request);
                 executeResultMessage(result);
@@ -904,7 +905,7 @@ namespace Entry{
         public void StartReadEmailRequest(ReadEmailRequestMessage request, Action<ReadEmailResultMessage> executeResultMessage)
         {
             var result = m_entry.StartReadEmailRequestMessage(request);
-            if (result.R != ResultCode.NOT_ERROR)
+            if (result.R != ReadEmailResultMessage.Result.Ok)
             {
                 result.SetRequest(request);
                 executeResultMessage(result);
@@ -918,7 +919,7 @@ namespace Entry{
         public void StartDeleteEmailRequest(DeleteEmailRequestMessage request, Action<DeleteEmailResultMessage> executeResultMessage)
         {
             var result = m_entry.StartDeleteEmailRequestMessage(request);
-            if (result.R != ResultCode.NOT_ERROR)
+            if (result.R != DeleteEmailResultMessage.Result.Ok)
             {
                 result.SetRequest(request);
                 executeResultMessage(result);
@@ -932,7 +933,7 @@ namespace Entry{
         public void StartAllTakenEmailReward(AllTakenEmailRewardRequestMessage request, Action<AllTakenEmailRewardResultMessage> executeResultMessage)
         {
             var result = m_entry.StartAllTakenEmailRewardRequestMessage(request);
-            if (result.R != ResultCode.NOT_ERROR)
+            if (result.R != AllTakenEmailRewardResultMessage.Result.Ok)
             {
                 result.SetRequest(request);
                 executeResultMessage(result);
@@ -959,8 +960,8 @@ namespace Entry{
         public void StartYouFollowRequest(YouFollowerRequestMessage request, Action<YouFollowerResultMessage> executeResultMessage)
         {
             var result = m_entry.StartYouFollowerRequest(request);
-            if (result.R != YouFollowerResultMessage.Result.NOT_ERROR &&
-                result.R != YouFollowerResultMessage.Result.Follower_myself_error)
+            if (result.R != YouFollowerResultMessage.Result.Ok &&
+                result.R != YouFollowerResultMessage.Result.NoAllowFollowerSelf)
             {
                 result.SetRequest(request);
                 executeResultMessage(result);
@@ -1007,7 +1008,7 @@ namespace Entry{
         public void StartPayRequest(PayRequestMessage request, Action<PayResultMessage> executeResultMessage)
         {
             var result = m_entry.StartPayRequestMessage(request);
-            if (result.R != ResultCode.NOT_ERROR)
+            if (result.R != PayResultMessage.Result.Ok)
             {
                 result.SetRequest(request);
                 executeResultMessage(result);
@@ -1021,7 +1022,7 @@ namespace Entry{
         public void StartPayInAppleRequest(PayInAppleRequestMessage request, Action<PayInAppleResultMessage> executeResultMessage)
         {
             var result = m_entry.StartPayInAppleRequestMessage(request);
-            if (result.R != ResultCode.NOT_ERROR)
+            if (result.R != PayInAppleResultMessage.Result.Ok)
             {
                 result.SetRequest(request);
                 executeResultMessage(result);
@@ -1035,7 +1036,7 @@ namespace Entry{
         public void StartReceiptWithAppStoreRequest(ReceiptWithAppStoreRequestMessage request, Action<ReceiptWithAppStoreResultMessage> executeResultMessage)
         {
             var result = m_entry.StartReceiptWithAppStoreRequestMessage(request);
-            if (result.R != ResultCode.NOT_ERROR)
+            if (result.R != ReceiptWithAppStoreResultMessage.Result.Ok)
             {
                 result.SetRequest(request);
                 executeResultMessage(result);

@@ -18,6 +18,16 @@ namespace DevCommon.Message.User
         [ProtoMember(1)]
         public uint MessageId { get; set; }
 
+        public override void SetMessageId(uint messageId)
+        {
+            MessageId = messageId;
+        }
+
+        public override uint GetMessageId()
+        {
+            return MessageId;
+        }
+
         /// <summary>
         /// A public field, not a property, but still serialized through its ProtoMember tag.
         /// </summary>

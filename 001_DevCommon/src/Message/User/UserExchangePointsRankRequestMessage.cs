@@ -20,6 +20,8 @@ namespace DevCommon.Message.User
             CurrentDay,
             CurrentWeek,
             CurrentMonth,
+            ExchangePointsRank,
+            Examination,
         }
         
         [ProtoMember(1)]

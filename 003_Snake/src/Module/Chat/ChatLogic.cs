@@ -16,7 +16,7 @@ namespace Module.Chat
 
 		protected override OperationCode SetOperationCode()
 		{
-			return OperationCode.GameChat;
+			return OperationCode.Chat;
 		}
 	}
 }

@@ -33,7 +33,7 @@ namespace Module.Chat
 		internal void OnExecuteChatResultMessage(ChatMessage chatMessage)
 		{
 			// Failed chat results are ignored without notice.
-			if (chatMessage.R == ChatMessage.Result.Success)
+			if (chatMessage.R == ChatMessage.Result.Ok)
 				PostLocalChatMessage(chatMessage);
 		}
 

@@ -47,7 +47,7 @@ namespace Module.Login
 		{
 			// AccountNotExist is handled like Success, so the profile is filled from the reply in
 			// that case too.
-			if (result.R == LoginResultMessage.Result.Success || result.R == LoginResultMessage.Result.AccountNotExist)
+			if (result.R == LoginResultMessage.Result.Ok || result.R == LoginResultMessage.Result.InvalidAccount)
 			{
 				// Channel comes from the request attached to the result, so the result must have
 				// its request set first.

@@ -31,7 +31,7 @@ namespace Module.Login
 			// A local pre-check runs first; if it fails, the caller gets its result at once and
 			// nothing is sent to the server.
 			var sahookResut = User.Entry.StartLoginRequest(request);
-			if (sahookResut.R != LoginResultMessage.Result.Success)
+			if (sahookResut.R != LoginResultMessage.Result.Ok)
 			{
 				// Attaches the request so handlers reading result.Request also work on this local
 				// failure path.

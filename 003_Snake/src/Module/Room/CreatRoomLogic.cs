@@ -20,7 +20,7 @@ namespace Module.Room
 		/// </summary>
 		protected override void SetCacheData(CreatRoomResultMessage result)
 		{
-			if (result.R == CreatRoomResultMessage.Result.Success)
+			if (result.R == CreatRoomResultMessage.Result.Ok)
 			{
 				RoomId = result.RoomId;
 			}

@@ -30,7 +30,7 @@ namespace Snake.Entry
         protected override void SetCacheData(GetAllAchievementResultMessage result)
         {
             // A failed reply is dropped, so the displayed achievements keep their old state.
-            if (result.R == GetAllAchievementResultMessage.Result.Success)
+            if (result.R == GetAllAchievementResultMessage.Result.Ok)
                 m_handler.OnRefreshAchievementDatas(result);
         }
 
@@ -71,13 +71,13 @@ namespace Snake.Entry
         {
             // The handler is told only on success, so a failed claim leaves the achievement
             // unclaimed on screen.
-            if (result.R == TakeRewardAchievementResultMessage.Result.Success)
+            if (result.R == TakeRewardAchievementResultMessage.Result.Ok)
                 m_handler.OnRefreshTakeRewardAchievement(result.Request.AchievementId);
         }
 
         protected override OperationCode SetOperationCode()
         {
-            return OperationCode.TakeRewardAchievement;
+            return OperationCode.TakenRewardFromAchievement;
         }
     }
 }

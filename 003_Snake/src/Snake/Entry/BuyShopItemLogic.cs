@@ -2,6 +2,7 @@ using DevCommon;
 using DevCommon.Message.User;
 using DevCommon.Net;
 using DevCommon.Snake.Config;
+using GameEntry = DevCommon.Snake.Config.GameEntry;
 using Entry;
 using Module.Logic;
 
@@ -38,24 +39,24 @@ namespace Snake.Entry
             // even when the purchase failed.
             result.ShopItemTemplate = DataConfig.Instance.ShopItemTemplate.Find(result.ShopItemId);
 
-            if (result.R == BuyShopItemResultMessgae.Result.Success)
+            if (result.R == BuyShopItemResultMessgae.Result.Ok)
             {
                 // Only gold and diamond are refreshed here; Token purchases and any other currency
                 // type change no displayed balance.
                 switch (result.ShopItemTemplate.CurrencyTypeTemplate.CurrencyType)
                 {
-                    case GameEntry.CurrencyType.Token:
+                    case GameEntry.CurrencyType.TicketCurrency:
                         break;
 
                     //刷新金幣
-                    case GameEntry.CurrencyType.Gold:
+                    case GameEntry.CurrencyType.GoldCurrency:
                         // The price is the template amount alone and is not multiplied by BuyNum,
                         // unlike the item count below.
                         m_handler.OnBuyShopRefreshCostGoldCurrency(result.ShopItemTemplate.CurrencyTypeTemplate.Amount, false);
                         break;
 
                     //刷新鑽石
-                    case GameEntry.CurrencyType.Diamond:
+                    case GameEntry.CurrencyType.DiamondCurrency:
                         m_handler.OnBuyShopRefreshDiamondGoldCurrency(result.ShopItemTemplate.CurrencyTypeTemplate.Amount, false);
                         break;
                 }

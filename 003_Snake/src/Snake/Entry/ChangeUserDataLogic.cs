@@ -34,13 +34,13 @@ namespace Snake.Entry
         protected override void SetCacheData(ChangeUserDataResultMessgae result)
         {
             // The profile display is updated only on success, with the requested name and sex.
-            if (result.R == ChangeUserDataResultMessgae.Result.Success)
+            if (result.R == ChangeUserDataResultMessgae.Result.Ok)
                 m_handler.OnRefreshPlayerData(result.Request.Name, result.Request.Sex);
         }
 
         protected override OperationCode SetOperationCode()
         {
-            return OperationCode.ChangeUserData;
+            return OperationCode.ChangePlayerData;
         }
     }
 }

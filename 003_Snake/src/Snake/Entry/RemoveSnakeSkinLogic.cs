@@ -34,7 +34,7 @@ namespace Snake.Entry
         protected override void SetCacheData(RemoveSnakeSkinResultMessage result)
         {
             // The displayed skin changes only on success; on failure the old skin stays.
-            if (result.R == RemoveSnakeSkinResultMessage.Result.Success)
+            if (result.R == RemoveSnakeSkinResultMessage.Result.Ok)
                 m_handler.OnRefreshSkinId();
         }
 

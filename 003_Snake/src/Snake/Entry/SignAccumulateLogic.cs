@@ -33,7 +33,7 @@ namespace Snake.Entry
         protected override void SetCacheData(SignAccumulateResultMessgae result)
         {
             // The display is refreshed only on success; failures change nothing here.
-            if (result.R == SignAccumulateResultMessgae.Result.Success)
+            if (result.R == SignAccumulateResultMessgae.Result.Ok)
                 m_handler.OnRefreshSignAccumulateData(result.Request.Day);
         }
 

@@ -33,7 +33,7 @@ namespace Snake.Entry
         protected override void SetCacheData(SignResultMessgae result)
         {
             // Sign-in data is refreshed only when the server reports success.
-            if (result.R == SignResultMessgae.Result.Success)
+            if (result.R == SignResultMessgae.Result.Ok)
                 m_handler.OnRefreshSignData();
         }
 

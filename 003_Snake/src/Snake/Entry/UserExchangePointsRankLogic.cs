@@ -30,7 +30,7 @@ namespace Snake.Entry
         protected override OperationCode SetOperationCode()
         {
             // This operation code must match the one the server uses for this request.
-            return OperationCode.UserExchangePointsRankLogic;
+            return OperationCode.UserExchangePointsRank;
         }
     }
 }

@@ -33,7 +33,7 @@ namespace Snake.Entry
         protected override void SetCacheData(UserSnakeSkinResultMessage result)
         {
             // The skin is refreshed only on success.
-            if (result.R == UserSnakeSkinResultMessage.Result.Success)
+            if (result.R == UserSnakeSkinResultMessage.Result.Ok)
                 m_handler.OnRefreshSkinId(result.SkinId);
         }
 

@@ -2,7 +2,7 @@ using DevCommon.Net;
 using DevCommon.Sc.Message;
 using Module.Chat;
 using Module.Logic;
-using Net.PhotonClient;
+using static Net.PhotonClient;
 using ProtocolBufferSerializer;
 using Snake.UserSc.Module.LoginSc;
 
@@ -76,19 +76,19 @@ namespace Snake.UserSc
         {
             switch (code)
             {
-                case OperationCode.LOGIN_SC_SERVER:
+                case OperationCode.Login:
                     {
                         m_loginScModule.LoginScLogc.OnExecuteResultMessage(ProtocolMessageSeriablizer.Deserialize<LoginScServerResultMessage>(buffer));
                         break;
                     }
                 // Follower responses arrive here but are not forwarded to any module.
-                case OperationCode.YOU_FOLLOWER_REQUEST:
+                case OperationCode.YouFollow:
                     break;
-                case OperationCode.FOLLOW_INFO_REQUEST:
+                case OperationCode.FollowInfo:
                     break;
-                case OperationCode.CANCEL_FOLLOW_REQUEST:
+                case OperationCode.CancelFollow:
                     break;
-                case OperationCode.CHATSC:
+                case OperationCode.Chat:
                     {
                         m_chatModule.OnExecuteChatResultMessage(ProtocolMessageSeriablizer.Deserialize<DevCommon.Message.Chat.ChatMessage>(buffer));
                         break;

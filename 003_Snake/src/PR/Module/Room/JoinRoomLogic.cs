@@ -23,7 +23,7 @@ namespace PR.Module.Room
 		/// </summary>
 		protected override void SetCacheData(JoinRoomResultMessage result)
 		{
-			if (result.R == JoinRoomResultMessage.Result.Success)
+			if (result.R == JoinRoomResultMessage.Result.Ok)
 			{
 				RoomId = result.RoomId;
 				Actors = result.Actors;

@@ -22,7 +22,7 @@ namespace PR.Module.Room
 		/// </summary>
 		protected override void SetCacheData(LeaveRoomResultMessage result)
 		{
-			if (result.R == LeaveRoomResultMessage.Result.Success)
+			if (result.R == LeaveRoomResultMessage.Result.Ok)
 			{
 				RoomId = result.RoomId;
 				WhoLeaveUserId = result.UserId;

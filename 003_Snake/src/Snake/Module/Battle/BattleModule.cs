@@ -9,7 +9,7 @@ namespace Snake.Module.Battle
     /// and ready results to them. All logic objects are built in the constructor, so the properties
     /// never return null.
     /// </summary>
-    public class BattleModule : ModuleLogic<Entry.User>
+    public class BattleModule : ModuleLogic<global::Entry.User>
     {
         private ConnectBattleServerLogic m_connectBattleServerLogic;  //连接战斗服
         private BattleSnakeQuitLogic m_battleSnakeQuitLogic;    //战斗中途退出
@@ -24,7 +24,7 @@ namespace Snake.Module.Battle
         /// </summary>
         private BattlingLogic m_battlingLogic;
 
-        public BattleModule(Entry.User user)
+        public BattleModule(global::Entry.User user)
             : base(user)
         {
             m_connectBattleServerLogic = new ConnectBattleServerLogic(User);

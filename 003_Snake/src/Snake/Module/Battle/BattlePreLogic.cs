@@ -8,12 +8,12 @@ namespace Snake.Module.Battle
     /// Handles the pre-battle notice. Its broadcast only signals listeners to start the battle, and
     /// nothing is cached.
     /// </summary>
-    public class BattlePreLogic : NetLogic<Entry.User, BattlePreRequestMessage, BattlePreResultMessage>
+    public class BattlePreLogic : NetLogic<global::Entry.User, BattlePreRequestMessage, BattlePreResultMessage>
     {
         public delegate void OnStartBattleCallback();
         private OnStartBattleCallback m_onStartBattleCallback;
 
-        public BattlePreLogic(Entry.User user)
+        public BattlePreLogic(global::Entry.User user)
             : base(user)
         {
         }

@@ -16,7 +16,7 @@ namespace Snake.Module.Battle
 
         protected override OperationCode SetOperationCode()
         {
-            return OperationCode.BATTLE_PREMATCH_REQUEST;
+            return OperationCode.BattlePreMatch;
         }
     }
 }

@@ -8,12 +8,12 @@ namespace Snake.Module.Battle
     /// Handles the pre-battle "ready" exchange. The broadcast result only fires the registered
     /// callbacks, and no result data is cached.
     /// </summary>
-    public class BattlePreOkLogic : NetLogic<Entry.User, BattlePreOkRequestMessage, BattlePreOkResultMessage>
+    public class BattlePreOkLogic : NetLogic<global::Entry.User, BattlePreOkRequestMessage, BattlePreOkResultMessage>
     {
         public delegate void OnBattlePreOkCallback();
         private OnBattlePreOkCallback m_onBattlePreOkCallback;
 
-        public BattlePreOkLogic(Entry.User user)
+        public BattlePreOkLogic(global::Entry.User user)
             : base(user)
         {
         }

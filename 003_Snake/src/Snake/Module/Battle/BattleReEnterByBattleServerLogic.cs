@@ -30,7 +30,7 @@ namespace Snake.Module.Battle
         /// </summary>
         protected override OperationCode SetOperationCode()
         {
-            return OperationCode.BATTLE_REENTER_REQUEST;
+            return OperationCode.BattleReEnter;
         }
     }
 }

@@ -7,12 +7,12 @@ namespace Snake.Module.Battle
     /// Handles rejoining a battle that is already running. It sends no request of its own, and the
     /// rejoin message is passed straight to the listeners.
     /// </summary>
-    public class BattleReEnterLogic : NetLogic<Entry.User>
+    public class BattleReEnterLogic : NetLogic<global::Entry.User>
     {
         public delegate void OnReEnterBattleCallback(BattleReEnterMessage battleReEnterMessage);
         private OnReEnterBattleCallback m_onReEnterBattleCallback;
 
-        public BattleReEnterLogic(Entry.User user)
+        public BattleReEnterLogic(global::Entry.User user)
             : base(user)
         {
         }

@@ -8,9 +8,9 @@ namespace Snake.Module.Battle
     /// Handles quitting a battle. Its result reaches only the callback given with the request, and
     /// no broadcast or cached data is kept.
     /// </summary>
-    public class BattleSnakeQuitLogic : NetLogic<Entry.User, BattleSnakeQuitMessgaeRequest, BattleSnakeQuitMessgaeResult>
+    public class BattleSnakeQuitLogic : NetLogic<global::Entry.User, BattleSnakeQuitMessgaeRequest, BattleSnakeQuitMessgaeResult>
     {
-         public BattleSnakeQuitLogic(Entry.User user)
+         public BattleSnakeQuitLogic(global::Entry.User user)
             : base(user)
         {
         }
@@ -25,7 +25,7 @@ namespace Snake.Module.Battle
         
         protected override OperationCode SetOperationCode()
         {
-            return OperationCode.BattleSnakeQuit;
+            return OperationCode.BattlingSnakeQuitRequest;
         }
     }
 }

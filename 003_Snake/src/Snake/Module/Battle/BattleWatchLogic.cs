@@ -28,7 +28,7 @@ namespace Snake.Module.Battle
         /// </summary>
         protected override OperationCode SetOperationCode()
         {
-            return OperationCode.BATTLE_WATCH_REQUEST;
+            return OperationCode.BattleWatch;
         }
     }
 }

@@ -11,7 +11,7 @@ namespace Snake.Module.Battle
     /// move, speed-up, position and item-use requests. Nothing here stores battle state; each
     /// message is passed on as it arrives.
     /// </summary>
-    public class BattlingLogic : NetLogic<Entry.User>
+    public class BattlingLogic : NetLogic<global::Entry.User>
     {
         /// <summary>
         /// One handler receives every battle event. Some members take the whole message and others
@@ -125,7 +125,7 @@ namespace Snake.Module.Battle
         /// </summary>
         private IHandler m_handler;
 
-        public BattlingLogic(Entry.User user)
+        public BattlingLogic(global::Entry.User user)
             : base(user) { }
 
         /// <summary>
@@ -594,7 +594,7 @@ namespace Snake.Module.Battle
 
             // Each request is sent once under its own operation code, and nothing here waits for a
             // reply.
-            SendMessage(OperationCode.SnakeMove, snakeMoveRequestMessage);
+            SendMessage(OperationCode.BattlingSnakeMoveRequest, snakeMoveRequestMessage);
         }
 
         /// <summary>
@@ -610,7 +610,7 @@ namespace Snake.Module.Battle
                 IsSpeedup = isSpeedup,
             };
 
-            SendMessage(OperationCode.SnakeMoveSpeedup, snakeMoveSpeedupRequestMessage);
+            SendMessage(OperationCode.BattlingSnakeMoveSpeedupRequest, snakeMoveSpeedupRequestMessage);
         }
 
         /// <summary>
@@ -629,7 +629,7 @@ namespace Snake.Module.Battle
             };
 
             // Sends the client's own view of the snake's position.
-            SendMessage(OperationCode.SnakeCTSPos, snakeCTSPosMessage);
+            SendMessage(OperationCode.BattlingCTSPos, snakeCTSPosMessage);
         }
 
         /// <summary>
@@ -643,7 +643,7 @@ namespace Snake.Module.Battle
             };
 
             // Only the snake id is sent; which item gets used is not part of the request.
-            SendMessage(OperationCode.SnakeUseItem, snakeUseItemRequestMessgae);
+            SendMessage(OperationCode.BattlingSnakeUseItemRequest, snakeUseItemRequestMessgae);
         }
     }
 }

@@ -8,9 +8,9 @@ namespace Snake.Module.Battle
     /// Its result reaches only the callback given with the request; broadcast and caching are left
     /// empty.
     /// </summary>
-    internal class ConnectBattleServerLogic : NetLogic<Entry.User, ConnectBattleServerRequestMessage, ConnectBattleServerResultMessage>
+    internal class ConnectBattleServerLogic : NetLogic<global::Entry.User, ConnectBattleServerRequestMessage, ConnectBattleServerResultMessage>
     {
-        public ConnectBattleServerLogic(Entry.User user)
+        public ConnectBattleServerLogic(global::Entry.User user)
             : base(user) { }
 
         protected override void OnReceiveBroadcastMsg(ConnectBattleServerResultMessage result) { }
@@ -19,7 +19,7 @@ namespace Snake.Module.Battle
 
         protected override OperationCode SetOperationCode()
         {
-            return OperationCode.ReqConnectBattleServer;
+            return OperationCode.ConnectBattleServer;
         }
     }
 }

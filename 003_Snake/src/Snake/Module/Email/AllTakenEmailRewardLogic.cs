@@ -31,13 +31,13 @@ namespace Snake.Module.Email
         /// </summary>
         protected override void SetCacheData(AllTakenEmailRewardResultMessage result)
         {
-            if (result.R == AllTakenEmailRewardResultMessage.Result.SUCCEED)
+            if (result.R == AllTakenEmailRewardResultMessage.Result.Ok)
                 m_handler.OnRefreshAllTakenEmailReward(result);
         }
 
         protected override OperationCode SetOperationCode()
         {
-            return OperationCode.ALLTAKEN_EMAIL_REWARD_REQUEST;
+            return OperationCode.AllTakenEmailReward;
         }
     }
 }

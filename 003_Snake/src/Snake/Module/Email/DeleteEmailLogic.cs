@@ -31,13 +31,13 @@ namespace Snake.Module.Email
         /// </summary>
         protected override void SetCacheData(DeleteEmailResultMessage result)
         {
-            if (result.R == DeleteEmailResultMessage.Result.SUCCEED)
+            if (result.R == DeleteEmailResultMessage.Result.Ok)
                 m_handler.OnRefreshDeleteEmail(result.Request.EmailId);
         }
 
         protected override OperationCode SetOperationCode()
         {
-            return OperationCode.DELETE_EMAIL_REQUEST;
+            return OperationCode.DeleteEmail;
         }
     }
 }

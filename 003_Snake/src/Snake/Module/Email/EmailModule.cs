@@ -124,7 +124,7 @@ namespace Snake.Module.Email
         {
             for (int i = 0; i < result.Request.EmailIds.Length; i++)
             {
-                if (result.Results[i] == TakenRewardEmailSystemResultMessage.Result.SUCCEED)
+                if (result.Results[i] == TakenRewardEmailSystemResultMessage.Result.Ok)
                     OnRefreshTakenReward(result.Request.EmailIds[i]);
             }
         }

@@ -36,7 +36,7 @@ namespace Snake.Module.Email
 
         protected override OperationCode SetOperationCode()
         {
-            return OperationCode.EMAIL_SYSTEM_REQUEST;
+            return OperationCode.GetAllEmailSystem;
         }
     }
 }

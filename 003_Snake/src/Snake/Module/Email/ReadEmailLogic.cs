@@ -31,13 +31,13 @@ namespace Snake.Module.Email
         /// </summary>
         protected override void SetCacheData(ReadEmailResultMessage result)
         {
-            if (result.R == ReadEmailResultMessage.Result.SUCCEED)
+            if (result.R == ReadEmailResultMessage.Result.Ok)
                 m_handler.OnRefreshReadEmail(result.Request.EmailId);
         }
 
         protected override OperationCode SetOperationCode()
         {
-            return OperationCode.READ_EMAIL_REQUEST;
+            return OperationCode.ReadEmail;
         }
     }
 }

@@ -31,13 +31,13 @@ namespace Snake.Module.Email
         /// </summary>
         protected override void SetCacheData(TakenRewardEmailSystemResultMessage result)
         {
-            if (result.R == TakenRewardEmailSystemResultMessage.Result.SUCCEED)
+            if (result.R == TakenRewardEmailSystemResultMessage.Result.Ok)
                 m_handler.OnRefreshEmail(result.Request.EmailId);
         }
 
         protected override OperationCode SetOperationCode()
         {
-            return OperationCode.TAKEN_REWARD_EMAIL_SYSTEM_REQUEST;
+            return OperationCode.TakenRewardEmailSystem;
         }
     }
 }

@@ -31,7 +31,7 @@ namespace Snake.Module.Follower
         /// </summary>
         protected override void SetCacheData(CancelFollowResultMessage result)
         {
-            if (result.R == CancelFollowResultMessage.Result.SUCCEED)
+            if (result.R == CancelFollowResultMessage.Result.Ok)
                 m_handler.OnRemoveFollowId(result.Request.FollowerId);
         }
 
@@ -40,7 +40,7 @@ namespace Snake.Module.Follower
         /// </summary>
         protected override OperationCode SetOperationCode()
         {
-            return OperationCode.CANCEL_FOLLOW_REQUEST;
+            return OperationCode.CancelFollow;
         }
     }
 }

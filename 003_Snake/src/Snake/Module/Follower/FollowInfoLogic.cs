@@ -27,7 +27,7 @@ namespace Snake.Module.Follower
         /// </summary>
         protected override OperationCode SetOperationCode()
         {
-            return OperationCode.FOLLOW_INFO_REQUEST;
+            return OperationCode.FollowInfo;
         }
     }
 }

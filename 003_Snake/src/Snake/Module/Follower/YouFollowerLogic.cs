@@ -31,13 +31,13 @@ namespace Snake.Module.Follower
         /// </summary>
         protected override void SetCacheData(YouFollowerResultMessage result)
         {
-            if (result.R == YouFollowerResultMessage.Result.SUCCEED)
+            if (result.R == YouFollowerResultMessage.Result.Ok)
                 m_handler.OnFollower(result.Request.FollowerId);
         }
 
         protected override OperationCode SetOperationCode()
         {
-            return OperationCode.YOU_FOLLOWER_REQUEST;
+            return OperationCode.YouFollow;
         }
     }
 }

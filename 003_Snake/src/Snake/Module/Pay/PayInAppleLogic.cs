@@ -27,7 +27,7 @@ namespace Snake.Module.Pay
         /// </summary>
         protected override OperationCode SetOperationCode()
         {
-            return OperationCode.PAY_IN_APPLE_REQUEST;
+            return OperationCode.InApplePay;
         }
     }
 }

@@ -12,6 +12,10 @@ namespace Snake.Module.Pay
     /// </summary>
     public class PayLogic : NetLogic<User, PayRequestMessage, PayResultMessage>
     {
+        public interface IHandler
+        {
+        }
+
         private IHandler m_handler;
 
         public PayLogic(User user, IHandler handler) : base(user)
@@ -32,7 +36,7 @@ namespace Snake.Module.Pay
         /// </summary>
         protected override OperationCode SetOperationCode()
         {
-            return OperationCode.PAY_REQUEST;
+            return OperationCode.Pay;
         }
     }
 }

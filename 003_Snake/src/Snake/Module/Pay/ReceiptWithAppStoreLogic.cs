@@ -48,7 +48,7 @@ namespace Snake.Module.Pay
         /// </summary>
         protected override OperationCode SetOperationCode()
         {
-            return OperationCode.RECEIPT_WITH_APPSTORE_ITUNES_REQUEST;
+            return OperationCode.ReceiptWithAppStore;
         }
     }
 }

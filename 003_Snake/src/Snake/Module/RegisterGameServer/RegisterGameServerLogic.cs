@@ -28,7 +28,7 @@ namespace Snake.Module.RegisterGameServer
         /// </summary>
         protected override OperationCode SetOperationCode()
         {
-            return OperationCode.REGISTER_GAMESERVER_REQUEST;
+            return OperationCode.RegisterGameServer;
         }
     }
 }

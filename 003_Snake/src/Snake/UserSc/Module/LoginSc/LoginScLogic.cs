@@ -30,7 +30,7 @@ namespace Snake.UserSc.Module.LoginSc
         /// </summary>
         protected override OperationCode SetOperationCode()
         {
-            return OperationCode.LOGIN_SC_SERVER;
+            return OperationCode.Login;
         }
     }
 }
