@@ -227,10 +227,10 @@ namespace DevCommon.Message.Pay
         public Result R { get; set; }
 
         /// <summary>
-        /// Can arrive as null when no PayId applies, since an empty repeated field is not sent.
+        /// An empty repeated field is not sent, so the list starts empty rather than null.
         /// </summary>
         [ProtoMember(3)]
-        public List<uint> PayIdList { get; set; }
+        public List<uint> PayIdList { get; set; } = new List<uint>();
 
         public override void SetMessageId(uint messageId)
         {

@@ -6,10 +6,7 @@ using ProtoBuf;
 
 namespace DevCommon.Message.Room
 {
-    /// <summary>
-    /// This class has no ProtoContract attribute of its own, unlike the rest; its ProtoMember tags
-    /// take effect only if the serializer is set up to handle the type.
-    /// </summary>
+    [ProtoContract]
     public class JoinRoomResultMessage : MessageBase<JoinRoomRequestMessage>
     {
         [ProtoContract]
