@@ -1,6 +1,7 @@
 using UnityEngine.UI;
 using UnityEngine;
 using DevCommon.Snake.Config;
+using GameEntry = DevCommon.Snake.Config.GameEntry;
 using DevCommon.Snake.User;
 using DG.Tweening;
 

@@ -3,6 +3,7 @@ using System.Linq;
 using DevCommon.Snake.User;
 using UnityEngine;
 using DevCommon.Snake.Config;
+using GameEntry = DevCommon.Snake.Config.GameEntry;
 
 internal partial class AchiItem : Client.UIItem, OptimizedGrid.IHandler
 {

@@ -73,7 +73,7 @@ public class AssetBundleAsyncLoad : AsyncLoadBase, IAsyncLoad
         {
             this.m_bundle.SetAssetBundle(this.m_assetBundleCreateRequest.assetBundle);
         }
-        base.Stage = this.m_assetBundleCreateRequest.isDone ? AssetStage.Loaded : AssetStage.Loading;
+        base.Stage = this.m_assetBundleCreateRequest.isDone ? AssetStage.LoadAsset : AssetStage.LoadAssetBundle;
     }
 }
 
@@ -112,9 +112,8 @@ public class AssetLoadAsyncLoad : AsyncLoadBase, IAsyncLoad
 
     void IAsyncLoad.Update()
     {
-        // A finished async load reports InstallLoaded, and an unfinished one reports
-        // InstallLoading.
-        base.Stage = this.m_async.isDone ? AssetStage.InstallLoaded : AssetStage.InstallLoading;
+        // A finished async load reports Ok, and an unfinished one reports WaitLoadDone.
+        base.Stage = this.m_async.isDone ? AssetStage.Ok : AssetStage.WaitLoadDone;
     }
 }
 
@@ -153,7 +152,7 @@ public class EditorAsyncLoad : AsyncLoadBase, IAsyncLoad
 
     void IAsyncLoad.Update()
     {
-        // This loader reports NotLoad while the operation is still running.
-        base.Stage = this.m_async.isDone ? AssetStage.InstallLoaded : AssetStage.NotLoad;
+        // This loader reports LoadFromEditor while the operation is still running.
+        base.Stage = this.m_async.isDone ? AssetStage.Ok : AssetStage.LoadFromEditor;
     }
 }

@@ -27,4 +27,8 @@ internal class BattleEndPanel : Client.GameUIPanel
         battleEndPanel.m_battleEndRankItem.Initialize();
         return battleEndPanel;
     }
+
+    public interface IHandler
+    {
+    }
 }

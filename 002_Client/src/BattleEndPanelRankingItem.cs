@@ -60,8 +60,8 @@ internal class BattleEndPanelRankingItem : Client.UIItem, OptimizedGrid.IGridWid
         m_snakeEnergy.text = string.Empty;
         switch (content.GameMode)
         {
-		        case GameMode.MemberShopGuest:
-		        case GameMode.None:
+		        case GameMode.Tradition:
+		        case GameMode.Item:
 		        {
 		            m_snakeEnergy.text = m_content.Energy.ToString();
 		            m_snakeRank.text = m_content.Rank.ToString();
@@ -81,7 +81,7 @@ internal class BattleEndPanelRankingItem : Client.UIItem, OptimizedGrid.IGridWid
 		            ((BattleEndProcess)m_handler).BattleEndPanel.BattleRankItem.SetSurvivalEffectPoint(m_content.Rank, m_snakeEnergy.transform);
 		            break;
 		        }
-		        case GameMode.Playback:
+		        case GameMode.Infect:
 		        {
 		            m_snakeRank.text = m_content.Rank.ToString();
 		            m_snakeEnergy.text = m_content.Energy.ToString();
@@ -97,11 +97,11 @@ internal class BattleEndPanelRankingItem : Client.UIItem, OptimizedGrid.IGridWid
 		            }
 		            break;
 		        }
-                case GameMode.Advanced:
+                case GameMode.Vip:
                 {
                     m_snakeEnergy.text = m_content.Energy.ToString();
                     m_snakeRank.text = m_content.Rank.ToString();
-                    // In Advanced mode the kill column shows the VIP time instead.
+                    // In Vip mode the kill column shows the VIP time instead.
                     m_snakeTotalKillNum.text = TimeHelper.ToString(m_content.VipTime, "mmss");
 
                     break;

@@ -5,16 +5,12 @@ using Client;
 
 using DevCommon;
 using DevCommon.Message;
-using DevCommon.Message.ClickMe;
-using DevCommon.Message.Share;
 using DevCommon.Message.Follower;
 
 using DevCommon.Snake;
 using DevCommon.Snake.Config;
 using DevCommon.Snake.Config.Snake;
-using DevCommon.Snake.Game;
 using DevCommon.Message.Login;
-using DevCommon.Snake.Battle.Config;
 using UnityEngine.SocialPlatforms.Impl;
 using DevCommon.Message.Battle;
 
@@ -131,7 +127,7 @@ internal class BattleEndProcess : GameProcess, BattleEndPanel.IHandler, BattleRa
 
     private void ConnectSuccessCallback(LoginResultMessage obj)
     {
-        if (obj.R == LoginResultMessage.Result.Success)
+        if (obj.R == LoginResultMessage.Result.Ok)
         {
             m_stage = Stage.End;
         }
@@ -139,9 +135,9 @@ internal class BattleEndProcess : GameProcess, BattleEndPanel.IHandler, BattleRa
         {
             UIMessageBox.CreateModel(obj.R.ToString(), string.Empty, UIMessageBox.Style.RetryCancel, (s) =>
              {
-                 // Retry goes back to the leaving-battle stage to reconnect again; Cancel returns
+                 // Retry logs in again (QuickLogin) to reconnect; Cancel returns
                  // to login.
-                 Main.Instance.ProcessMgr.Reset(s == UIMessageBox.Button.Retry ? RootProcess.Stage.LeavingBattle : RootProcess.Stage.Login);
+                 Main.Instance.ProcessMgr.Reset(s == UIMessageBox.Button.Retry ? RootProcess.Stage.QuickLogin : RootProcess.Stage.Login);
              });
         }
     }
@@ -165,7 +161,7 @@ internal class BattleEndProcess : GameProcess, BattleEndPanel.IHandler, BattleRa
                 UserId = Main.Instance.User.Entry.UserId
             }, s =>
             {
-                if (s.R == YouFollowerResultMessage.Result.Success)
+                if (s.R == YouFollowerResultMessage.Result.Ok)
                 {
                     content.Followed = true;
                     // The row is refreshed only after the server confirms, so a failed request

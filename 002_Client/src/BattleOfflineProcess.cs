@@ -3,14 +3,8 @@ using DevCommon.Snake.Battle;
 using DevCommon.Message.Battle;
 using DevCommon.Snake.Config;
 using DevCommon.Snake.Config.Snake;
-using DevCommon.Snake.DataStructures;
 using DevCommon.Common.Lib;
-using DevCommon.Message.Snake;
-using DevCommon.Message.Snake.Req;
-using DevCommon.Message.Snake.Rsp;
-using DevCommon.Common.DataStructures;
 using System.Collections.Generic;
-using DevCommon.Common.Manager;
 
 using UnityEngine;
 using Client;

@@ -4,7 +4,7 @@ using DevCommon.Message.Battle;
 using DevCommon.Snake.Battle;
 using DevCommon.Snake.Config.Snake;
 using DG.Tweening;
-using Snake.Module.Battle.BattlingLogic;
+using static Snake.Module.Battle.BattlingLogic;
 using System;
 using System.Linq;
 using UnityEngine;
@@ -109,13 +109,13 @@ internal class BattleOnlineProcess : BattlingProcess,IHandler
     }
 
     /// <summary>
-    /// In Biological mode, once the battle has started, quitting ends the match locally with the
+    /// In Survival mode, once the battle has started, quitting ends the match locally with the
     /// stored survival result. Otherwise the client reconnects to the game server to leave the
     /// battle.
     /// </summary>
     private void OnSnakeQuitResult(BattleSnakeQuitMessgaeResult result)
     {
-        if (GameModeTemplate.Mode == GameModeTemplate.GameMode.Biological && m_battleStarted)
+        if (GameModeTemplate.Mode == GameModeTemplate.GameMode.Survival && m_battleStarted)
         {
             SurvivalBattleEnd(SurvivalBattleEndMessage);
         }
@@ -127,12 +127,12 @@ internal class BattleOnlineProcess : BattlingProcess,IHandler
     }
 
     /// <summary>
-    /// On success the stage is cleared. On failure the player picks Retry to reset to Main or
+    /// On success the stage is cleared. On failure the player picks Retry to reset to QuickLogin or
     /// Cancel to reset to Login.
     /// </summary>
     private void ConnectSuccessCallback(DevCommon.Message.Login.LoginResultMessage result)
     {
-        if (result.R == DevCommon.Message.Login.LoginResultMessage.Result.成功)
+        if (result.R == DevCommon.Message.Login.LoginResultMessage.Result.Ok)
         {
             ChangeStage(Stage.Null);
         }
@@ -140,7 +140,7 @@ internal class BattleOnlineProcess : BattlingProcess,IHandler
         {
             UIMessageBox.CreateModel(result.R.ToString(), string.Empty, UIMessageBox.Style.RetryCancel, s =>
             {
-                Main.Instance.ProcessMgr.Reset(s == UIMessageBox.Button.Retry ? RootProcess.Stage.Main : RootProcess.Stage.Login);
+                Main.Instance.ProcessMgr.Reset(s == UIMessageBox.Button.Retry ? RootProcess.Stage.QuickLogin : RootProcess.Stage.Login);
             });
         }
     }
@@ -178,7 +178,7 @@ internal class BattleOnlineProcess : BattlingProcess,IHandler
         var snake = FindSnakePawnBy(id);
         if (snake != null)
         {
-            snake.OnAttributesChange(SnakeAttributes.Attributes.Energy, 0, energy);
+            snake.OnAttributesChange(SnakeAttributes.Attributes.CacheEnergy, 0, energy);
         }
     }
 
@@ -193,7 +193,7 @@ internal class BattleOnlineProcess : BattlingProcess,IHandler
         {
             if (creatSnakeDeadPointMessage.DeadPoints != null && creatSnakeDeadPointMessage.DeadPoints.Count > 0)
             {
-                CreatWorldPoint(Array.ConvertAll(creatSnakeDeadPointMessage.DeadPoints.ToArray(), (Encode item)=> { return new Bean(Bean.BeanType.SnakeBean, new FVector2(item.Pos.X, item.Pos.Y), item.Scale); }).ToList());
+                CreatWorldPoint(Array.ConvertAll(creatSnakeDeadPointMessage.DeadPoints.ToArray(), (Encode item)=> { return new Bean(Bean.BeanType.DeadBean, new FVector2(item.Pos.X, item.Pos.Y), item.Scale); }).ToList());
             }
             snake.OnEnd();
         }
@@ -299,7 +299,7 @@ internal class BattleOnlineProcess : BattlingProcess,IHandler
             {
                 // A bean without X is created with a null position. Y is read only when X is
                 // present.
-                WorldPawn.CreatBean(pointData.Id, Bean.BeanType.StandardBean, 
+                WorldPawn.CreatBean(pointData.Id, Bean.BeanType.WorldBean, 
                     pointData.X.HasValue ? (FVector2?)new FVector2(pointData.X.Value, pointData.Y.Value) : null, Vector3.one);
             }
         }
@@ -308,7 +308,7 @@ internal class BattleOnlineProcess : BattlingProcess,IHandler
         {
             foreach (var pointData in startWatchBattleMessage.DeadPointSyncs)
             {
-                CreatWorldPoint(new Bean(Bean.BeanType.SnakeBean, new FVector2(pointData.X, pointData.Y), pointData.Scale));
+                CreatWorldPoint(new Bean(Bean.BeanType.DeadBean, new FVector2(pointData.X, pointData.Y), pointData.Scale));
             }
         }
 
@@ -423,7 +423,7 @@ internal class BattleOnlineProcess : BattlingProcess,IHandler
         var snake = FindSnakePawnBy(id);
         if (snake != null)
         {
-            snake.OnAttributesChange(SnakeAttributes.Attributes.Infect, 0, value);
+            snake.OnAttributesChange(SnakeAttributes.Attributes.IsInject, 0, value);
         }
     }
 
@@ -477,7 +477,7 @@ internal class BattleOnlineProcess : BattlingProcess,IHandler
         var snake = FindSnakePawnBy(id);
         if (snake != null)
         {
-            snake.OnAttributesChange(SnakeAttributes.Attributes.Vip, 0, isVip);
+            snake.OnAttributesChange(SnakeAttributes.Attributes.IsVip, 0, isVip);
         }
     }
 
@@ -495,7 +495,7 @@ internal class BattleOnlineProcess : BattlingProcess,IHandler
         var snake = FindSnakePawnBy(id);
         if (snake != null)
         {
-            snake.OnAttributesChange(SnakeAttributes.Attributes.RootInfect, 0, true);
+            snake.OnAttributesChange(SnakeAttributes.Attributes.IsRootInfect, 0, true);
         }
     }
 
@@ -519,7 +519,7 @@ internal class BattleOnlineProcess : BattlingProcess,IHandler
                 var snake = FindSnakePawnBy(syncInjectDataInfoMessage.InjectList[i]);
                 if (snake != null)
                 {
-                    snake.OnAttributesChange(i == len - 1 ? SnakeAttributes.Attributes.RootInfect : SnakeAttributes.Attributes.Infect, 0, true);
+                    snake.OnAttributesChange(i == len - 1 ? SnakeAttributes.Attributes.IsRootInfect : SnakeAttributes.Attributes.IsInject, 0, true);
                 }
             }
         }

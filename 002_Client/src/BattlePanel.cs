@@ -1,11 +1,11 @@
 using DevCommon.Snake.Config;
 using DevCommon.Snake.Config.Snake;
-using JsonFx.Json;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using Client;
 
 /// <summary>
 /// In-match HUD for a snake battle; turns touch input into handler callbacks and shows per-mode
@@ -173,7 +173,7 @@ internal class BattlePanel : Client.GameUIPanel
         component.LoadEffect(assetParameter);
         component.InitializePanel();
         // Hides the shared background image while the battle panel is up.
-        Client.Main.Instance.UIRoot.DoAcitveBackgroundImage(active: false);
+        Client.Main.Instance.UIRoot.DoAcitveBackgroundImage(false);
         return component;
     }
 
@@ -184,7 +184,7 @@ internal class BattlePanel : Client.GameUIPanel
     public void InitPanel()
     {
         GameModeTemplate gameModeTemplate = m_handler.OnGetGameMode();
-        m_rankObject.SetActive(gameModeTemplate.Mode == GameModeTemplate.GameMode.Traditional || gameModeTemplate.Mode == GameModeTemplate.GameMode.Traditional1 || gameModeTemplate.Mode == GameModeTemplate.GameMode.Vip);
+        m_rankObject.SetActive(gameModeTemplate.Mode == GameModeTemplate.GameMode.Tradition || gameModeTemplate.Mode == GameModeTemplate.GameMode.Item || gameModeTemplate.Mode == GameModeTemplate.GameMode.Vip);
         m_vipObject.SetActive(gameModeTemplate.Mode == GameModeTemplate.GameMode.Vip);
         m_injectObject.SetActive(gameModeTemplate.Mode == GameModeTemplate.GameMode.Infect);
         m_energyTextObject.SetActive(gameModeTemplate.Mode != GameModeTemplate.GameMode.Infect);

@@ -126,18 +126,18 @@ internal class BattlePreProcess : Client.GameProcess
 
                         switch (m_gameMode)
                         {
-                            case GameModeTemplate.GameMode.Normal:
+                            case GameModeTemplate.GameMode.Tradition:
                                 break;
-                            case GameModeTemplate.GameMode.Poision:
+                            case GameModeTemplate.GameMode.Survival:
                                 preloadingAssets.Add(new BattleGameObjectPool.PreloadingAsset("Area/Prefabs/poison", 1));
 
                                 preloadingAssets.Add(new BattleGameObjectPool.PreloadingAsset("Area/Prefabs/poison_mini", 2));
                                 break;
-                            case GameModeTemplate.GameMode.Bomb:
+                            case GameModeTemplate.GameMode.Infect:
                                 break;
-                            case GameModeTemplate.GameMode.Christmas:
+                            case GameModeTemplate.GameMode.Vip:
                                 break;
-                            case GameModeTemplate.GameMode.SuperSpeed:
+                            case GameModeTemplate.GameMode.Item:
                                 break;
                             default:
                                 // Any mode not listed here stops loading with an exception, so a

@@ -31,6 +31,16 @@ internal class BattleProcess : Client.GameProcess, BattlePreProcess.IHandler
         public int? BattleTag;
     }
 
+    /// <summary>
+    /// The BattleParam.BattleTag values; offline battles leave it null.
+    /// </summary>
+    public static class BattleTag
+    {
+        public const int PreGame = 1;
+        public const int Watch = 2;
+        public const int ReEnter = 3;
+    }
+
 
     private Stage m_stage;
     private BattleParam m_param;
@@ -39,7 +49,7 @@ internal class BattleProcess : Client.GameProcess, BattlePreProcess.IHandler
     BattleOnlineProcess m_battleOnlineProcess;
     BattleOnlineWatchProcess m_battleOnlineWatchProcess;
 
-    public BattleProcess(BattleParam param, Action<Client.GameProcess> onPop)
+    public BattleProcess(BattleParam param, Action<Client.GameProcess> onPop = null)
         : base(onPop)
     {
         m_param = param;
@@ -142,7 +152,7 @@ internal class BattleProcess : Client.GameProcess, BattlePreProcess.IHandler
         {
             // The spectator process is created only when the server answers, and loading waits
             // until then.
-            Client.Main.Instance.User.BattleModule.StartBattleWatchRequest(new BattleWatchRequestMessage() { Progress = WatchProgress.BattlePre }, c =>
+            Client.Main.Instance.User.BattleModule.StartBattleWatchRequest(new BattleWatchRequestMessage() { Progress = WatchProgress.EnterScOk }, c =>
               {
                   m_isBattlePreOk = true;
                   m_battleOnlineWatchProcess = new BattleOnlineWatchProcess(m_param.ActiveId, s =>

@@ -99,8 +99,8 @@ internal class BattleRankItem : Client.UIItem, OptimizedGrid.IHandler
         m_totalKillNumText.SetActive(m_gameMode != GameMode.Vip);
         switch (m_gameMode)
         {
-            case GameMode.Traditional:
-            case GameMode.Traditional1:
+            case GameMode.Tradition:
+            case GameMode.Item:
                 {
                     TraditionBattleEndMessage traditionBattleEndMessage = (TraditionBattleEndMessage)battleEndParam.BattleEndMessgae;
                     foreach (TraditionBattleEndMessage.SnakeData snakeData2 in traditionBattleEndMessage.SnakeDatas)

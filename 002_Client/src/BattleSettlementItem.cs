@@ -2,6 +2,7 @@ using Client;
 using DevCommon;
 using DevCommon.Message.Battle;
 using DevCommon.Snake.Config;
+using DevCommon.Snake.Config.Snake;
 using DG.Tweening;
 using System;
 using System.Collections;
@@ -62,7 +63,7 @@ internal class BattleSettlementItem : UIItem
 		switch (battleEndParam.GameMode)
 		{
 		case GameMode.Tradition:
-		case GameMode.ArtificialIntelligence:
+		case GameMode.Item:
 		{
 			TraditionBattleEndMessage traditionBattleEndMessage = (TraditionBattleEndMessage)battleEndParam.BattleEndMessgae;
 			TraditionBattleEndMessage.SnakeData snakeData = traditionBattleEndMessage.SnakeDatas.FirstOrDefault((TraditionBattleEndMessage.SnakeData r) => r.UserId == Main.Instance.User.Entry.UserId);
@@ -88,7 +89,7 @@ internal class BattleSettlementItem : UIItem
 			num = snakeData2.Rank;
 			break;
 		}
-		case GameMode.Infected:
+		case GameMode.Infect:
 		{
 			InfectBattleEndMessage infectBattleEndMessage = (InfectBattleEndMessage)battleEndParam.BattleEndMessgae;
 			InfectBattleEndMessage.SnakeData snakeData3 = infectBattleEndMessage.SnakeDatas.FirstOrDefault((InfectBattleEndMessage.SnakeData r) => r.UserId == Main.Instance.User.Entry.UserId);
@@ -120,12 +121,12 @@ internal class BattleSettlementItem : UIItem
 		int num2 = num - 1;
 		// A points reward shows the points counter. Any other reward type shows an icon loaded by
 		// the reward type's name.
-		this.m_awardIcon.gameObject.SetActive(battleEndParam.ActiveTemplate.RewardType != Snake.ActiveTemplate.ActiveRewardType.Points);
-		this.m_points.gameObject.SetActive(battleEndParam.ActiveTemplate.RewardType == Snake.ActiveTemplate.ActiveRewardType.Points);
-		this.m_award.SetActive(battleEndParam.ActiveTemplate.RewardType != Snake.ActiveTemplate.ActiveRewardType.Points);
-		this.m_addPoints.gameObject.SetActive(battleEndParam.ActiveTemplate.RewardType == Snake.ActiveTemplate.ActiveRewardType.Points);
+		this.m_awardIcon.gameObject.SetActive(battleEndParam.ActiveTemplate.RewardType != ActiveTemplate.ActiveRewardType.Points);
+		this.m_points.gameObject.SetActive(battleEndParam.ActiveTemplate.RewardType == ActiveTemplate.ActiveRewardType.Points);
+		this.m_award.SetActive(battleEndParam.ActiveTemplate.RewardType != ActiveTemplate.ActiveRewardType.Points);
+		this.m_addPoints.gameObject.SetActive(battleEndParam.ActiveTemplate.RewardType == ActiveTemplate.ActiveRewardType.Points);
 		int num3 = battleEndParam.ActiveTemplate.RewardCount[num2];
-		if (battleEndParam.ActiveTemplate.RewardType != Snake.ActiveTemplate.ActiveRewardType.Points)
+		if (battleEndParam.ActiveTemplate.RewardType != ActiveTemplate.ActiveRewardType.Points)
 		{
 			this.m_awardIcon.overrideSprite = AssetBundleManager.LoadAsset<Sprite>("UI/Image/SnakePreview/Currency/" + battleEndParam.ActiveTemplate.RewardType.ToString(), ((BattleEndProcess)this.m_handler).AssetParameter);
 			this.m_awardNum.text = num3.ToString();

@@ -314,7 +314,7 @@ internal class BattlingProcess : GameProcess, BattlePanel.IHandler
 
     protected void CreatWorldPoint(float[] x, float[] y)
     {
-        m_worldPawn.CreatBean(Bean.BeanType.normal, x, y, Vector3.one);
+        m_worldPawn.CreatBean(Bean.BeanType.WorldBean, x, y, Vector3.one);
     }
 
     protected void YouSnake(uint id)

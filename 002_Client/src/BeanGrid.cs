@@ -45,7 +45,7 @@ public class BeanGrid
         if (index < 0 || index >= m_beans.Count) return;
 
         m_beans[index].Show(false);
-        if (m_beans[index].Type != Bean.BeanType.NORMAL)
+        if (m_beans[index].Type != Bean.BeanType.WorldBean)
         {
             m_beans.RemoveAt(index);
         }
@@ -83,7 +83,7 @@ public class BeanGrid
         GameObject result = m_beans[index].Entity;
         m_beans[index].Entity = null;
 
-        if (m_beans[index].Type != Bean.BeanType.NORMAL)
+        if (m_beans[index].Type != Bean.BeanType.WorldBean)
         {
             m_beans.RemoveAt(index);
         }

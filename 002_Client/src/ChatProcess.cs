@@ -1,6 +1,4 @@
-using NativeSDK;
 using Client;
-using Client.Language;
 using DevCommon;
 using DevCommon.Message.Chat;
 using DevCommon.Message.Follower;
@@ -56,10 +54,10 @@ class ChatProcess : GameProcess, ChatPanel.IHandler, PublicItem.IHandler, Privat
 
         switch (msg.ChatType)
         {
-            case ChatType.Interactive:
+            case ChatType.Team:
                 break;
             case ChatType.Private:
-                if (msg.R == DevCommon.Message.Chat.ChatMessage.Result.OK)
+                if (msg.R == DevCommon.Message.Chat.ChatMessage.Result.Ok)
                 {
                     m_chatPanel.PrivateItem.EnqueueMessage(msg);
 
@@ -75,9 +73,9 @@ class ChatProcess : GameProcess, ChatPanel.IHandler, PublicItem.IHandler, Privat
                     UIMessageBox.CreateModel(msg.R.ToString(), null);
                 }
                 break;
-            case ChatType.Region:
+            case ChatType.Guild:
                 break;
-            case ChatType.World:
+            case ChatType.Public:
                 m_chatPanel.PublicItem.ChatView.EnqueueMessage(msg);
                 break;
             default:

@@ -88,7 +88,7 @@ public class ChatView : MonoBehaviour, UITableView.UITableViewController<ChatIte
 
     public void EnqueueMessage(ChatMessage msg)
     {
-        m_tableViewCtrl.Enqueue(ToContent(msg));
+        m_tableViewCtrl.Enqueue(ToContent(msg), true);
     }
 
     public void ClearMessage()
@@ -98,6 +98,6 @@ public class ChatView : MonoBehaviour, UITableView.UITableViewController<ChatIte
 
     private void DequeueMessgae(int index)
     {
-        m_tableViewCtrl.Dequeue();
+        m_tableViewCtrl.Dequeue(index);
     }
 }

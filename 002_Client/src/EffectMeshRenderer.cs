@@ -11,7 +11,7 @@ public class EffectMeshRenderer : MonoBehaviour, TrailMeshRenderer.IHandler
 	private float m_widthOffset = 0;
 
 	[SerializeField]
-	private Gradient m_gradient;
+	private UnityEngine.Gradient m_gradient;
 
 	private Mesh m_mesh;
 
@@ -51,7 +51,7 @@ public class EffectMeshRenderer : MonoBehaviour, TrailMeshRenderer.IHandler
 
 	float TrailMeshRenderer.IHandler.OffsetWidth { get { return m_widthOffset; } }
 
-	Gradient TrailMeshRenderer.IHandler.Gradient { get { return m_gradient; } }
+	UnityEngine.Gradient TrailMeshRenderer.IHandler.Gradient { get { return m_gradient; } }
 
 	/// <summary>
 	/// Clamped to at least 0.1 so fade divisions in the trail never divide by zero.

@@ -1,12 +1,10 @@
 using Client;
-using Client.Language;
 using DevCommon.Snake.Config.GameEntry;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using AssetPack;
 using DevCommon;
 
 /// <summary>

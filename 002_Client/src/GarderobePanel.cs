@@ -189,7 +189,7 @@ internal class GarderobePanel : Client.GameUIPanel, OptimizedGrid.IHandler
             }
             case Client.GarderobeProcess.ShopType.Gold:
             {
-                System.Collections.Generic.IEnumerable<DevCommon.Snake.Config.GameEntry.ShopItemTemplate> source2 = System.Linq.Enumerable.Where<DevCommon.Snake.Config.GameEntry.ShopItemTemplate>(DevCommon.Snake.Config.DataConfig.Instance.ShopItemTemplate.TElements, (DevCommon.Snake.Config.GameEntry.ShopItemTemplate t) => t.Type == DevCommon.Snake.Config.GameEntry.ShopItemTemplate.ShopType.Gold);
+                System.Collections.Generic.IEnumerable<DevCommon.Snake.Config.GameEntry.ShopItemTemplate> source2 = System.Linq.Enumerable.Where<DevCommon.Snake.Config.GameEntry.ShopItemTemplate>(DevCommon.Snake.Config.DataConfig.Instance.ShopItemTemplate.TElements, (DevCommon.Snake.Config.GameEntry.ShopItemTemplate t) => t.Type == DevCommon.Snake.Config.GameEntry.ShopItemTemplate.ShopType.Currency);
                 foreach (DevCommon.Snake.Config.GameEntry.ShopItemTemplate current2 in source2)
                 {
                     this.m_snakeCommodityContents.Add(new GarderobeCommodity.Content

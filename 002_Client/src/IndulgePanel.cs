@@ -1,4 +1,5 @@
 using DG.Tweening;
+using Client;
 
 /// <summary>
 /// Notice screen that counts down, fades its background out over m_tweeningTime, then reports

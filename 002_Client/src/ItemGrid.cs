@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DevCommon.Snake.Config;
+using GameEntry = DevCommon.Snake.Config.GameEntry;
 
 internal class ItemGrid : Client.UIItem
 {

@@ -2,8 +2,9 @@ using DevCommon.Message.Email;
 using DevCommon.Snake.Config;
 using UnityEngine;
 using UnityEngine.UI;
+using Client;
 
-internal class MailDataItem : UIItem, OptimizedGrid.IGridWidget, OptimizedGrid.IGridWidgetHandler
+internal class MailDataItem : Client.UIItem, OptimizedGrid.IGridWidget, OptimizedGrid.IGridWidgetHandler
 {
 
 

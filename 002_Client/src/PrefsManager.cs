@@ -98,9 +98,9 @@ class PrefsManager
         set { m_startBattleTime.Value = value; }
     }
 
-    public Client.GameConfig.Language Language
+    public GameConfig.Language Language
     {
-        get { return (Client.GameConfig.Language)Enum.Parse(typeof(Client.GameConfig.Language), m_language.Value); }
+        get { return (GameConfig.Language)Enum.Parse(typeof(GameConfig.Language), m_language.Value); }
         set { m_language.Value = value.ToString(); }
     }
     public PrefsChatMessgae PrefsChatMessgae

@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DevCommon;
 using Client;
-using Client.Language;
 using DevCommon.Message.Follower;
 using ServerCommon.Json;
 using Pathfinding.Serialization.JsonFx;

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DevCommon;
 using Client;
-using Client.Language;
 
 /// <summary>
 /// World chat tab; its history is the chat module's World messages.
@@ -42,7 +41,7 @@ class PublicItem : UIItem
     {
         m_handler = handler;
 
-        var msgs = Main.Instance.UserSc.ChatModule.ChatMessageList.Where(c => c.ChatType == ChatType.World).ToList();
+        var msgs = Main.Instance.UserSc.ChatModule.ChatMessageList.Where(c => c.ChatType == ChatType.Public).ToList();
 
         // Showing the tab counts as reading every world message already held, and the flag is
         // changed on the shared module objects.
@@ -64,7 +63,7 @@ class PublicItem : UIItem
         string newM = Client.Main.Instance.SensitiveWords.ReplaceSensitived(m_inputField.text);
         var msg = new ChatMessage()
         {
-            ChatType = ChatType.World,
+            ChatType = ChatType.Public,
             Content = newM
         };
         m_handler.OnSend(ref msg);

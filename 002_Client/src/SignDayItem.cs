@@ -1,6 +1,7 @@
 using UnityEngine.UI;
 using UnityEngine;
 using DevCommon.Snake.Config;
+using GameEntry = DevCommon.Snake.Config.GameEntry;
 
 /// <summary>
 /// One calendar cell or cumulative-bonus cell in the sign-in panel.

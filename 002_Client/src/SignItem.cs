@@ -2,7 +2,9 @@ using DevCommon.Snake.User;
 using System.Collections.Generic;
 using UnityEngine;
 using DevCommon.Snake.Config;
+using GameEntry = DevCommon.Snake.Config.GameEntry;
 using System;
+using Client;
 
 /// <summary>
 /// Monthly sign-in calendar plus two cumulative-bonus slots.

@@ -465,7 +465,7 @@ class SnakePawn : MovePawn ,DevCommon.Snake.Battle.SnakeComponent.IHandler
     {
         switch(attr)
         {
-            case DevCommon.Snake.Battle.SnakeAttributes.Attributes.Energy:
+            case DevCommon.Snake.Battle.SnakeAttributes.Attributes.CacheEnergy:
                 // This goes through the Energy setter so the joint count and scale are updated,
                 // not only the stored value.
                 Energy = (uint)newValue;
@@ -474,21 +474,18 @@ class SnakePawn : MovePawn ,DevCommon.Snake.Battle.SnakeComponent.IHandler
                     m_battlingProcess.BattlePanel.SetEnergyValue(Energy);
                 }
                 break;
-            case DevCommon.Snake.Battle.SnakeAttributes.Attributes.Radius:
-            case DevCommon.Snake.Battle.SnakeAttributes.Attributes.Point:
+            case DevCommon.Snake.Battle.SnakeAttributes.Attributes.CacheRadius:
                 break;
             case DevCommon.Snake.Battle.SnakeAttributes.Attributes.SpeedUp:
                 SetSpeedCheck((bool)newValue);
                 break;
             case DevCommon.Snake.Battle.SnakeAttributes.Attributes.AngularSpeed:
-            case DevCommon.Snake.Battle.SnakeAttributes.Attributes.CorrectAngularSpeed:
-            case DevCommon.Snake.Battle.SnakeAttributes.Attributes.Speed:
-            case DevCommon.Snake.Battle.SnakeAttributes.Attributes.CorrectSpeed:
+            case DevCommon.Snake.Battle.SnakeAttributes.Attributes.MoveSpeed:
                 break;
             case DevCommon.Snake.Battle.SnakeAttributes.Attributes.Invincible:
                 SetInvincible((bool)newValue);
                 break;
-            case DevCommon.Snake.Battle.SnakeAttributes.Attributes.HP:
+            case DevCommon.Snake.Battle.SnakeAttributes.Attributes.Hp:
                 var newHp = (uint)newValue;
                 if (IsClientSnake())
                 {
@@ -502,8 +499,8 @@ class SnakePawn : MovePawn ,DevCommon.Snake.Battle.SnakeComponent.IHandler
                     m_battlingProcess.BattlePanel.Invoke("OnWatchNextButtonClick", 2);
                 }
                 break;
-            case DevCommon.Snake.Battle.SnakeAttributes.Attributes.IsInjected:
-            case DevCommon.Snake.Battle.SnakeAttributes.Attributes.IsInjectedRoot:
+            case DevCommon.Snake.Battle.SnakeAttributes.Attributes.IsInject:
+            case DevCommon.Snake.Battle.SnakeAttributes.Attributes.IsRootInfect:
                 var isInjected = (bool)newValue;
                 // Return rather than break: a repeated value skips the skin reload and the
                 // infection count change.
@@ -521,7 +518,7 @@ class SnakePawn : MovePawn ,DevCommon.Snake.Battle.SnakeComponent.IHandler
                 {
                     // The root infection attribute picks its own skin, different from the skin
                     // used for snakes infected later.
-                    m_infectSnakeSkinTemplate = DataConfig.Instance.SnakeSkinTemplates[attr == SnakeAttributes.Attributes.IsInjectedRoot ? DataConfig.Instance.DefaultInjectedRootSkinId : DataConfig.Instance.DefaultInjectedSkinId];
+                    m_infectSnakeSkinTemplate = DataConfig.Instance.SnakeSkinTemplates[attr == SnakeAttributes.Attributes.IsRootInfect ? DataConfig.Instance.DefaultInjectedRootSkinId : DataConfig.Instance.DefaultInjectedSkinId];
                     LoadSnakeSkin(m_infectSnakeSkinTemplate);
                 }
                 else
@@ -716,7 +713,7 @@ class SnakePawn : MovePawn ,DevCommon.Snake.Battle.SnakeComponent.IHandler
         }
         
         //update snakeCtrl
-        m_snakeCtrl.SetDir(BattleHelper.ToFVector2(m_syncDir));
+        m_snakeCtrl.SetDir(BattleHelper.ToFVector2(m_syncDir), false);
     }
     #endregion
 
@@ -896,7 +893,7 @@ class SnakePawn : MovePawn ,DevCommon.Snake.Battle.SnakeComponent.IHandler
                 AudioManager.AudioGroupType.Battle, false, false, "MainAudioMixer");
         }
 
-        m_battlingProcess.CelTotalkillCount();
+        m_battlingProcess.CelTotalkillCount(1);
     }
 
 	/// <summary>
@@ -1327,8 +1324,8 @@ class SnakePawn : MovePawn ,DevCommon.Snake.Battle.SnakeComponent.IHandler
         {
             return SmailMapFlag.Flag.VipItem;
         }
-        // In GangFight, snakes with the same infection state as the client snake are teammates.
-        if (m_battlingProcess.GameModeTemplate.Mode == GameModeTemplate.GameMode.GangFight)
+        // In Infect mode, snakes with the same infection state as the client snake are teammates.
+        if (m_battlingProcess.GameModeTemplate.Mode == GameModeTemplate.GameMode.Infect)
         {
             if ((m_isInjected && m_battlingProcess.ClientSnake.IsInjected)
             || (!m_isInjected && !m_battlingProcess.ClientSnake.IsInjected))

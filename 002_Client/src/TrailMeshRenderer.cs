@@ -356,7 +356,7 @@ public class TrailMeshRenderer : MonoBehaviour
         /// <summary>
         /// 渐进式的过度色
         /// </summary>
-        Gradient Gradient { get; }
+        UnityEngine.Gradient Gradient { get; }
 
         /// <summary>
         /// 当额外的Mesh发生变化

@@ -255,12 +255,12 @@ internal class UIMessageBox : GameUIPanel
         return _Window;
 	}
 
-	public static UIMessageBox CreateModel(string title, string message, Style style, Action<Button> onFinish, GameUIPanel window, Button? modelBackgroundButton = null, string customButton = null)
+	public static UIMessageBox CreateModel(string title, string message, Style style, Action<Button> onFinish, GameUIPanel window = null, Button? modelBackgroundButton = null, string customButton = null)
 	{
 		return Create(new Content(title, message, style, modelBackgroundButton, customButton), onFinish != null ? new DefaultHandler(onFinish) : null, window);
 	}
 
-    public static UIMessageBox CreateModel(string title, string message, GameUIPanel window)
+    public static UIMessageBox CreateModel(string title, string message, GameUIPanel window = null)
     {
         return Create(new Content(title, message, Style.Ok, null, null), null, window);
     }
@@ -268,7 +268,7 @@ internal class UIMessageBox : GameUIPanel
     /// <summary>
     /// Shows an Ok-only error box whose message key is "Error." plus ErrorType.
     /// </summary>
-    public static UIMessageBox CreateModel(string ErrorType, GameUIPanel window)
+    public static UIMessageBox CreateModel(string ErrorType, GameUIPanel window = null)
     {
         return Create(new Content(
             Main.Instance.LocalizationSet.StringTable["Error.Title"],

@@ -184,7 +184,7 @@ internal class UIUpdateMessageBox : GameUIPanel
 
 	}
 
-	public static UIUpdateMessageBox CreateModel(string title, string message, Style style, Action<Button> onFinish, GameUIPanel window, string customButton = null)
+	public static UIUpdateMessageBox CreateModel(string title, string message, Style style, Action<Button> onFinish, string customButton = null, GameUIPanel window = null)
 	{
 		return Create(new Content(title, message, style, customButton), onFinish != null ? new DefaultHandler(onFinish) : null, window);
 	}

@@ -36,7 +36,7 @@ internal class WorldPawn : CameraController.IHandler, ItemPawn.IHandler, ShowBea
         m_circle = m_mapObject.transform.Find("Circle");
 		// Poison and the shrinking ring are set up only once for survival mode; other modes scale
 		// the Circle transform directly.
-		if (m_battlingProcess.GameModeTemplate.Mode == GameModeTemplate.GameMode.SURVIVAL && m_poisonObjects == null)
+		if (m_battlingProcess.GameModeTemplate.Mode == GameModeTemplate.GameMode.Survival && m_poisonObjects == null)
 		{
 			m_lineRendererDrawRoundUp = m_circle.Find("UpLine").GetComponent<LineRendererDrawRound>();
 			var survivalConfig = (SurvivalGameModeTemplate)template;
@@ -87,7 +87,7 @@ internal class WorldPawn : CameraController.IHandler, ItemPawn.IHandler, ShowBea
     public void CreatBean(Bean bean)
     {
         // Death-head beans are drawn 1.5 times their base scale.
-        CreatBean(bean.Type, bean.Postion, Vector3.one * bean.Scale * (bean.Type == Bean.BeanType.DEATHHEAD ? 1.5f : 1));
+        CreatBean(bean.Type, bean.Postion, Vector3.one * bean.Scale * (bean.Type == Bean.BeanType.DeadBean ? 1.5f : 1));
     }
 
 	public void CreatBean(Bean.BeanType type,float[] x,float[] y, Vector3 scale)
@@ -162,8 +162,8 @@ internal class WorldPawn : CameraController.IHandler, ItemPawn.IHandler, ShowBea
     {
         switch (type)
         {
-            case Bean.BeanType.NORMAL:
-            case Bean.BeanType.DEATHHEAD:
+            case Bean.BeanType.WorldBean:
+            case Bean.BeanType.DeadBean:
                 // Range's upper bound is exclusive for ints, so this picks mapPoint_1 to
                 // mapPoint_8.
                 return "mapPoint_" + UnityEngine.Random.Range(1, 9);

@@ -1,5 +1,3 @@
-using NativeSDK;
-using Client.Language;
 using DevCommon;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -84,7 +82,7 @@ namespace Client
         [SerializeField]
         private UIBackgroundImage m_backgroundModel;
 
-        public void InitializePanel(GameUIPanel parent)
+        public void InitializePanel(GameUIPanel parent = null)
         {
             InitializeLocalizations();
 

@@ -40,7 +40,7 @@ namespace Client
 		/// </summary>
 		private byte m_linkCount;
 
-		public LoginProcess(bool quickLogin, Action<GameProcess> onPop)
+		public LoginProcess(bool quickLogin, Action<GameProcess> onPop = null)
 			: base(onPop)
 		{
 			m_stage = Stage.Login;
@@ -127,7 +127,7 @@ namespace Client
 	        Main.Instance.User.LoginModule.StartLoginRequest(
 	            new LoginRequestMessage {Account = account, Channel = Main.Instance.GameConfig.CurrentChannel},
 	            result => {
-	                if (result.R == LoginResultMessage.Result.Success)
+	                if (result.R == LoginResultMessage.Result.Ok)
 	                {
 	                    if (Platform.IsMobile)
 	                    {
@@ -140,7 +140,7 @@ namespace Client
 	                        Channel = result.Request.Channel, Account = result.Request.Account, HandlerId = handlerId
 	                    }, s =>
 	                    {
-	                        if (s.R == LoginScServerResultMessage.Result.Success)
+	                        if (s.R == LoginScServerResultMessage.Result.Ok)
 	                        {
 	                            m_stage = Stage.EnterGameServer;
 	                            if (m_loginPanel != null) m_loginPanel.Show = false;
@@ -153,7 +153,7 @@ namespace Client
 	                        }
 	                    });
 	                }
-	                else if (result.R == LoginResultMessage.Result.Reconnect)
+	                else if (result.R == LoginResultMessage.Result.Battling)
 	                {
 	                    m_stage = Stage.BattleReEnterServer;
 	                    if (m_loginPanel != null) m_loginPanel.Show = false;

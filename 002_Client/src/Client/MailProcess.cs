@@ -84,11 +84,11 @@ namespace Client
 
 			Main.Instance.User.StartAllTakenEmailReward(message, (s) =>
 			{
-				if (s.R == AllTakenEmailRewardResultMessage.Result.OK)
+				if (s.R == AllTakenEmailRewardResultMessage.Result.Ok)
 				{
 					// Results is read at each content's position in the sent list, so entry i
 					// belongs to EmailIds[i]; only mails whose own result is OK are removed.
-					m_mailPanel.DeleteMail(contents.Where(c => s.Results[contents.IndexOf(c)] == TakenRewardEmailSystemResultMessage.Result.OK).ToArray());
+					m_mailPanel.DeleteMail(contents.Where(c => s.Results[contents.IndexOf(c)] == TakenRewardEmailSystemResultMessage.Result.Ok).ToArray());
 				}
 				else UIMessageBox.CreateModel(s.R.ToString(), m_mailPanel);
 			});
@@ -113,7 +113,7 @@ namespace Client
 
                 Main.Instance.User.StartReadEmailRequest(message, (s) =>
                 {
-                    if (s.R == ReadEmailResultMessage.Result.OK)
+                    if (s.R == ReadEmailResultMessage.Result.Ok)
                     {
                         // Readed is set only after the server confirms, and the widget is redrawn
                         // to show the new state.
@@ -135,7 +135,7 @@ namespace Client
 			var message = new TakenRewardEmailSystemRequestMessage() { EmailId = mailInfoPanel.Content.EmailMessage.Id };
 			Main.Instance.User.StartTakenRewardEmailRequest(message, (s) =>
 			{
-				if (s.R == TakenRewardEmailSystemResultMessage.Result.OK)
+				if (s.R == TakenRewardEmailSystemResultMessage.Result.Ok)
 				{
 					// On failure the info panel stays open and the error result name is shown in a
 					// message box.
@@ -152,7 +152,7 @@ namespace Client
 			var message = new DeleteEmailRequestMessage() { EmailId = mailInfoPanel.Content.EmailMessage.Id };
 			Main.Instance.User.StartDeleteEmailRequest(message, (s) =>
 			{
-				if (s.R == DeleteEmailResultMessage.Result.OK)
+				if (s.R == DeleteEmailResultMessage.Result.Ok)
 				{
 					mailInfoPanel.Show = false;
 					m_mailPanel.DeleteMail(new MailDataItem.Content[] { mailInfoPanel.Content });

@@ -3,24 +3,19 @@ using System.Linq;
 using UnityEngine;
 using Module.Logic;
 using Module.Log;
-using Module.View;
 using System.IO;
-using JsonFx.Json;
 using DevCommon.Common.Lib;
 using DevCommon.Message.Login;
-using Client.Protocol.Login;
 using Snake.Protocol;
-using Client.Protocol.Battle;
 using System.Security.Cryptography;
 using Snake.UserSc;
-using DevCommon.Message.SceneLogic;
 using DevCommon.Message.Battle;
 using DevCommon.Message.Pay;
 using DevCommon.Snake.Config;
 
 namespace Client
 {
-    class Main : MonoBehaviour, ILog, Entry.User.IHandler, PrefsManager.IHandler, HttpClient.IHandler, Snake.UserSc.UserSc.IHandler, Net.PhotonClient.IHandler
+    class Main : MonoBehaviour, ILog, Entry.User.IHandler, PrefsManager.IHandler, HttpClient.IHandler, Net.PhotonClient.IHandler
     {
         private static PickImageCallBack s_pickImageCallBack = null;
         public delegate void PickImageCallBack(string base64);
@@ -365,7 +360,7 @@ namespace Client
             UIRoot.DoAcitveBtn(false);
             switch (indulge.Tag)
             {
-                case IndulgeMessage.Type.OnIndulge:
+                case IndulgeMessage.Type.Indulge:
                     m_disconnectMessageBox = UIMessageBox.CreateModel("Indulge", null);
                     break;
                 case IndulgeMessage.Type.NoPlay:
@@ -397,11 +392,11 @@ namespace Client
 
         public void StartPay(uint payId,string payType)
         {
-            var mcType = PayRequestMessage.PayMcType.SnakeBaby;
-            var type = PayRequestMessage.PayType.Zfb;
+            var mcType = PayRequestMessage.PayMcType.AND_SDK;
+            var type = PayRequestMessage.PayType.alipay;
             if(payType == WeiXin)
             {
-                type = PayRequestMessage.PayType.Wx;
+                type = PayRequestMessage.PayType.weixin;
             }
             User.StartPayRequest(new PayRequestMessage() 
             {
@@ -411,7 +406,7 @@ namespace Client
             }, (s) => 
             {
                 UnityEngine.Debug.Log(s.ToString());
-                if(s.R == PayResultMessage.Result.OK)
+                if(s.R == PayResultMessage.Result.Ok)
                 {
                     try
                     {

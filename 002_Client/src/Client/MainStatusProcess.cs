@@ -4,10 +4,10 @@ using DevCommon.Message.User;
 using DevCommon.Message.Chat;
 using DevCommon.Message.Battle;
 using DevCommon.Message.RegisterGameServer;
-using Snake.Config;
+using DevCommon.Snake.Config.Snake;
 using DevCommon.Snake.Config;
+using GameEntry = DevCommon.Snake.Config.GameEntry;
 using Snake.Module.Battle;
-using Snake.Module.Chat;
 
 namespace Client
 {
@@ -77,7 +77,7 @@ namespace Client
                    Sex = newSex == true ? (uint)1 : (uint)0
                }, (message) =>
                {
-                   ret = message.R == ChangeUserDataResultMessgae.Result.Success;
+                   ret = message.R == ChangeUserDataResultMessgae.Result.Ok;
                    if (ret == true)
                    {
                        closeAct();
@@ -149,7 +149,7 @@ namespace Client
                 case Stage.Achi:
                     return new WelfareProcess(WelfareProcess.WelfareType.Achi, s => m_stage = Stage.Normal);
                 case Stage.Chat:
-                    return new ChatProcess(ChatType.enChatWorld, null, AssetParameter, s => m_stage = Stage.Normal);                    
+                    return new ChatProcess(ChatType.Public, null, AssetParameter, s => m_stage = Stage.Normal);                    
                 case Stage.PlayerInfo:                    
                     return new RoleInfoProcess(new RoleInfoProcess.OtherPlayerData(), s => m_stage = Stage.Normal,RoleInfoProcess.InfoType.Info);
                 case Stage.Friend:
@@ -162,7 +162,7 @@ namespace Client
                     return new ActivityProcess(s => 
                     {
                         m_stage = Stage.Normal;
-                        DevCommon.ActiveId? aid;
+                        int? aid;
                         if ((aid = (s as ActivityProcess).ActiveId) != null)
                         {
                             OnBattle((uint) aid);
@@ -270,10 +270,10 @@ namespace Client
 
             switch (active.CostCurrency.CurrencyType)
             {
-                case GameEntry.CurrencyType.Free:
+                case GameEntry.CurrencyType.Null:
                     ConnectBattleServer();
                     break;
-                case GameEntry.CurrencyType.Gold:
+                case GameEntry.CurrencyType.GoldCurrency:
                     if (Main.Instance.User.Entry.GoldAmount < active.CostCurrency.Amount)
                     {
                         UIMessageBox.CreateModel(
@@ -293,7 +293,7 @@ namespace Client
                         return;
                     }
                     break;
-                case GameEntry.CurrencyType.Diamond:
+                case GameEntry.CurrencyType.DiamondCurrency:
                     if (Main.Instance.User.Entry.DiamondAmount < active.CostCurrency.Amount)
                     {
                         UIMessageBox.CreateModel(
@@ -312,7 +312,7 @@ namespace Client
                         return;
                     }
                     break;
-                case GameEntry.CurrencyType.Ticket:
+                case GameEntry.CurrencyType.TicketCurrency:
                 {
                     string content = string.Empty;
                     if (Main.Instance.User.Entry.Tickets < active.CostCurrency.Amount)
@@ -323,9 +323,9 @@ namespace Client
                                    active.PerCostCurrency.Amount;
                         // Only Gold and Diamond per-ticket prices are checked here; any other type
                         // reaches the confirm with no balance check.
-                        if ((active.PerCostCurrency.CurrencyType == GameEntry.CurrencyType.Gold &&
+                        if ((active.PerCostCurrency.CurrencyType == GameEntry.CurrencyType.GoldCurrency &&
                              Main.Instance.User.Entry.GoldAmount < diff) ||
-                            (active.PerCostCurrency.CurrencyType == GameEntry.CurrencyType.Diamond &&
+                            (active.PerCostCurrency.CurrencyType == GameEntry.CurrencyType.DiamondCurrency &&
                              Main.Instance.User.Entry.DiamondAmount < diff))
                         {
                             UIMessageBox.CreateModel(
@@ -466,7 +466,7 @@ namespace Client
             // Buttons are switched off whatever the result, including failure, unless something
             // else turns them back on.
             Main.Instance.UIRoot.DoAcitveBtn(false);
-            if (result.R == ConnectBattleServerResultMessage.Result.Success)
+            if (result.R == ConnectBattleServerResultMessage.Result.Ok)
             {
                 Main.Instance.User.ConnectBattleServer(result);
             }
@@ -474,14 +474,14 @@ namespace Client
             {
                 switch (result.R)
                 {
-                    case ConnectBattleServerResultMessage.Result.Success:
+                    case ConnectBattleServerResultMessage.Result.Ok:
                         return;
                     
-                    case ConnectBattleServerResultMessage.Result.CanNotFindBattleServer:
+                    case ConnectBattleServerResultMessage.Result.ConnectBattleServerFail:
                         UIMessageBox.CreateModel(result.R.ToString(), null);                        
                         break;
 
-                    case ConnectBattleServerResultMessage.Result.CurrencyNotEnough:
+                    case ConnectBattleServerResultMessage.Result.CurrencyNotEngh:
                         // The active id comes from the echoed request, so the error key names the
                         // currency of the match that was asked for, not the current m_activeId.
                         var active = DataConfig.Instance.ActiveTemplate[result.Request.ActiveId];
@@ -509,12 +509,12 @@ namespace Client
 
         private void OnGetRegisterGameServerResultMessage(RegisterGameServerResultMessage result)
         {
-            // InReEnterBattle means the server still holds an unfinished match. The stage moves to
+            // BattleReEnter means the server still holds an unfinished match. The stage moves to
             // BattleReEnter instead of starting matchmaking.
-            if (result.R == RegisterGameServerResultMessage.Result.Success)
+            if (result.R == RegisterGameServerResultMessage.Result.Ok)
             {
                 OnEnterBattleServerBattleRequest();
-            }else if (result.R == RegisterGameServerResultMessage.Result.InReEnterBattle)
+            }else if (result.R == RegisterGameServerResultMessage.Result.BattleReEnter)
             {
                 OnReEnterBattleServerBattle();
             }
@@ -529,13 +529,13 @@ namespace Client
             Main.Instance.User.BattleModule.StartBattleWatchRequest(
                 new BattleWatchRequestMessage()
                     {
-                        Progress = WatchProgress.StartWatch
+                        Progress = WatchProgress.First
                     },
                 s =>
                     {
-                        // Only the Starting progress enters watch mode. Other successful replies
+                        // Only the EnterSc progress enters watch mode. Other successful replies
                         // leave the menu as it is.
-                        if (s.R == BattleWatchResultMessage.Result.Success && s.Progress == WatchProgress.Starting)
+                        if (s.R == BattleWatchResultMessage.Result.Ok && s.Progress == WatchProgress.EnterSc)
                         {
                             m_stage = Stage.BattleWatch;
                             // Watch always uses active id 1.

@@ -196,7 +196,7 @@ namespace Client
             bool result = false;
             Main.Instance.User.StartChangeNameRequest(new ChangeUserDataRequestMessgae() { Name = newName, Sex = (uint)(newSex ? 1 : 0) }, s =>
             {
-                result = s.R == ChangeUserDataResultMessgae.Result.Success;
+                result = s.R == ChangeUserDataResultMessgae.Result.Ok;
                 if (result)
                 {
                     m_roleInfoPanel.RoleInfoItem.UpdateNewName();
@@ -220,7 +220,7 @@ namespace Client
             // Sends the current sex unchanged so only the name is altered.
             Main.Instance.User.StartChangeNameRequest(new ChangeUserDataRequestMessgae() { Name = newName, Sex = Main.Instance.User.Entry.Sex }, s =>
             {
-                result = s.R == ChangeUserDataResultMessgae.Result.Success;
+                result = s.R == ChangeUserDataResultMessgae.Result.Ok;
                 if (result)
                 {
                     m_roleInfoPanel.RoleInfoItem.UpdateNewName();
@@ -236,7 +236,7 @@ namespace Client
         void FriendDataItem.IHandler.Chat(DevCommon.Message.Follower.FollowInfoResultMessage.UserMessgae userInfo)
         {
             m_stage = Stage.Chat;
-            m_chatProcess = new ChatProcess(DevCommon.Message.Chat.ChatType.Single, userInfo, AssetParameter, s =>
+            m_chatProcess = new ChatProcess(DevCommon.Message.Chat.ChatType.Private, userInfo, AssetParameter, s =>
             {
                 m_stage = Stage.Normal;
                 m_chatProcess = null;
@@ -263,8 +263,8 @@ namespace Client
             {
                 // Exist counts as success, so following someone already followed still updates the
                 // item and reports success.
-                if (s.R != DevCommon.Message.Follower.YouFollowerResultMessage.Result.Success
-                    && s.R != DevCommon.Message.Follower.YouFollowerResultMessage.Result.Exist)
+                if (s.R != DevCommon.Message.Follower.YouFollowerResultMessage.Result.Ok
+                    && s.R != DevCommon.Message.Follower.YouFollowerResultMessage.Result.HaveFollower)
                 {
                     UIMessageBox.CreateModel(s.R.ToString(), m_roleInfoPanel);
                     return;
@@ -284,8 +284,8 @@ namespace Client
         {
             Main.Instance.User.StartYouFollowRequest(new DevCommon.Message.Follower.YouFollowerRequestMessage() { FollowerName = name }, s =>
             {
-                if (s.R != DevCommon.Message.Follower.YouFollowerResultMessage.Result.Success
-                    && s.R != DevCommon.Message.Follower.YouFollowerResultMessage.Result.Exist)
+                if (s.R != DevCommon.Message.Follower.YouFollowerResultMessage.Result.Ok
+                    && s.R != DevCommon.Message.Follower.YouFollowerResultMessage.Result.HaveFollower)
                 {
                     UIMessageBox.CreateModel(s.R.ToString(), m_roleInfoPanel);
                     return;
@@ -300,7 +300,7 @@ namespace Client
         {
             Main.Instance.User.StartCancelFollow(new DevCommon.Message.Follower.CancelFollowRequestMessage() { FollowerId = friendDataItem.ContentData.UserMessage.UserId }, s =>
             {
-                if (s.R != DevCommon.Message.Follower.CancelFollowResultMessage.Result.Success)
+                if (s.R != DevCommon.Message.Follower.CancelFollowResultMessage.Result.Ok)
                 {
                     UIMessageBox.CreateModel(s.R.ToString(), m_roleInfoPanel);
                     return;

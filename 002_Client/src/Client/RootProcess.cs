@@ -1,5 +1,4 @@
 using System;
-using SnakeUnity.App.Client;
 
 namespace Client
 {

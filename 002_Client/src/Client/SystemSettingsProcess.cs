@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using DevCommon.Message.Chat;
 using Client;
 using Common;
-using Module.Log;
 using UnityEngine;
-using RSG;
-using Client.Battle;
 using DevCommon;
 using UnityEngine.SceneManagement;
 

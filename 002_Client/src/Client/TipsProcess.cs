@@ -1,5 +1,4 @@
 using DevCommon;
-using Photon.Snake;
 using UnityEngine;
 
 namespace Client

@@ -62,7 +62,7 @@ namespace Client
 
             if (m_uniWebViewPanel != null)
             {
-                Destroy(m_uniWebViewPanel.gameObject);
+                UnityEngine.Object.Destroy(m_uniWebViewPanel.gameObject);
             }
         }
 

@@ -82,7 +82,7 @@ namespace Client
         {
             Main.Instance.User.StartSignRequest(new SignRequestMessgae(), (s) =>
                 {
-                    if (s.R == SignResultMessgae.Result.Success)
+                    if (s.R == SignResultMessgae.Result.Ok)
                     {
                         // The local state is marked Received only after the server confirms, then
                         // the item is redrawn.
@@ -108,7 +108,7 @@ namespace Client
             // The day count is narrowed to a byte, so values above 255 wrap.
             Main.Instance.User.StartSignAccumulateRequest(new SignAccumulateRequestMessgae() { Day=(byte)signDayItem.Data.NumDay }, (s) =>
                 {
-                    if (s.R == SignAccumulateResultMessgae.Result.Success)
+                    if (s.R == SignAccumulateResultMessgae.Result.Ok)
                     {
                         signDayItem.Data.ReceiveStage = SignDayItem.ReceiveStage.Received;
                         signDayItem.Reset(this, signDayItem.Data);
@@ -124,7 +124,7 @@ namespace Client
         {
             Main.Instance.User.StartTakeRewardAchievementRequest(new TakeRewardAchievementRequestMessage() { AchievementId = achiDataItem.ContentData.achievementTemplate.Id }, (s) =>
             {
-                if (s.R == TakeRewardAchievementResultMessage.Result.Success)
+                if (s.R == TakeRewardAchievementResultMessage.Result.Ok)
                 {
                     achiDataItem.ContentData.ReceiveStage = AchiDataItem.ReceiveStage.Received;
                     // The achievement panel rebuilds the item from its own data, which reflects
