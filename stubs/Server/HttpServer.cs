@@ -5,8 +5,7 @@
 // for, as a zip archive (the engine stand-in's bundle format) of the assets that the folder's
 // GameAssetBunldeManifest.txt puts in bundle <name>: each entry is named by its Root and read from
 // <data folder>/<Root>; an entry without an Extension is a folder, a key the bundle itself or all of
-// its assets are loaded by, and adds nothing. The data folder is $UNITY_DATA_PATH, else
-// <program folder>/Data, as the engine stand-in's.
+// its assets are loaded by, and adds nothing. The data folder is the Data/ that ServerData finds.
 namespace StubServer
 {
     using System;
@@ -24,13 +23,13 @@ namespace StubServer
 
         private HttpListener m_listener;
 
-        public HttpServer() : this(Environment.GetEnvironmentVariable("UNITY_DATA_PATH"))
+        public HttpServer() : this(Path.Combine(ServerData.FindRoot(), "Data"))
         {
         }
 
         public HttpServer(string dataPath)
         {
-            DataPath = Path.GetFullPath(string.IsNullOrEmpty(dataPath) ? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data") : dataPath);
+            DataPath = Path.GetFullPath(dataPath);
         }
 
         public string DataPath { get; private set; }
