@@ -44,6 +44,22 @@ sealed class ClientRun : IDisposable
         return result;
     }
 
+    /// <summary>
+    /// From the start to the main status screen: an account made on the server, then the login
+    /// screen's own process logs in with it.
+    /// </summary>
+    public MainStatusPanel LogIn(string account)
+    {
+        var handle = Server.Register(account, "secret");
+        var panel = StepUntil(() => Shown<LoginPanel>());
+        StepUntil(() => Client.Main.Instance.User.PhotonClient != null && Client.Main.Instance.UserSc.PhotonClient != null ? panel : null);
+        var process = (Client.LoginProcess)typeof(LoginPanel).GetField("m_handler", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(panel);
+        System.Threading.Thread.Sleep(200);
+        EngineLoop.Step(1f / 30);
+        process.OnLogin(account, handle, null);
+        return StepUntil(() => Shown<MainStatusPanel>());
+    }
+
     /// <summary>The active panel of type T, or null.</summary>
     public static T Shown<T>() where T : Component
     {
