@@ -34,7 +34,7 @@ namespace StubServer
     using ExitGames.Client.Photon;
     using ProtocolBufferSerializer;
 
-    public class GameServer
+    public partial class GameServer
     {
         /// <summary>The application name UserSc connects with.</summary>
         public const string ScApp = "ScServer";
@@ -50,7 +50,7 @@ namespace StubServer
             public Player Player;
         }
 
-        private class Player
+        private partial class Player
         {
             public UserEntry Entry;
             public string Password;
@@ -61,7 +61,6 @@ namespace StubServer
             /// <summary>The session of UserSc.</summary>
             public Session Sc;
             public Room Room;
-            public uint ActiveId;
         }
 
         private class Room
@@ -110,6 +109,7 @@ namespace StubServer
             lock (m_lock)
             {
                 foreach (var s in m_sessions.ToArray()) Close(s);
+                EndBattles();
             }
         }
 
@@ -297,7 +297,11 @@ namespace StubServer
                         var r = new RegisterGameServerResultMessage { MessageId = q.MessageId };
                         Player t;
                         if (!m_players.TryGetValue(q.UserId, out t)) r.R = RegisterGameServerResultMessage.Result.NoThisUser;
-                        else Bind(s, t);
+                        else
+                        {
+                            Bind(s, t);
+                            if (t.Battle != null) r.R = RegisterGameServerResultMessage.Result.BattleReEnter;
+                        }
                         Reply(s, code, r);
                         return;
                     }
@@ -618,7 +622,7 @@ namespace StubServer
 
                 #endregion
 
-                #region Battle: matching and entering; the later issue runs the battle here
+                #region Battle: entering the battle server
 
                 case OperationCode.ConnectBattleServer:
                     {
@@ -636,40 +640,21 @@ namespace StubServer
                         break;
                     }
 
-                case OperationCode.BattlePreMatch:
-                    // Matched at once; the battle of this active (BattleManager and the world
-                    // components of DevCommon.Snake.Battle) is started here by the later issue.
-                    p.ActiveId = Read<BattlePreMatchRequestMessage>(body).ActiveId;
-                    Push(s, OperationCode.BattlePre, new BattlePreResultMessage());
-                    break;
-
                 case OperationCode.BattlePre:
                     Reply(s, code, new BattlePreResultMessage { MessageId = Read<BattlePreRequestMessage>(body).MessageId });
                     break;
 
+                // The battle itself: BattleRoom.cs.
+                case OperationCode.BattlePreMatch:
                 case OperationCode.BattlePreOk:
-                    Reply(s, code, new BattlePreOkResultMessage { MessageId = Read<BattlePreOkRequestMessage>(body).MessageId });
-                    break;
-
                 case OperationCode.BattleWatch:
-                    {
-                        // No battle runs to be watched, so the progress stays where it was.
-                        var q = Read<BattleWatchRequestMessage>(body);
-                        Reply(s, code, new BattleWatchResultMessage { MessageId = q.MessageId, Progress = q.Progress });
-                        break;
-                    }
-
                 case OperationCode.BattlingSnakeQuitRequest:
-                    p.ActiveId = 0;
-                    Reply(s, code, new BattleSnakeQuitMessgaeResult { MessageId = Read<BattleSnakeQuitMessgaeRequest>(body).MessageId });
-                    break;
-
                 case OperationCode.BattleReEnter:
                 case OperationCode.BattlingSnakeMoveRequest:
                 case OperationCode.BattlingSnakeMoveSpeedupRequest:
                 case OperationCode.BattlingSnakeUseItemRequest:
                 case OperationCode.BattlingCTSPos:
-                    Unanswered(s, code, "no battle runs yet");
+                    HandleBattle(s, p, code, body);
                     break;
 
                 #endregion
@@ -749,6 +734,7 @@ namespace StubServer
                 e.Channel = q.Channel;
                 e.CheckPerMonthIsClear();
                 Bind(s, p);
+                bool battling = StillInBattle(p, q.ForceQuitBattle);
                 r.UserId = e.UserId;
                 r.PlayerName = e.PlayerName;
                 r.GoldAmount = e.GoldAmount;
@@ -768,8 +754,10 @@ namespace StubServer
                 r.ChangePlayerDataCount = e.OwnedFirstActData.ChangeDataCount;
                 r.UnreadEmail = Inbox(p).Any(m => !e.OwnedReadEmailData.Contains(m.Id));
                 r.IsAchieveReward = e.OwnedAchievementData.Values.Any(a => !a.TakenReward);
+                if (battling) r.R = LoginResultMessage.Result.Battling;
             }
             Reply(s, code, r);
+            if (r.R == LoginResultMessage.Result.Battling) PushReEnter(s);
         }
 
         private void LoginSc(Session s, OperationCode code, LoginScServerRequestMessage q)

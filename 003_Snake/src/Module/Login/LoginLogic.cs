@@ -46,8 +46,8 @@ namespace Module.Login
 		protected override void SetCacheData(LoginResultMessage result)
 		{
 			// AccountNotExist is handled like Success, so the profile is filled from the reply in
-			// that case too.
-			if (result.R == LoginResultMessage.Result.Ok || result.R == LoginResultMessage.Result.InvalidAccount)
+			// that case too, and so is Battling: re-entering the battle registers with the user id.
+			if (result.R == LoginResultMessage.Result.Ok || result.R == LoginResultMessage.Result.InvalidAccount || result.R == LoginResultMessage.Result.Battling)
 			{
 				// Channel comes from the request attached to the result, so the result must have
 				// its request set first.
