@@ -71,6 +71,8 @@ namespace DevCommon.Snake.Battle
         {
             Invoke(() =>
             {
+                // With every snake out of play there is nowhere to put a trap: wait for the next one.
+                if (!Handlers.Any(s => s.IsCheckMapPointCollision)) { RandomTrapPosResult(); return; }
                 var randomPos = GetRandomTrapPos();
                 Handler.OnTrapShow(randomPos,0);
                 // Clears the active trap during the warning so nobody is hit before the trap goes
