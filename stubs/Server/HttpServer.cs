@@ -6,6 +6,7 @@
 // GameAssetBunldeManifest.txt puts in bundle <name>: each entry is named by its Root and read from
 // <data folder>/<Root>; an entry without an Extension is a folder, a key the bundle itself or all of
 // its assets are loaded by, and adds nothing. The data folder is the Data/ that ServerData finds.
+// "/snake/<request>" goes to Backend (HttpBackend.cs), the back-end's login requests.
 namespace StubServer
 {
     using System;
@@ -37,6 +38,9 @@ namespace StubServer
         public int Port { get; private set; }
 
         public Action<string> Log { get; set; } = Console.WriteLine;
+
+        /// <summary>Answers the back-end's requests under HttpBackend.ApiPath; none when null.</summary>
+        public HttpBackend Backend { get; set; }
 
         /// <summary>Listens on http://127.0.0.1:port/.</summary>
         public void Start(int port)
@@ -78,6 +82,10 @@ namespace StubServer
             try
             {
                 if (path.StartsWith(ResPath, StringComparison.Ordinal)) body = Resource(path.Substring(ResPath.Length));
+                else if (Backend != null && path.StartsWith(HttpBackend.ApiPath, StringComparison.Ordinal))
+                {
+                    using (var reader = new StreamReader(context.Request.InputStream)) body = Backend.Serve(path.Substring(HttpBackend.ApiPath.Length), reader.ReadToEnd());
+                }
                 if (body != null) status = 200;
             }
             catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is Newtonsoft.Json.JsonException)

@@ -15,7 +15,7 @@ namespace StubServer
             var server = new GameServer();
             server.Start(port);
             Console.WriteLine("StubServer listening on " + server.Host + ":" + server.Port);
-            var http = new HttpServer();
+            var http = new HttpServer { Backend = new HttpBackend(server) };
             http.Start(8080);
             Console.WriteLine("StubServer HTTP on 127.0.0.1:" + http.Port + ", data " + http.DataPath);
             Thread.Sleep(Timeout.Infinite);

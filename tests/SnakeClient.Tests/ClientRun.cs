@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using StubServer;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The program as the start command runs it: the server stand-in (game servers and HTTP) on this
@@ -13,6 +14,9 @@ sealed class ClientRun : IDisposable
 {
     public readonly GameServer Server = new GameServer { Log = _ => { } };
     public readonly HttpServer Http;
+    public readonly HttpBackend Backend;
+    /// <summary>The password LogIn's accounts are made with.</summary>
+    public const string Password = "secret1";
     public readonly List<string> Log = new List<string>();
     readonly string m_persistent = Path.Combine(Path.GetTempPath(), "snake-test-" + Guid.NewGuid().ToString("N"));
 
@@ -20,12 +24,20 @@ sealed class ClientRun : IDisposable
     {
         TestData.LoadDataConfig();
         Server.Start(5055);
-        Http = new HttpServer(httpDataPath ?? Path.Combine(TestData.Root, "Data")) { Log = _ => { } };
+        Backend = new HttpBackend(Server) { Log = _ => { } };
+        Http = new HttpServer(httpDataPath ?? Path.Combine(TestData.Root, "Data")) { Log = _ => { }, Backend = Backend };
         Http.Start(8080);
         Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(TestData.Root, "Data"));
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", m_persistent);
-        EngineLoop.Reset();
         Application.logMessageReceived += (condition, stackTrace, type) => { lock (Log) Log.Add(type + ": " + condition); };
+        Restart();
+    }
+
+    /// <summary>Quits the client and starts Client.Main again on the same persistent data (the servers keep running).</summary>
+    public void Restart()
+    {
+        Disconnect();
+        EngineLoop.Reset();
         new GameObject("Main").AddComponent<Client.Main>();
     }
 
@@ -45,19 +57,29 @@ sealed class ClientRun : IDisposable
     }
 
     /// <summary>
-    /// From the start to the main status screen: an account made on the server, then the login
-    /// screen's own process logs in with it.
+    /// From the start to the main status screen: an account made on the server (its phone, the
+    /// account itself when it is a phone number, with Password), typed into the login screen,
+    /// whose login button is pressed.
     /// </summary>
     public MainStatusPanel LogIn(string account)
     {
-        var handle = Server.Register(account, "secret");
+        var phone = ValueHelper.IsHandset(account) ? account : "139" + ((uint)account.GetHashCode() % 100000000).ToString("D8");
+        Server.Register(account, Password);
+        Backend.AddPhone(phone, account);
         var panel = StepUntil(() => Shown<LoginPanel>());
-        StepUntil(() => Client.Main.Instance.User.PhotonClient != null && Client.Main.Instance.UserSc.PhotonClient != null ? panel : null);
-        var process = (Client.LoginProcess)typeof(LoginPanel).GetField("m_handler", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(panel);
-        System.Threading.Thread.Sleep(200);
-        EngineLoop.Step(1f / 30);
-        process.OnLogin(account, handle, null);
+        Type(panel, "inputField", phone);
+        Type(panel, "inputPassword", Password);
+        panel.LoginEvent();
         return StepUntil(() => Shown<MainStatusPanel>());
+    }
+
+    /// <summary>Types text into the InputField placeholder of a panel's field (named without "m_"), as a user ends editing.</summary>
+    public static InputField Type(Component panel, string field, string text)
+    {
+        var input = panel.transform.Find(field).GetComponent<InputField>();
+        input.text = text;
+        input.onEndEdit.Invoke(text);
+        return input;
     }
 
     /// <summary>The active panel of type T, or null.</summary>
@@ -67,11 +89,16 @@ sealed class ClientRun : IDisposable
         return panel != null && panel.gameObject.activeInHierarchy ? panel : null;
     }
 
-    public void Dispose()
+    void Disconnect()
     {
         var main = Client.Main.Instance;
         if (main != null && main.User != null) main.User.Disconnect();
         if (main != null && main.UserSc != null) main.UserSc.Disconnect();
+    }
+
+    public void Dispose()
+    {
+        Disconnect();
         EngineLoop.Reset();
         Server.Stop();
         Http.Stop();
