@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using StubServer;
 using UnityEngine;
 using UnityEngine.UI;
@@ -38,6 +39,9 @@ sealed class ClientRun : IDisposable
     {
         Disconnect();
         EngineLoop.Reset();
+        // Each start is a new process for the client: its asset tables start empty.
+        typeof(AssetBundleManager).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static)
+            .SetValue(null, Activator.CreateInstance(typeof(AssetBundleManager), true));
         new GameObject("Main").AddComponent<Client.Main>();
     }
 
