@@ -25,6 +25,7 @@ sealed class ClientRun : IDisposable
         Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(TestData.Root, "Data"));
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", m_persistent);
         EngineLoop.Reset();
+        NewProcess();
         Application.logMessageReceived += (condition, stackTrace, type) => { lock (Log) Log.Add(type + ": " + condition); };
         new GameObject("Main").AddComponent<Client.Main>();
     }
@@ -65,6 +66,31 @@ sealed class ClientRun : IDisposable
     {
         var panel = UnityEngine.Object.FindObjectOfType<T>();
         return panel != null && panel.gameObject.activeInHierarchy ? panel : null;
+    }
+
+    /// <summary>
+    /// The program quits and starts again on the same persistent folder (PlayerPrefs, downloaded
+    /// files); the servers keep running.
+    /// </summary>
+    public void Restart()
+    {
+        var main = Client.Main.Instance;
+        if (main != null && main.User != null) main.User.Disconnect();
+        if (main != null && main.UserSc != null) main.UserSc.Disconnect();
+        EngineLoop.Reset();
+        NewProcess();
+        new GameObject("Main").AddComponent<Client.Main>();
+    }
+
+    /// <summary>
+    /// What a new process starts with and this one keeps in statics: AssetBundleManager's table of
+    /// loaded bundles.
+    /// </summary>
+    static void NewProcess()
+    {
+        const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+        typeof(AssetBundleManager).GetField("s_instance", flags).SetValue(null, Activator.CreateInstance(typeof(AssetBundleManager), true));
+        typeof(AssetBundleManager).GetField("s_assetBundleEntry", flags).SetValue(null, null);
     }
 
     public void Dispose()
