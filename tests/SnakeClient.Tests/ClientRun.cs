@@ -42,6 +42,7 @@ sealed class ClientRun : IDisposable
         // Each start is a new process for the client: its asset tables start empty.
         typeof(AssetBundleManager).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static)
             .SetValue(null, Activator.CreateInstance(typeof(AssetBundleManager), true));
+        typeof(AssetBundleManager).GetField("s_assetBundleEntry", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         new GameObject("Main").AddComponent<Client.Main>();
     }
 
