@@ -16,7 +16,7 @@ namespace StubServer
     using System.Threading;
     using Newtonsoft.Json.Linq;
 
-    public class HttpServer
+    public partial class HttpServer
     {
         private const string ResPath = "/res/";
         private const string BundleManifest = "GameAssetBunldeManifest.txt";
@@ -78,6 +78,7 @@ namespace StubServer
             try
             {
                 if (path.StartsWith(ResPath, StringComparison.Ordinal)) body = Resource(path.Substring(ResPath.Length));
+                else body = Image(context.Request, path);
                 if (body != null) status = 200;
             }
             catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is Newtonsoft.Json.JsonException)

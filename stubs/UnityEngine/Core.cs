@@ -17,7 +17,8 @@
 // An exception thrown by a script is logged with Debug.LogException and the frame goes on.
 //
 // Prefab placeholders (see Assets.cs): a GameObject that Resources or an AssetBundle hands out for a
-// prefab is a placeholder; asked for a component it lacks (GetComponent, GetComponentInChildren),
+// prefab is a placeholder; asked for a component it lacks (GetComponent, or GetComponentInChildren
+// for an engine component),
 // a child it lacks (Transform.Find, GetChild), it adds one, and the serialized fields of the
 // components it holds are filled with blank placeholders, so the scripts run without null
 // references. Instantiate keeps this, with the clone's own tree.
@@ -274,7 +275,8 @@ namespace UnityEngine
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             var found = FindInChildren(type, includeInactive);
-            if (found == null && m_placeholder) found = FindOrPlaceholder(type);
+            // Only an engine component is added: the project's scripts ask for their own ones to learn whether one is there.
+            if (found == null && m_placeholder && type.Assembly == typeof(Component).Assembly) found = FindOrPlaceholder(type);
             return found;
         }
         private Component FindInChildren(Type type, bool includeInactive)

@@ -14,7 +14,8 @@ sealed class ClientRun : IDisposable
     public readonly GameServer Server = new GameServer { Log = _ => { } };
     public readonly HttpServer Http;
     public readonly List<string> Log = new List<string>();
-    readonly string m_persistent = Path.Combine(Path.GetTempPath(), "snake-test-" + Guid.NewGuid().ToString("N"));
+    // One folder a test process, emptied after each run: the client keeps paths under it in statics, as one player process would.
+    readonly string m_persistent = Path.Combine(Path.GetTempPath(), "snake-test-" + Process.GetCurrentProcess().Id);
 
     public ClientRun(string httpDataPath = null)
     {
@@ -25,6 +26,9 @@ sealed class ClientRun : IDisposable
         Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(TestData.Root, "Data"));
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", m_persistent);
         EngineLoop.Reset();
+        // The asset bundles of an earlier run in this process were unloaded with its objects.
+        typeof(AssetBundleManager).GetField("s_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+            .SetValue(null, Activator.CreateInstance(typeof(AssetBundleManager), true));
         Application.logMessageReceived += (condition, stackTrace, type) => { lock (Log) Log.Add(type + ": " + condition); };
         new GameObject("Main").AddComponent<Client.Main>();
     }
