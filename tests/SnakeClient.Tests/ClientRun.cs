@@ -19,7 +19,8 @@ sealed class ClientRun : IDisposable
     /// <summary>The password LogIn's accounts are made with.</summary>
     public const string Password = "secret1";
     public readonly List<string> Log = new List<string>();
-    readonly string m_persistent = Path.Combine(Path.GetTempPath(), "snake-test-" + Guid.NewGuid().ToString("N"));
+    // One folder a test process, emptied after each run: the client keeps paths under it in statics, as one player process would.
+    readonly string m_persistent = Path.Combine(Path.GetTempPath(), "snake-test-" + Process.GetCurrentProcess().Id);
 
     public ClientRun(string httpDataPath = null)
     {
