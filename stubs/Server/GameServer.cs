@@ -368,11 +368,13 @@ namespace StubServer
                     }
 
                 case OperationCode.GetAllAchievement:
+                    GrantReached(e);
                     Reply(s, code, e.StartGetAllAchievementRequestMessage(Read<GetAllAchievementRequestMessage>(body)));
                     break;
 
                 case OperationCode.TakenRewardFromAchievement:
                     {
+                        GrantReached(e);
                         var q = Read<TakeRewardAchievementRequestMessage>(body);
                         var r = e.StartTakeRewardAchievementRequest(q);
                         if (r.R == TakeRewardAchievementResultMessage.Result.Ok)
@@ -753,6 +755,7 @@ namespace StubServer
                 r.Points = e.Points;
                 r.ChangePlayerDataCount = e.OwnedFirstActData.ChangeDataCount;
                 r.UnreadEmail = Inbox(p).Any(m => !e.OwnedReadEmailData.Contains(m.Id));
+                GrantReached(e);
                 r.IsAchieveReward = e.OwnedAchievementData.Values.Any(a => !a.TakenReward);
                 if (battling) r.R = LoginResultMessage.Result.Battling;
             }

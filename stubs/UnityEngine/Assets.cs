@@ -21,7 +21,8 @@
 //                                   "children": {"ChildName": { ...the same... }}}
 //                                the components named are added with those field values (a number
 //                                for an array or list of objects gives that many placeholders), and
-//                                the children named are made
+//                                the children named are made (a component field named like one of
+//                                them, "m_grid" and "grid", refers to it)
 //   other art (Sprite, Texture2D, Material, AudioClip, AudioMixer, Font, Shader...)
 //                                a blank object named after the path; a JSON file fills its fields
 //                                (e.g. an AudioMixer's "groups"); a .png gives its size

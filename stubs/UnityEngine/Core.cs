@@ -20,7 +20,8 @@
 // prefab is a placeholder; asked for a component it lacks (GetComponent, GetComponentInChildren),
 // a child it lacks (Transform.Find, GetChild), it adds one, and the serialized fields of the
 // components it holds are filled with blank placeholders, so the scripts run without null
-// references. Instantiate keeps this, with the clone's own tree.
+// references. Instantiate keeps this, with the clone's own tree. A search that includes inactive
+// children (GetComponentInChildren(type, true)) looks for one already there and adds none.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -274,7 +275,7 @@ namespace UnityEngine
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             var found = FindInChildren(type, includeInactive);
-            if (found == null && m_placeholder) found = FindOrPlaceholder(type);
+            if (found == null && m_placeholder && !includeInactive) found = FindOrPlaceholder(type);
             return found;
         }
         private Component FindInChildren(Type type, bool includeInactive)

@@ -231,18 +231,19 @@ namespace UnityEngine
         public static void Build(GameObject go, JObject node)
         {
             go.m_placeholderData = node;
+            // The children first: a component's field named like one of them refers to it.
+            var children = node["children"] as JObject;
+            if (children != null)
+            {
+                foreach (var child in children.Properties())
+                {
+                    if (child.Value is JObject) Build(Child(go.transform, child.Name).gameObject, (JObject)child.Value);
+                }
+            }
             foreach (var p in node.Properties())
             {
                 var value = p.Value as JObject;
-                if (value == null) continue;
-                if (p.Name == "children")
-                {
-                    foreach (var child in value.Properties())
-                    {
-                        if (child.Value is JObject) Build(Child(go.transform, child.Name).gameObject, (JObject)child.Value);
-                    }
-                    continue;
-                }
+                if (value == null || p.Name == "children") continue;
                 var ct = AssetFiles.FindComponentType(p.Name);
                 if (ct != null) go.AddComponentInternal(ct, false);
                 else Debug.LogWarning("Prefab " + go.name + ": no component type " + p.Name);
@@ -315,14 +316,27 @@ namespace UnityEngine
             return null;
         }
 
+        /// <summary>The child the prefab file names after a field, anywhere below the owner.</summary>
+        private static Transform Named(Transform t, string label)
+        {
+            foreach (var c in t.m_children)
+            {
+                var found = c.gameObject.m_placeholderData != null && c.gameObject.name == label ? c : Named(c, label);
+                if (found != null) return found;
+            }
+            return null;
+        }
+
         private static Object Make(Type ft, string label, Component owner)
         {
-            if (ft == typeof(GameObject)) return Child(owner.transform, label).gameObject;
-            if (typeof(Transform).IsAssignableFrom(ft)) return Child(owner.transform, label);
+            var named = Named(owner.transform, label);
+            if (ft == typeof(GameObject)) return (named ?? Child(owner.transform, label)).gameObject;
+            if (typeof(Transform).IsAssignableFrom(ft)) return named ?? Child(owner.transform, label);
             var concrete = Concrete(ft);
             if (concrete == null || ft == typeof(Object) || ft == typeof(Component)) return null;
             if (typeof(Component).IsAssignableFrom(ft))
             {
+                if (named != null) return named.gameObject.FindOrPlaceholder(concrete);
                 // A project component above may be what the field refers to (an item's panel...);
                 // an engine component (Text, Image...) always gets its own child.
                 for (var t = ft.Assembly == typeof(Component).Assembly ? null : owner.transform; t != null; t = t.m_parent)
