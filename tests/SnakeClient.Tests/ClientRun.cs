@@ -106,6 +106,8 @@ sealed class ClientRun : IDisposable
     {
         Disconnect();
         EngineLoop.Reset();
+        // The process ends here: sessions made later in it have no program to show their waits.
+        Entry.User.s_onServerWaitCallback = null;
         Server.Stop();
         Http.Stop();
         try { Directory.Delete(m_persistent, true); } catch (IOException) { }
