@@ -21,7 +21,8 @@
 //                                   "children": {"ChildName": { ...the same... }}}
 //                                the components named are added with those field values (a number
 //                                for an array or list of objects gives that many placeholders), and
-//                                the children named are made
+//                                the children named are made (listed before the component, a child named
+//                                after one of its fields, as "m_item" -> "item", fills that field)
 //   other art (Sprite, Texture2D, Material, AudioClip, AudioMixer, Font, Shader...)
 //                                a blank object named after the path; a JSON file fills its fields
 //                                (e.g. an AudioMixer's "groups"); a .png gives its size

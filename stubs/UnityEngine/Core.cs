@@ -274,7 +274,9 @@ namespace UnityEngine
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             var found = FindInChildren(type, includeInactive);
-            if (found == null && m_placeholder) found = FindOrPlaceholder(type);
+            // A placeholder makes up a missing engine part (a Text...), not the project's own
+            // components: those are there only where a prefab or the code puts them.
+            if (found == null && m_placeholder && type.Assembly == typeof(Component).Assembly) found = FindOrPlaceholder(type);
             return found;
         }
         private Component FindInChildren(Type type, bool includeInactive)

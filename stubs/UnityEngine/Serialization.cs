@@ -190,8 +190,8 @@ namespace UnityEngine
     /// Blank placeholders for prefabs: a placeholder GameObject adds the components and children it
     /// is asked for, and the serialized fields of its components that are left empty get blank
     /// objects: GameObject, Transform and component fields get a new child GameObject (named after
-    /// the field) holding that component (or, for a project's component type, the nearest one of
-    /// that type already there or above it); art
+    /// the field) holding that component (or the child of that name that the prefab file describes,
+    /// or, for a project's component type, the nearest one of that type already there or above it); art
     /// fields (Sprite, Material, AudioClip...) get a blank object; strings, arrays and lists are
     /// never null.
     /// </summary>
@@ -317,6 +317,10 @@ namespace UnityEngine
 
         private static Object Make(Type ft, string label, Component owner)
         {
+            // A child that the prefab file names after the field (made before the component) is the one it refers to.
+            var named = owner.transform.m_children.FirstOrDefault(t => t.name == label && t.gameObject.m_placeholderData != null);
+            if (named != null && (ft == typeof(GameObject) || typeof(Transform).IsAssignableFrom(ft) || (typeof(Component).IsAssignableFrom(ft) && Concrete(ft) != null)))
+                return ft == typeof(GameObject) ? named.gameObject : typeof(Transform).IsAssignableFrom(ft) ? named : (Object)named.gameObject.FindOrPlaceholder(Concrete(ft));
             if (ft == typeof(GameObject)) return Child(owner.transform, label).gameObject;
             if (typeof(Transform).IsAssignableFrom(ft)) return Child(owner.transform, label);
             var concrete = Concrete(ft);

@@ -51,7 +51,7 @@ public class OnlineBattleTests : IDisposable, Entry.User.IHandler
     void Entry.User.IHandler.OnIndulge(IndulgeMessage indulge) { }
 
     /// <summary>A 300 ms wait, modes of 1.5 s, the first infection and the vip item after 200 ms.</summary>
-    static void LoadShortBattles()
+    internal static void LoadShortBattles()
     {
         Func<string, string> text = name => TestData.Text(name)
             .Replace("BattleTimeStart=\"3000\"", "BattleTimeStart=\"300\"")
