@@ -104,7 +104,7 @@ public class OnlineBattleTests : IDisposable, Entry.User.IHandler
     /// moves there, registers and asks for a match; on BattlePre it loads (BattleProcess), says
     /// BattlePreOk and starts its battle view on the answer (BattleOnlineProcess).
     /// </summary>
-    static void Match(Entry.User user, uint activeId, Recorder view)
+    internal static void Match(Entry.User user, uint activeId, Recorder view)
     {
         var battle = user.BattleModule;
         bool pre = false, ready = false;
@@ -303,7 +303,7 @@ public class OnlineBattleTests : IDisposable, Entry.User.IHandler
     /// The battle view's part (BattleOnlineProcess): records what the server sends, and fails
     /// where the view would (a snake made twice, our snake named before it is made).
     /// </summary>
-    class Recorder : BattlingLogic.IHandler, SnakeComponent.IHandler
+    internal class Recorder : BattlingLogic.IHandler, SnakeComponent.IHandler
     {
         readonly List<string> m_events = new List<string>();
         public readonly HashSet<uint> Snakes = new HashSet<uint>();
