@@ -17,7 +17,8 @@
 // An exception thrown by a script is logged with Debug.LogException and the frame goes on.
 //
 // Prefab placeholders (see Assets.cs): a GameObject that Resources or an AssetBundle hands out for a
-// prefab is a placeholder; asked for a component it lacks (GetComponent, GetComponentInChildren),
+// prefab is a placeholder; asked for a component it lacks (GetComponent, or GetComponentInChildren
+// for an engine component),
 // a child it lacks (Transform.Find, GetChild), it adds one, and the serialized fields of the
 // components it holds are filled with blank placeholders, so the scripts run without null
 // references. Instantiate keeps this, with the clone's own tree.
