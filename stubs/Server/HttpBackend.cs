@@ -35,7 +35,7 @@ namespace StubServer
         private readonly Random m_random = new Random();
         /// <summary>Phone to the code sendSms made for it.</summary>
         private readonly Dictionary<string, string> m_codes = new Dictionary<string, string>();
-        /// <summary>Phone to the game account it logs in to (a bound tourist keeps its account).</summary>
+        /// <summary>A bound phone to the game account it logs in to (a tourist keeps its account); any other phone's account is the phone.</summary>
         private readonly Dictionary<string, string> m_phones = new Dictionary<string, string>();
         /// <summary>Game account to the mcKey of its last login.</summary>
         private readonly Dictionary<string, string> m_keys = new Dictionary<string, string>();
@@ -102,9 +102,7 @@ namespace StubServer
             if (!TakeCode(phone, code)) return Result(Status.WrongCode);
             if (m_phones.ContainsKey(phone)) return Result(Status.PhoneTaken);
             var handle = m_server.Register(phone, password);
-            if (handle == null) return Result(Status.PhoneTaken);
-            m_phones.Add(phone, phone);
-            return LoggedIn(phone, handle);
+            return handle == null ? Result(Status.PhoneTaken) : LoggedIn(phone, handle);
         }
 
         /// <summary>A tourist: a new account of its own, with a password no one knows.</summary>
@@ -124,7 +122,8 @@ namespace StubServer
         {
             string phone = Field(q, "phone"), password = Field(q, "password"), account;
             if (phone == null || password == null) return Result(Status.MissingField);
-            var handle = m_phones.TryGetValue(phone, out account) ? m_server.SignIn(account, password) : null;
+            if (!m_phones.TryGetValue(phone, out account)) account = phone;
+            var handle = m_server.SignIn(account, password);
             return handle == null ? Result(Status.WrongPassword) : LoggedIn(account, handle);
         }
 
@@ -145,7 +144,7 @@ namespace StubServer
             string account = Field(q, "userId"), phone = Field(q, "phone"), password = Field(q, "password"), code = Field(q, "code");
             if (account == null || phone == null || password == null || code == null) return Result(Status.MissingField);
             if (!TakeCode(phone, code)) return Result(Status.WrongCode);
-            if (m_phones.ContainsKey(phone)) return Result(Status.PhoneTaken);
+            if (m_phones.ContainsKey(phone) || m_server.HasAccount(phone)) return Result(Status.PhoneTaken);
             if (!m_server.SetPassword(account, password)) return Result(Status.LoginExpired);
             m_phones.Add(phone, account);
             return LoggedIn(account, m_server.NewHandle(account));
@@ -203,6 +202,11 @@ namespace StubServer
                 Player p;
                 return m_accounts.TryGetValue(account, out p) ? NewHandle(p) : null;
             }
+        }
+
+        public bool HasAccount(string account)
+        {
+            lock (m_lock) return m_accounts.ContainsKey(account);
         }
 
         /// <summary>Sets an account's password; false when there is no such account.</summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using StubServer;
 using UnityEngine;
 using UnityEngine.UI;
@@ -29,7 +30,7 @@ sealed class ClientRun : IDisposable
         Http.Start(8080);
         Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(TestData.Root, "Data"));
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", m_persistent);
-        Application.logMessageReceived += (condition, stackTrace, type) => { lock (Log) Log.Add(type + ": " + condition); };
+        Application.logMessageReceived += (condition, stackTrace, type) => { lock (Log) Log.Add(type + ": " + condition + (type == LogType.Exception ? stackTrace : "")); };
         Restart();
     }
 
@@ -38,6 +39,10 @@ sealed class ClientRun : IDisposable
     {
         Disconnect();
         EngineLoop.Reset();
+        // A new process starts with fresh static state: the client's asset bundle table is one.
+        var table = typeof(AssetBundleManager).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        var fresh = Activator.CreateInstance(typeof(AssetBundleManager), true);
+        foreach (var f in typeof(AssetBundleManager).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) f.SetValue(table, f.GetValue(fresh));
         new GameObject("Main").AddComponent<Client.Main>();
     }
 
