@@ -17,7 +17,7 @@ namespace StubServer
     using System.Threading;
     using Newtonsoft.Json.Linq;
 
-    public class HttpServer
+    public partial class HttpServer
     {
         private const string ResPath = "/res/";
         private const string BundleManifest = "GameAssetBunldeManifest.txt";
@@ -82,7 +82,8 @@ namespace StubServer
             try
             {
                 if (path.StartsWith(ResPath, StringComparison.Ordinal)) body = Resource(path.Substring(ResPath.Length));
-                else if (Backend != null && path.StartsWith(HttpBackend.ApiPath, StringComparison.Ordinal))
+                else body = Image(context.Request, path);
+                if (body == null && Backend != null && path.StartsWith(HttpBackend.ApiPath, StringComparison.Ordinal))
                 {
                     using (var reader = new StreamReader(context.Request.InputStream)) body = Backend.Serve(path.Substring(HttpBackend.ApiPath.Length), reader.ReadToEnd());
                 }

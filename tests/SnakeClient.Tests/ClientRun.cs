@@ -19,7 +19,8 @@ sealed class ClientRun : IDisposable
     /// <summary>The password LogIn's accounts are made with.</summary>
     public const string Password = "secret1";
     public readonly List<string> Log = new List<string>();
-    readonly string m_persistent = Path.Combine(Path.GetTempPath(), "snake-test-" + Guid.NewGuid().ToString("N"));
+    // One folder a test process, emptied after each run: the client keeps paths under it in statics, as one player process would.
+    readonly string m_persistent = Path.Combine(Path.GetTempPath(), "snake-test-" + Process.GetCurrentProcess().Id);
 
     public ClientRun(string httpDataPath = null)
     {
@@ -39,10 +40,10 @@ sealed class ClientRun : IDisposable
     {
         Disconnect();
         EngineLoop.Reset();
-        // A new process starts with fresh static state: the client's asset bundle table is one.
-        var table = typeof(AssetBundleManager).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        var fresh = Activator.CreateInstance(typeof(AssetBundleManager), true);
-        foreach (var f in typeof(AssetBundleManager).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) f.SetValue(table, f.GetValue(fresh));
+        // Each start is a new process for the client: its asset tables start empty.
+        typeof(AssetBundleManager).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static)
+            .SetValue(null, Activator.CreateInstance(typeof(AssetBundleManager), true));
+        typeof(AssetBundleManager).GetField("s_assetBundleEntry", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         new GameObject("Main").AddComponent<Client.Main>();
     }
 

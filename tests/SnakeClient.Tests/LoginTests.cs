@@ -186,8 +186,11 @@ public class LoginTests
             Assert.Equal(entry.DiamondAmount.ToString(), Text(main, "diamondText"));
             Assert.Equal("x" + entry.Tickets, Text(main, "ticketText"));
             Assert.Equal(entry.Progress, main.transform.Find("playerExp").GetComponent<Slider>().value);
-            // No avatar uploaded: the back-end's getImg lookup fails and the code logs it.
-            run.StepUntil(() => { lock (run.Log) return run.Log.FirstOrDefault(l => l.StartsWith("Error: 404")); });
+            // No avatar uploaded: the back-end's getImg has no url, and IconDownloader shows the default icon.
+            var icon = main.transform.Find("playerIcon").GetComponent<RawImage>();
+            icon.texture = new Texture2D(2, 2);
+            run.StepUntil(() => icon.texture == null || icon.texture.width != 2 ? icon : null);
+            Assert.Equal(Resources.Load<Texture>("UI/Image/DefaultIcon/mainPlayerPhoto"), icon.texture);
 
             var box = run.StepUntil(() => ClientRun.Shown<UIChangeInfoBox>());
             box.Button_0_Click();
