@@ -31,7 +31,7 @@ sealed class ClientRun : IDisposable
         Http.Start(8080);
         Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(TestData.Root, "Data"));
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", m_persistent);
-        Application.logMessageReceived += (condition, stackTrace, type) => { lock (Log) Log.Add(type + ": " + condition); };
+        Application.logMessageReceived += (condition, stackTrace, type) => { lock (Log) Log.Add(type + ": " + condition + (type == LogType.Exception ? stackTrace : "")); };
         Restart();
     }
 
