@@ -23,6 +23,7 @@ class MainStatusPanel : GameUIPanel, ChangeSnakeSkinItem.IHandler
         void OnAchi();
         void OnChat();
         void OnBattle(uint activeId);
+        void OnOfflineBattle(uint activeId);
         void OnMail();
         void OnFriend();
         void OnSeePlayerInfo();
@@ -204,6 +205,11 @@ class MainStatusPanel : GameUIPanel, ChangeSnakeSkinItem.IHandler
     public void BattleEvent()
     {
         m_handler.OnBattle(1);
+    }
+
+    public void OfflineBattleEvent()
+    {
+        m_handler.OnOfflineBattle(1);
     }
 
     public void WatchEvent()

@@ -207,6 +207,19 @@ namespace Client
                             CreatMainStatusPanel();
                         });
 
+                case Stage.BattleOffline:
+                    return new BattleProcess(
+                        new BattleProcess.BattleParam()
+                        {
+                            ActiveId = m_activeId,
+                            ScenePath = "Scene/Battle"
+                        },
+                        s =>
+                        {
+                            m_stage = Stage.Normal;
+                            CreatMainStatusPanel();
+                        });
+
                 case Stage.BattleWatch:
                     return new BattleProcess(
                         new BattleProcess.BattleParam()
@@ -524,6 +537,16 @@ namespace Client
             }
         }
 
+        /// <summary>
+        /// The offline battle against the computer snakes needs no server: it starts at once.
+        /// </summary>
+        void MainStatusPanel.IHandler.OnOfflineBattle(uint activeId)
+        {
+            m_activeId = activeId;
+            m_stage = Stage.BattleOffline;
+            m_mainStatusPanel.Show = false;
+        }
+
         void MainStatusPanel.IHandler.OnWatchBattle()
         {
             Main.Instance.User.BattleModule.StartBattleWatchRequest(
@@ -628,6 +651,7 @@ namespace Client
             ShopDiamond,
             ShopGold,
             BattlePre,
+            BattleOffline,
             BattleWatch,
             BattleReEnter,
             Achi,

@@ -222,16 +222,16 @@ namespace DevCommon.Snake.Battle
             if (col >= GridNum || col < 0)
                 return null;
 
-            // Id = row * GridLength + col; GetRowCol(int) inverts it with the same stride, so both
-            // must stay in step.
-            return row * GridLength + col;
+            // Id = row * GridNum + col, as the client's grids number them; GetRowCol(int) inverts
+            // it with the same stride, so both must stay in step.
+            return row * GridNum + col;
         }
 
         int[] GetRowCol(int id)
         {
             int[] val =new int[2];
-            val[0] = id / GridLength;
-            val[1] = id % GridLength;
+            val[0] = id / GridNum;
+            val[1] = id % GridNum;
             return val;
         }
 
