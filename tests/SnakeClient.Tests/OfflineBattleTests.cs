@@ -1,6 +1,8 @@
 using System;
-using System.IO;
+using DevCommon.Snake.Config;
+using DevCommon.Snake.Config.Snake;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -11,53 +13,31 @@ using Xunit;
 /// </summary>
 public class OfflineBattleTests
 {
-    /// <summary>
-    /// A copy of Data/ for the resource server whose Tradition mode lasts 3 s (the battle's clock
-    /// is the wall clock) after a 300 ms wait.
-    /// </summary>
-    static string ShortBattleData()
+    /// <summary>The battle process behind the battle panel.</summary>
+    static BattlingProcess Battle(BattlePanel panel)
     {
-        var source = Path.Combine(TestData.Root, "Data");
-        var data = Path.Combine(Path.GetTempPath(), "snake-offline-" + Guid.NewGuid().ToString("N"));
-        foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
-        {
-            var target = Path.Combine(data, file.Substring(source.Length + 1));
-            Directory.CreateDirectory(Path.GetDirectoryName(target));
-            File.Copy(file, target);
-        }
-        var modes = Path.Combine(data, "Snake", "GameModeTemplate.xml");
-        File.WriteAllText(modes, File.ReadAllText(modes).Replace("Resources=\"TraditionMap\" UIResources=\"TraditionUI\" Time=\"180000\"", "Resources=\"TraditionMap\" UIResources=\"TraditionUI\" Time=\"3000\""));
-        var config = Path.Combine(data, "Snake", "DataConfig.xml");
-        File.WriteAllText(config, File.ReadAllText(config).Replace("BattleTimeStart=\"3000\"", "BattleTimeStart=\"300\""));
-        return data;
-    }
-
-    /// <summary>The snakes of the battle, the player's first; null until all count snakes are in.</summary>
-    static SnakePawn[] Snakes(int count)
-    {
-        var any = UnityEngine.Object.FindObjectOfType<SnakePawn>();
-        if (any == null || any.AllSnake.Count < count) return null;
-        return any.AllSnake.OrderBy(s => s.IsClientSnake() ? 0 : 1).ToArray();
+        return (BattlingProcess)typeof(BattlePanel).GetField("m_handler", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
     }
 
     [Fact]
     public void OfflineBattleFromTheMainStatusScreenToTheEndScreenAndBack()
     {
-        var data = ShortBattleData();
         try
         {
-            using (var run = new ClientRun(data))
+            using (var run = new ClientRun())
             {
-                Application.logMessageReceived += (c, st, t) => { if (t != LogType.Log) System.IO.File.AppendAllText("/tmp/wt7/exc.txt", t + " " + c + "\n" + st + "\n"); };
                 var main = run.LogIn("offline1");
+                // The battle's clock is the wall clock: the Tradition mode lasts 3 s after a 300 ms wait.
+                DataConfig.Instance.GameModeTemplate.Find(GameModeTemplate.GameMode.Tradition).Time = 3000;
+                DataConfig.Instance.BattleTimeStart = 300;
                 main.OfflineBattleEvent();
                 var panel = run.StepUntil(() => ClientRun.Shown<BattlePanel>());
                 Assert.Null(ClientRun.Shown<MainStatusPanel>());
 
                 // The player's snake and the computer snakes of the active (8 in all), then the start.
-                var snake = run.StepUntil(() => Snakes(8))[0];
-                Assert.True(snake.IsClientSnake());
-                run.StepUntil(() => UnityEngine.Object.FindObjectOfType<SmailSnakePawn>());
+                var battle = Battle(panel);
+                Assert.IsType<BattleOfflineProcess>(battle);
+                var snake = run.StepUntil(() => battle.BattleStarted && battle.AllSnake.Count == 8 ? battle.ClientSnake : null);
 
                 // Steering: the joystick is pressed and dragged to the right, then up.
                 Input.mousePosition = Vector3.zero;
@@ -87,6 +67,6 @@ public class OfflineBattleTests
                 Assert.DoesNotContain(run.Log, l => l.StartsWith("Exception"));
             }
         }
-        finally { Directory.Delete(data, true); }
+        finally { TestData.LoadDataConfig(); }
     }
 }
