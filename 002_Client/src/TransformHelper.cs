@@ -72,8 +72,8 @@ public static class TransformHelper
     }
 
     /// <summary>
-    /// Adds copies of template under parent until it holds count children, and returns the T
-    /// components of the copies added.
+    /// Adds copies of template under parent until it holds count children and returns the T
+    /// components of the copies added (none when it holds as many already).
     /// </summary>
     public static T[] AddChild<T>(Transform parent, Transform template, int count) where T : Component
     {

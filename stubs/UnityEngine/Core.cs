@@ -21,7 +21,8 @@
 // for an engine component),
 // a child it lacks (Transform.Find, GetChild), it adds one, and the serialized fields of the
 // components it holds are filled with blank placeholders, so the scripts run without null
-// references. Instantiate keeps this, with the clone's own tree.
+// references. Instantiate keeps this, with the clone's own tree. A search that includes inactive
+// children (GetComponentInChildren(type, true)) looks for one already there and adds none.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -277,7 +278,7 @@ namespace UnityEngine
             var found = FindInChildren(type, includeInactive);
             // A placeholder makes up a missing engine part (a Text...), not the project's own
             // components: those are there only where a prefab or the code puts them.
-            if (found == null && m_placeholder && type.Assembly == typeof(Component).Assembly) found = FindOrPlaceholder(type);
+            if (found == null && m_placeholder && !includeInactive && type.Assembly == typeof(Component).Assembly) found = FindOrPlaceholder(type);
             return found;
         }
         private Component FindInChildren(Type type, bool includeInactive)
