@@ -9,13 +9,12 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
+/// <summary>
+/// Chat, role info and rank from the main status screen of the program (Client.Main), with a second
+/// player beside it on the same server stand-in.
+/// </summary>
 public class ChatRoleInfoRankTests
 {
-    static readonly System.Collections.Generic.HashSet<string> s_seen = new System.Collections.Generic.HashSet<string>();
-    public ChatRoleInfoRankTests()
-    {
-        Application.logMessageReceived += (c, st, t) => { if (t == LogType.Exception && s_seen.Add(c)) Console.WriteLine("TRACE " + c + "\n" + st); };
-    }
 
     /// <summary>A second player beside the program: its own Entry.User and UserSc sessions on the same server.</summary>
     sealed class Peer : Entry.User.IHandler, IDisposable
@@ -88,9 +87,7 @@ public class ChatRoleInfoRankTests
 
                 bob.Sc.ChatModule.StartChatRequest(new ChatMessage { ChatType = ChatType.Public, Content = "hi alice" });
                 bob.Pump(run, () => Shown(chat.PublicItem.ChatView).Contains("hi alice"));
-                Console.WriteLine(string.Join("|", Shown(chat.PublicItem.ChatView)));
             }
-            Console.WriteLine(string.Join("\n", run.Log));
         }
     }
 
@@ -128,7 +125,69 @@ public class ChatRoleInfoRankTests
                 var kept = PrivateChatMessageJson.Create((int)bob.User.Entry.UserId).Data.Select(m => m.Content).ToArray();
                 Assert.Equal(new[] { "just for you", "thanks" }, kept);
             }
-            Console.WriteLine(string.Join("\n", run.Log));
+        }
+    }
+
+    [Fact]
+    public void AnEmptyMessageIsNotSent()
+    {
+        using (var run = new ClientRun())
+        {
+            var main = run.LogIn("alice");
+            using (var bob = new Peer(run, "bob"))
+            {
+                main.OnClickChatBtn();
+                var chat = run.StepUntil(() => ClientRun.Shown<ChatPanel>());
+                Field<InputField>(chat.PublicItem, "m_inputField").text = "";
+                chat.PublicItem.OnClickSendMsg();
+                chat.PublicItem.ChatView.EnqueueMessage(new ChatMessage());
+                bob.Sc.ChatModule.StartChatRequest(new ChatMessage { ChatType = ChatType.Public, Content = "after" });
+                bob.Pump(run, () => Client.Main.Instance.UserSc.ChatModule.ChatMessageList.Count > 0);
+                Assert.Equal(new[] { "after" }, Client.Main.Instance.UserSc.ChatModule.ChatMessageList.Select(m => m.Content));
+                Assert.Single(bob.Sc.ChatModule.ChatMessageList);
+            }
+        }
+    }
+
+    static Text ItemText(RoleInfoItem item, string name) { return Field<Text>(item, name); }
+
+    [Fact]
+    public void OwnAndOtherBaseInfoAndANewName()
+    {
+        using (var run = new ClientRun())
+        {
+            var main = run.LogIn("alice");
+            using (var bob = new Peer(run, "bob"))
+            {
+                DevCommon.Message.Follower.YouFollowerResultMessage followed = null;
+                bob.User.StartYouFollowRequest(new DevCommon.Message.Follower.YouFollowerRequestMessage { FollowerId = Client.Main.Instance.User.Entry.UserId }, r => followed = r);
+                bob.Pump(run, () => followed != null);
+
+                main.OnPlayerHeadClickEvent();
+                var panel = run.StepUntil(() => ClientRun.Shown<RoleInfoPanel>());
+                var item = panel.RoleInfoItem;
+                run.StepUntil(() => ItemText(item, "m_fansNum").text.Contains("1") ? item : null, 5);
+                Assert.Equal(Client.Main.Instance.User.Entry.PlayerName, ItemText(item, "m_palyerName").text);
+
+                item.OnClickChangeNameBtn();
+                var box = run.StepUntil(() => ClientRun.Shown<UIInputBox>(), 5);
+                Field<InputField>(box, "m_input").text = "Alicia";
+                box.Button_1_Click();
+                run.StepUntil(() => ItemText(item, "m_palyerName").text == "Alicia" ? item : null, 5);
+                Assert.Equal("Alicia", Client.Main.Instance.User.Entry.PlayerName);
+                Assert.Equal("Alicia", Field<Text>(main, "m_palyerText").text);
+
+                // Bob's profile, seen from the followers list.
+                panel.OnTagClick(new GameObject("Friend"));
+                var friends = panel.FriendItem;
+                run.StepUntil(() => friends.gameObject.activeInHierarchy ? friends : null, 5);
+                var fans = new GameObject("Fenshi", typeof(Toggle));
+                fans.GetComponent<Toggle>().isOn = true;
+                friends.OnTagClick(fans);
+                var fan = run.StepUntil(() => friends.GetComponentsInChildren<FriendDataItem>().FirstOrDefault(f => f.ContentData != null && f.ContentData.UserMessage.UserId == bob.User.Entry.UserId), 5);
+                fan.OnClickSee();
+                run.StepUntil(() => Client.Main.Instance.UIRoot.GetComponentsInChildren<RoleInfoPanel>().Select(p => p.RoleInfoItem).FirstOrDefault(i => i != item && i.gameObject.activeInHierarchy && ItemText(i, "m_palyerName").text == bob.User.Entry.PlayerName && ItemText(i, "m_attentionNum").text.Contains("1")), 5);
+            }
         }
     }
 }
