@@ -74,4 +74,61 @@ public class SettingsTipsPingRoomsTests
             Assert.Null(ClientRun.Shown<MainStatusPanel>());
         }
     }
+
+    class Member : Entry.User.IHandler
+    {
+        void Net.PhotonClient.IHandler.ConnectStatus(ExitGames.Client.Photon.StatusCode statusCode) { }
+        void Entry.User.IHandler.OnIndulge(DevCommon.Message.Login.IndulgeMessage indulge) { }
+    }
+
+    /// <summary>The members the session's room module knows (its join logic's cache).</summary>
+    static uint[] Members(Entry.User user)
+    {
+        var join = (PR.Module.Room.JoinRoomLogic)typeof(PR.Module.Room.RoomModule).GetField("m_joinRoomLogic", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(user.RoomModule);
+        return join.Actors == null ? new uint[0] : join.Actors.Select(a => a.UserId).OrderBy(i => i).ToArray();
+    }
+
+    [Fact]
+    public void RoomsCreateJoinLeaveAndTheOtherMemberSeesIt()
+    {
+        using (var run = new ClientRun())
+        {
+            run.LogIn("erin");
+            var me = Client.Main.Instance.User;
+            Func<Func<bool>, object> until = null;
+            // The second member: a plain session, as another player's client.
+            var other = new Entry.User(new Member(), "127.0.0.1", "5055", "LoginServer", "PC");
+            until = done => run.StepUntil(() => { other.Process(); return done() ? other : null; }, 10);
+            bool linked = false;
+            other.Connect("127.0.0.1", "5055", "LoginServer", () => linked = true);
+            until(() => linked);
+            run.Server.Register("frank", "secret");
+            DevCommon.Message.Login.LoginResultMessage login = null;
+            other.LoginModule.StartLoginRequest(new DevCommon.Message.Login.LoginRequestMessage { Account = "frank", Channel = "PC" }, r => login = r);
+            until(() => login != null);
+
+            DevCommon.Message.Room.CreatRoomResultMessage created = null;
+            me.RoomModule.StartCreatRoomRequest(new DevCommon.Message.Room.CreatRoomRequestMessage(), r => created = r);
+            until(() => created != null);
+            Assert.Equal(DevCommon.Message.Room.CreatRoomResultMessage.Result.Ok, created.R);
+            until(() => Members(me).Length == 1);
+
+            DevCommon.Message.Room.JoinRoomResultMessage joined = null;
+            other.RoomModule.StartJoinRoomRequest(new DevCommon.Message.Room.JoinRoomRequestMessage { RoomId = created.RoomId }, r => joined = r);
+            until(() => joined != null);
+            Assert.Equal(DevCommon.Message.Room.JoinRoomResultMessage.Result.Ok, joined.R);
+            var both = new[] { me.Entry.UserId, other.Entry.UserId }.OrderBy(i => i).ToArray();
+            Assert.Equal(both, Members(other));
+            until(() => Members(me).Length == 2);
+            Assert.Equal(both, Members(me));
+
+            DevCommon.Message.Room.LeaveRoomResultMessage left = null;
+            other.RoomModule.StartLeaveRoomRequest(new DevCommon.Message.Room.LeaveRoomRequestMessage(), r => left = r);
+            until(() => left != null);
+            Assert.Equal(other.Entry.UserId, left.UserId);
+            until(() => Members(me).Length == 1);
+            Assert.Equal(new[] { me.Entry.UserId }, Members(me));
+            other.Disconnect();
+        }
+    }
 }
