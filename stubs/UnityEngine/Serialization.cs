@@ -317,8 +317,10 @@ namespace UnityEngine
 
         private static Object Make(Type ft, string label, Component owner)
         {
-            if (ft == typeof(GameObject)) return Child(owner.transform, label).gameObject;
-            if (typeof(Transform).IsAssignableFrom(ft)) return Child(owner.transform, label);
+            // A child that the prefab file describes under the field's name is the one referred to.
+            var described = owner.transform.m_children.FirstOrDefault(c => c.name == label && c.gameObject.m_placeholderData != null);
+            if (ft == typeof(GameObject)) return (described ?? Child(owner.transform, label)).gameObject;
+            if (typeof(Transform).IsAssignableFrom(ft)) return described ?? Child(owner.transform, label);
             var concrete = Concrete(ft);
             if (concrete == null || ft == typeof(Object) || ft == typeof(Component)) return null;
             if (typeof(Component).IsAssignableFrom(ft))

@@ -288,6 +288,21 @@ namespace Client
             {
                 m_userSc.Process();
             }
+
+            ShowFps.Update();
+            if (SamplePing.EnableShow)
+            {
+                SamplePing.OnShowUpdate();
+            }
+        }
+
+        void OnGUI()
+        {
+            ShowFps.OnGUI();
+            if (SamplePing.EnableShow)
+            {
+                SamplePing.OnShowGUI();
+            }
         }
 
         #region ILog

@@ -272,7 +272,7 @@ namespace Client
             {
                 case GameEntry.CurrencyType.Null:
                     ConnectBattleServer();
-                    break;
+                    return;
                 case GameEntry.CurrencyType.GoldCurrency:
                     if (Main.Instance.User.Entry.GoldAmount < active.CostCurrency.Amount)
                     {
