@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using StubServer;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The program as the start command runs it: the server stand-in (game servers and HTTP) on this
@@ -13,20 +15,35 @@ sealed class ClientRun : IDisposable
 {
     public readonly GameServer Server = new GameServer { Log = _ => { } };
     public readonly HttpServer Http;
+    public readonly HttpBackend Backend;
+    /// <summary>The password LogIn's accounts are made with.</summary>
+    public const string Password = "secret1";
     public readonly List<string> Log = new List<string>();
-    readonly string m_persistent = Path.Combine(Path.GetTempPath(), "snake-test-" + Guid.NewGuid().ToString("N"));
+    // One folder a test process, emptied after each run: the client keeps paths under it in statics, as one player process would.
+    readonly string m_persistent = Path.Combine(Path.GetTempPath(), "snake-test-" + Process.GetCurrentProcess().Id);
 
     public ClientRun(string httpDataPath = null)
     {
         TestData.LoadDataConfig();
         Server.Start(5055);
-        Http = new HttpServer(httpDataPath ?? Path.Combine(TestData.Root, "Data")) { Log = _ => { } };
+        Backend = new HttpBackend(Server) { Log = _ => { } };
+        Http = new HttpServer(httpDataPath ?? Path.Combine(TestData.Root, "Data")) { Log = _ => { }, Backend = Backend };
         Http.Start(8080);
         Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(TestData.Root, "Data"));
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", m_persistent);
-        EngineLoop.Reset();
-        NewProcess();
         Application.logMessageReceived += (condition, stackTrace, type) => { lock (Log) Log.Add(type + ": " + condition); };
+        Restart();
+    }
+
+    /// <summary>Quits the client and starts Client.Main again on the same persistent data (the servers keep running).</summary>
+    public void Restart()
+    {
+        Disconnect();
+        EngineLoop.Reset();
+        // Each start is a new process for the client: its asset tables start empty.
+        typeof(AssetBundleManager).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static)
+            .SetValue(null, Activator.CreateInstance(typeof(AssetBundleManager), true));
+        typeof(AssetBundleManager).GetField("s_assetBundleEntry", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         new GameObject("Main").AddComponent<Client.Main>();
     }
 
@@ -46,19 +63,29 @@ sealed class ClientRun : IDisposable
     }
 
     /// <summary>
-    /// From the start to the main status screen: an account made on the server, then the login
-    /// screen's own process logs in with it.
+    /// From the start to the main status screen: an account made on the server (its phone, the
+    /// account itself when it is a phone number, with Password), typed into the login screen,
+    /// whose login button is pressed.
     /// </summary>
     public MainStatusPanel LogIn(string account)
     {
-        var handle = Server.Register(account, "secret");
+        var phone = ValueHelper.IsHandset(account) ? account : "139" + ((uint)account.GetHashCode() % 100000000).ToString("D8");
+        Server.Register(account, Password);
+        Backend.AddPhone(phone, account);
         var panel = StepUntil(() => Shown<LoginPanel>());
-        StepUntil(() => Client.Main.Instance.User.PhotonClient != null && Client.Main.Instance.UserSc.PhotonClient != null ? panel : null);
-        var process = (Client.LoginProcess)typeof(LoginPanel).GetField("m_handler", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(panel);
-        System.Threading.Thread.Sleep(200);
-        EngineLoop.Step(1f / 30);
-        process.OnLogin(account, handle, null);
+        Type(panel, "inputField", phone);
+        Type(panel, "inputPassword", Password);
+        panel.LoginEvent();
         return StepUntil(() => Shown<MainStatusPanel>());
+    }
+
+    /// <summary>Types text into the InputField placeholder of a panel's field (named without "m_"), as a user ends editing.</summary>
+    public static InputField Type(Component panel, string field, string text)
+    {
+        var input = panel.transform.Find(field).GetComponent<InputField>();
+        input.text = text;
+        input.onEndEdit.Invoke(text);
+        return input;
     }
 
     /// <summary>The active panel of type T, or null.</summary>
@@ -68,37 +95,19 @@ sealed class ClientRun : IDisposable
         return panel != null && panel.gameObject.activeInHierarchy ? panel : null;
     }
 
-    /// <summary>
-    /// The program quits and starts again on the same persistent folder (PlayerPrefs, downloaded
-    /// files); the servers keep running.
-    /// </summary>
-    public void Restart()
+    void Disconnect()
     {
         var main = Client.Main.Instance;
         if (main != null && main.User != null) main.User.Disconnect();
         if (main != null && main.UserSc != null) main.UserSc.Disconnect();
-        EngineLoop.Reset();
-        NewProcess();
-        new GameObject("Main").AddComponent<Client.Main>();
-    }
-
-    /// <summary>
-    /// What a new process starts with and this one keeps in statics: AssetBundleManager's table of
-    /// loaded bundles.
-    /// </summary>
-    static void NewProcess()
-    {
-        const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
-        typeof(AssetBundleManager).GetField("s_instance", flags).SetValue(null, Activator.CreateInstance(typeof(AssetBundleManager), true));
-        typeof(AssetBundleManager).GetField("s_assetBundleEntry", flags).SetValue(null, null);
     }
 
     public void Dispose()
     {
-        var main = Client.Main.Instance;
-        if (main != null && main.User != null) main.User.Disconnect();
-        if (main != null && main.UserSc != null) main.UserSc.Disconnect();
+        Disconnect();
         EngineLoop.Reset();
+        // The process ends here: sessions made later in it have no program to show their waits.
+        Entry.User.s_onServerWaitCallback = null;
         Server.Stop();
         Http.Stop();
         try { Directory.Delete(m_persistent, true); } catch (IOException) { }
