@@ -83,4 +83,87 @@ public class ShopMailWelfareTests
             NoExceptions(run);
         }
     }
+
+    /// <summary>Takes the welcome mail's gold through the mail screen.</summary>
+    static void TakeWelcomeGold(ClientRun run, MainStatusPanel main)
+    {
+        main.OnClickMailBtn();
+        var panel = run.StepUntil(() => ClientRun.Shown<MailPanel>());
+        panel.OnClickOneKeyGet();
+        run.StepUntil(() => Client.Main.Instance.User.Entry.GoldAmount > 0 ? panel : null);
+        panel.OnClickClose();
+        run.StepUntil(() => ClientRun.Shown<MailPanel>() == null ? main : null);
+    }
+
+    static GarderobeCommodity Commodity(GarderobePanel panel, string name)
+    {
+        return Widgets<GarderobeCommodity>(panel, w => w.ContentData).FirstOrDefault(w => w.ContentData.CommodityName == name);
+    }
+
+    /// <summary>The message box a refusal or a question opens, with its text.</summary>
+    static string BoxText(UIMessageBox box)
+    {
+        return Field<TaggedText>(box, "m_message").text;
+    }
+
+    [Fact]
+    public void GarderobeListsSkinsBuysWearsAndRemoves()
+    {
+        using (var run = new ClientRun())
+        {
+            var main = run.LogIn("dresser");
+            TakeWelcomeGold(run, main);
+            main.ChangeSnakeSkinShowState();
+            var panel = run.StepUntil(() => ClientRun.Shown<GarderobePanel>());
+            // The four skins of ShopItemTemplate, none owned.
+            Assert.Equal(new[] { "Blue", "Red", "Tiger", "Dragon" }, Widgets<GarderobeCommodity>(panel, w => w.ContentData).Select(w => w.ContentData.CommodityName).ToArray());
+            Assert.Equal(0, panel.SkinCount);
+            var blue = Commodity(panel, "Blue");
+            Assert.Equal(GarderobeCommodity.Status.Buy, blue.ContentData.Status);
+
+            // Buy the blue skin for its 500 gold: confirm, the server takes the gold.
+            blue.OnClickBuyBtn();
+            run.StepUntil(() => ClientRun.Shown<UIMessageBox>()).Button_1_Click();
+            run.StepUntil(() => blue.ContentData.Status == GarderobeCommodity.Status.Use ? blue : null);
+            Assert.Equal(1, panel.SkinCount);
+            Assert.Equal(500u, Client.Main.Instance.User.Entry.GoldAmount);
+            Assert.Equal(500u, ServerValue(run, "dresser", e => e.GoldAmount));
+            Assert.True(ServerValue(run, "dresser", e => e.OwnedDropItemData.ContainsKey(12)));
+
+            // Wear it, then take it off.
+            blue.OnClickUseBtn();
+            run.StepUntil(() => blue.ContentData.Status == GarderobeCommodity.Status.Remove ? blue : null);
+            Assert.Equal("1002", ServerValue(run, "dresser", e => e.SkinId));
+            Assert.Equal("1002", Client.Main.Instance.User.Entry.SkinId);
+            blue.OnClickRemoveBtn();
+            run.StepUntil(() => blue.ContentData.Status == GarderobeCommodity.Status.Use ? blue : null);
+            Assert.Null(ServerValue(run, "dresser", e => e.SkinId));
+
+            // The gold tab lists the currency offers.
+            panel.OnTagClick(new GameObject("Gold"));
+            Assert.NotNull(Commodity(panel, "1000 Gold"));
+            panel.OnClickClose();
+            run.StepUntil(() => ClientRun.Shown<MainStatusPanel>());
+            NoExceptions(run);
+        }
+    }
+
+    [Fact]
+    public void BuyingWithTooLittleGoldIsRefused()
+    {
+        using (var run = new ClientRun())
+        {
+            var main = run.LogIn("poor");
+            main.ChangeSnakeSkinShowState();
+            var panel = run.StepUntil(() => ClientRun.Shown<GarderobePanel>());
+            var dragon = Commodity(panel, "Dragon");
+            dragon.OnClickBuyBtn();
+            run.StepUntil(() => ClientRun.Shown<UIMessageBox>()).Button_1_Click();
+            var box = run.StepUntil(() => ClientRun.Shown<UIMessageBox>() is UIMessageBox b && BoxText(b) == "金币不足" ? b : null);
+            Assert.Equal(GarderobeCommodity.Status.Buy, dragon.ContentData.Status);
+            Assert.False(ServerValue(run, "poor", e => e.OwnedDropItemData.ContainsKey(15)));
+            Assert.Equal(0u, ServerValue(run, "poor", e => e.GoldAmount));
+            NoExceptions(run);
+        }
+    }
 }
