@@ -411,7 +411,7 @@ namespace StubServer
                         {
                             // The same reward as the client's SignAccumulateLogic.IHandler adds.
                             var t = IfData(() => e.RefreshSignAccumulateData(q.Day));
-                            if (t != null) e.RefreshDropItemInPackage(t.Accumulate.DropItemId, t.Amount, true);
+                            if (t != null) e.RefreshDropItemInPackage(t.Accumulate.DropItemId, t.Accumulate.Amount, true);
                         }
                         Reply(s, code, r);
                         break;

@@ -18,6 +18,7 @@ sealed class ClientRun : IDisposable
 
     public ClientRun(string httpDataPath = null)
     {
+        FreshStatics();
         TestData.LoadDataConfig();
         Server.Start(5055);
         Http = new HttpServer(httpDataPath ?? Path.Combine(TestData.Root, "Data")) { Log = _ => { } };
@@ -27,6 +28,20 @@ sealed class ClientRun : IDisposable
         EngineLoop.Reset();
         Application.logMessageReceived += (condition, stackTrace, type) => { lock (Log) Log.Add(type + ": " + condition); };
         new GameObject("Main").AddComponent<Client.Main>();
+    }
+
+    /// <summary>
+    /// Each start of the player begins with fresh statics: the client's static state left by an
+    /// earlier run in this process (the asset bundle table, the shared panels) goes back to new.
+    /// </summary>
+    static void FreshStatics()
+    {
+        const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public;
+        typeof(AssetBundleManager).GetField("s_instance", flags).SetValue(null, Activator.CreateInstance(typeof(AssetBundleManager), true));
+        typeof(AssetBundleManager).GetField("s_assetBundleEntry", flags).SetValue(null, null);
+        foreach (var t in new[] { typeof(MainStatusPanel), typeof(UIWaitingPanel), typeof(UITipsMessage), typeof(UIBattleTipsMessage), typeof(BattleGameObjectPool) })
+            t.GetField("s_instance", flags).SetValue(null, null);
+        typeof(GarderobeCommodity).GetField("UsingGarderobeCommodity", flags).SetValue(null, null);
     }
 
     /// <summary>Steps frames of 1/30 s until found gives a value; fails after maxSeconds of real time.</summary>
@@ -45,12 +60,12 @@ sealed class ClientRun : IDisposable
     }
 
     /// <summary>
-    /// From the start to the main status screen: an account made on the server, then the login
-    /// screen's own process logs in with it.
+    /// From the start to the main status screen: an account made on the server (or one a test made
+    /// with the password "secret"), then the login screen's own process logs in with it.
     /// </summary>
     public MainStatusPanel LogIn(string account)
     {
-        var handle = Server.Register(account, "secret");
+        var handle = Server.Register(account, "secret") ?? Server.SignIn(account, "secret");
         var panel = StepUntil(() => Shown<LoginPanel>());
         StepUntil(() => Client.Main.Instance.User.PhotonClient != null && Client.Main.Instance.UserSc.PhotonClient != null ? panel : null);
         var process = (Client.LoginProcess)typeof(LoginPanel).GetField("m_handler", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(panel);

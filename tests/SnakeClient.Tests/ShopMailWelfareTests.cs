@@ -166,4 +166,185 @@ public class ShopMailWelfareTests
             NoExceptions(run);
         }
     }
+
+    /// <summary>An account a test sets up on the server before it logs in (password "secret").</summary>
+    static void Account(ClientRun run, string account, Action<DevCommon.Snake.User.UserEntry> change)
+    {
+        run.Server.Register(account, "secret");
+        run.Server.Alter(account, change);
+    }
+
+    static SignDayItem[] Days(WelfarePanel panel)
+    {
+        return Widgets<SignDayItem>(panel, d => d.Data);
+    }
+
+    [Fact]
+    public void WelfareSignsToday()
+    {
+        using (var run = new ClientRun())
+        {
+            var main = run.LogIn("signer");
+            main.OnClickSignBtn();
+            var panel = run.StepUntil(() => ClientRun.Shown<WelfarePanel>());
+            var today = Days(panel).Single(d => d.Data.ReceiveStage == SignDayItem.ReceiveStage.UnReceived);
+            Assert.Equal(1, today.Data.NumDay);
+            today.OnClickReceiveBtn();
+            run.StepUntil(() => today.Data.ReceiveStage == SignDayItem.ReceiveStage.Received ? today : null);
+            Assert.Equal(1, ServerValue(run, "signer", e => (int)e.OwnedSignData.OnlineDay));
+            Assert.Equal(today.Data.Num, ServerValue(run, "signer", e => e.GoldAmount));
+            Assert.Equal(1, Client.Main.Instance.User.Entry.OwnedSignData.OnlineDay);
+
+            // Back on the screen later the same day: nothing left to sign.
+            panel.OnClickClose();
+            run.StepUntil(() => ClientRun.Shown<WelfarePanel>() == null ? main : null);
+            main.OnClickSignBtn();
+            panel = run.StepUntil(() => ClientRun.Shown<WelfarePanel>());
+            Assert.DoesNotContain(Days(panel), d => d.Data.ReceiveStage == SignDayItem.ReceiveStage.UnReceived);
+            NoExceptions(run);
+        }
+    }
+
+    [Fact]
+    public void SigningTwiceTheSameDayIsRefused()
+    {
+        using (var run = new ClientRun())
+        {
+            var main = run.LogIn("twice");
+            // The account signs today elsewhere (another device) after this client logged in.
+            run.Server.Alter("twice", e => { e.OwnedSignData.OnlineDay = 1; e.OwnedSignData.LastTakenDateTime = DateTime.Now.Date; });
+            main.OnClickSignBtn();
+            var panel = run.StepUntil(() => ClientRun.Shown<WelfarePanel>());
+            var today = Days(panel).Single(d => d.Data.ReceiveStage == SignDayItem.ReceiveStage.UnReceived);
+            today.OnClickReceiveBtn();
+            run.StepUntil(() => ClientRun.Shown<UIMessageBox>() is UIMessageBox b && BoxText(b) == "已经领取过了" ? b : null);
+            Assert.Equal(SignDayItem.ReceiveStage.UnReceived, today.Data.ReceiveStage);
+            Assert.Equal(1, ServerValue(run, "twice", e => (int)e.OwnedSignData.OnlineDay));
+            Assert.Equal(0u, ServerValue(run, "twice", e => e.GoldAmount));
+            NoExceptions(run);
+        }
+    }
+
+    [Fact]
+    public void WelfareTakesTheAccumulatedSignReward()
+    {
+        using (var run = new ClientRun())
+        {
+            // Seven days signed this month, the last today.
+            Account(run, "loyal", e => { e.OwnedSignData.OnlineDay = 7; e.OwnedSignData.LastTakenDateTime = DateTime.Now.Date; });
+            var main = run.LogIn("loyal");
+            main.OnClickSignBtn();
+            var panel = run.StepUntil(() => ClientRun.Shown<WelfarePanel>());
+            var sign = panel.GetComponentInChildren<SignItem>();
+            var seventh = Field<SignDayItem>(sign, "m_accumulateOneDay");
+            Assert.Equal(7, seventh.Data.NumDay);
+            Assert.Equal(SignDayItem.ReceiveStage.UnReceived, seventh.Data.ReceiveStage);
+            sign.OnClickReceiveBtnOne();
+            run.StepUntil(() => seventh.Data.ReceiveStage == SignDayItem.ReceiveStage.Received ? seventh : null);
+            Assert.Contains((byte)7, ServerValue(run, "loyal", e => e.OwnedSignData.AccumulateDays.ToArray()));
+            // The small pack: 100 gold and 5 diamonds.
+            Assert.Equal(100u, ServerValue(run, "loyal", e => e.GoldAmount));
+            Assert.Equal(5u, ServerValue(run, "loyal", e => e.DiamondAmount));
+            Assert.Equal(100u, Client.Main.Instance.User.Entry.GoldAmount);
+            NoExceptions(run);
+        }
+    }
+
+    [Fact]
+    public void AchievementsListedAndAReachedOneRewarded()
+    {
+        using (var run = new ClientRun())
+        {
+            Account(run, "veteran", e => e.OwnedHistoryData.TotalBattleNum = 1);
+            var main = run.LogIn("veteran");
+            Assert.True(Client.Main.Instance.User.Entry.OwnedClientData.IsAchieveReward);
+            main.OnClickAchiBtn();
+            var panel = run.StepUntil(() => ClientRun.Shown<WelfarePanel>());
+            var achi = panel.AchiItem;
+            // One row for each category, the reached one first.
+            var rows = run.StepUntil(() => Widgets<AchiDataItem>(achi, a => a.ContentData) is AchiDataItem[] r && r.Length == 5 ? r : null);
+            var rookie = rows[0];
+            Assert.Equal("Rookie", rookie.ContentData.achievementTemplate.Name);
+            Assert.Equal(AchiDataItem.ReceiveStage.UnReceived, rookie.ContentData.ReceiveStage);
+            Assert.All(rows.Skip(1), r => Assert.Equal(AchiDataItem.ReceiveStage.DoNotReceive, r.ContentData.ReceiveStage));
+
+            rookie.OnClickReceiveBtn();
+            run.StepUntil(() => Client.Main.Instance.User.Entry.OwnedAchievementData[101].TakenReward ? rookie : null);
+            Assert.True(ServerValue(run, "veteran", e => e.OwnedAchievementData[101].TakenReward));
+            Assert.Equal(100u, ServerValue(run, "veteran", e => e.GoldAmount));
+            // The row moves on to the category's next achievement.
+            run.StepUntil(() => rookie.ContentData.achievementTemplate.Name == "Regular" ? rookie : null);
+            NoExceptions(run);
+        }
+    }
+
+    [Fact]
+    public void ActivityOpensAndGoesToTheBattle()
+    {
+        using (var run = new ClientRun())
+        {
+            var log = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            run.Server.Log = log.Enqueue;
+            var main = run.LogIn("active");
+            main.OnClickActivityBtn();
+            var panel = run.StepUntil(() => ClientRun.Shown<ActivityPanel>());
+            panel.OnClickClose();
+            run.StepUntil(() => ClientRun.Shown<ActivityPanel>() == null ? main : null);
+            main.OnClickActivityBtn();
+            panel = run.StepUntil(() => ClientRun.Shown<ActivityPanel>());
+            // Go takes the first active (free): the main screen connects to the battle server.
+            panel.OnClickGo();
+            run.StepUntil(() => log.FirstOrDefault(l => l.Contains("ConnectBattleServerResultMessage")));
+            NoExceptions(run);
+        }
+    }
+
+    [Fact]
+    public void WebSignPageOpensAndCloses()
+    {
+        using (var run = new ClientRun())
+        {
+            var main = run.LogIn("webber");
+            main.OnClickPointsExchange();
+            var panel = run.StepUntil(() => ClientRun.Shown<UniWebViewPanel>());
+            var url = run.StepUntil(() => run.Log.FirstOrDefault(l => l.Contains("goSignIn?userId=")));
+            Assert.Contains("http://127.0.0.1:8080/point/goSignIn", url);
+            Assert.Contains("nickName=" + Client.Main.Instance.User.Entry.PlayerName, url);
+            panel.QuitEvent();
+            run.StepUntil(() => ClientRun.Shown<UniWebViewPanel>() == null ? main : null);
+            NoExceptions(run);
+        }
+    }
+
+    [Fact]
+    public void PayReachesTheServerAndTheNativePayAnswersUnpaid()
+    {
+        using (var run = new ClientRun())
+        {
+            var main = run.LogIn("payer");
+            main.OnDiamondAdditionEvent();
+            var panel = run.StepUntil(() => ClientRun.Shown<GarderobePanel>());
+            var diamonds = Commodity(panel, "60 Diamonds");
+            Assert.Equal(GarderobeCommodity.Status.Pay, diamonds.ContentData.Status);
+            diamonds.OnClickPayBtn();
+            var box = run.StepUntil(() => ClientRun.Shown<UIPayBox>());
+            Field<Toggle>(box, "m_weChat").isOn = true;
+            box.Button_0_Click();
+            // The server makes the order, Main.OpenPay hands it to the native pay, which answers unpaid.
+            run.StepUntil(() => run.Log.FirstOrDefault(l => l.Contains("openPay(WX token") && l.Contains("unpaid")));
+            Client.Main.Instance.OnPayCallback("");
+            run.StepUntil(() => run.Log.FirstOrDefault(l => l.Contains("payResult : Fail")));
+
+            // The in-app pay (the iOS branch) goes the same way.
+            Client.Main.Instance.StartInAppPay(1);
+            run.StepUntil(() => run.Log.Count(l => l.Contains("openPay(") && l.Contains("unpaid")) == 2 ? "" : null);
+
+            // A receipt the native side might hand back is checked by the server, which can't verify it.
+            Client.Main.Instance.OnPayCallback("receipt");
+            run.StepUntil(() => ClientRun.Shown<UIMessageBox>() is UIMessageBox b && BoxText(b) == "无法验证收据" ? b : null);
+            Assert.Equal(0u, Client.Main.Instance.User.Entry.DiamondAmount);
+            Assert.Equal(0u, ServerValue(run, "payer", e => e.DiamondAmount));
+            NoExceptions(run);
+        }
+    }
 }

@@ -1127,13 +1127,13 @@ namespace Entry{
         #region SignAccumulateLogic.IHandler
 
         /// <summary>
-        /// Same order as daily sign. The reward drop id comes from the Accumulate template that the
-        /// refresh returns for the given day.
+        /// Same order as daily sign. The reward drop id and amount come from the Accumulate template
+        /// that the refresh returns for the given day.
         /// </summary>
         void SignAccumulateLogic.IHandler.OnRefreshSignAccumulateData(byte day)
         {
             var re = m_entry.RefreshSignAccumulateData(day);
-            m_entry.RefreshDropItemInPackage(re.Accumulate.DropItemId, re.Amount, true);
+            m_entry.RefreshDropItemInPackage(re.Accumulate.DropItemId, re.Accumulate.Amount, true);
         }
 
         #endregion
