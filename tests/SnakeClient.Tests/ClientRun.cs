@@ -44,6 +44,10 @@ sealed class ClientRun : IDisposable
         typeof(AssetBundleManager).GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Static)
             .SetValue(null, Activator.CreateInstance(typeof(AssetBundleManager), true));
         typeof(AssetBundleManager).GetField("s_assetBundleEntry", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        // So do the shared panels that the client keeps in statics.
+        foreach (var t in new[] { typeof(MainStatusPanel), typeof(UIWaitingPanel), typeof(UITipsMessage), typeof(UIBattleTipsMessage), typeof(BattleGameObjectPool) })
+            t.GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static).SetValue(null, null);
+        typeof(GarderobeCommodity).GetField("UsingGarderobeCommodity", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static).SetValue(null, null);
         new GameObject("Main").AddComponent<Client.Main>();
     }
 
