@@ -6,7 +6,8 @@
 // GameAssetBunldeManifest.txt puts in bundle <name>: each entry is named by its Root and read from
 // <data folder>/<Root>; an entry without an Extension is a folder, a key the bundle itself or all of
 // its assets are loaded by, and adds nothing. The data folder is the Data/ that ServerData finds.
-// "/snake/<request>" goes to Backend (HttpBackend.cs), the back-end's login requests.
+// "/snake/<request>" goes to Backend (HttpBackend.cs), the back-end's login requests, but for the
+// player images (postimg, getImg, img/...: HttpImages.cs).
 namespace StubServer
 {
     using System;
