@@ -180,4 +180,39 @@ public class SettingsTipsPingRoomsTests
             Assert.Equal(0, PlayerPrefs.GetInt("BattleTips." + Client.Main.Instance.PrefsManager.LoginUserId + ".Item", 1));
         }
     }
+
+    [Fact]
+    public void ATouristBindsAPhoneThroughTheRegisterButton()
+    {
+        using (var run = new ClientRun())
+        {
+            run.StepUntil(() => ClientRun.Shown<LoginPanel>()).TouristsEvent();
+            var settings = OpenSettings(run, run.StepUntil(() => ClientRun.Shown<MainStatusPanel>()));
+            Assert.True(Client.Main.Instance.PrefsManager.TouristsMode);
+            var registBtn = Child<Button>(settings, "registBtn");
+            Assert.True(registBtn.gameObject.activeSelf);
+
+            settings.RegistEvent();
+            var regist = run.StepUntil(() => ClientRun.Shown<RegistPanel>());
+            const string phone = "13912345678";
+            ClientRun.Type(regist, "inputPhoneNum", phone);
+            regist.GetRegistNum();
+            var code = run.StepUntil(() => run.Backend.SmsCode(phone));
+            ClientRun.Type(regist, "inputPassword", "secret2");
+            ClientRun.Type(regist, "inputPassword1", "secret2");
+
+            // A wrong code is refused: the back-end's status shows, still a tourist.
+            ClientRun.Type(regist, "inputPhoneRstNum", code == "111111" ? "222222" : "111111");
+            regist.RegistEvent();
+            run.StepUntil(() => ClientRun.Shown<UIMessageBox>()).Button_0_Click();
+            Assert.True(Client.Main.Instance.PrefsManager.TouristsMode);
+
+            ClientRun.Type(regist, "inputPhoneRstNum", code);
+            regist.RegistEvent();
+            run.StepUntil(() => ClientRun.Shown<RegistPanel>() == null ? regist : null);
+            Assert.False(Client.Main.Instance.PrefsManager.TouristsMode);
+            Assert.False(registBtn.gameObject.activeSelf);
+            run.StepUntil(() => ClientRun.Shown<UIMessageBox>()).Button_0_Click();
+        }
+    }
 }
