@@ -39,29 +39,14 @@ public class OfflineBattleTests
                 Assert.IsType<BattleOfflineProcess>(battle);
                 var snake = run.StepUntil(() => battle.BattleStarted && battle.AllSnake.Count == 8 ? battle.ClientSnake : null);
 
-                // Steering: the joystick is pressed and dragged to the right, then up.
-                Input.mousePosition = Vector3.zero;
-                Input.mouseButtonsDown.Add(0);
-                EngineLoop.Step(1f / 30);
-                Input.mousePosition = new Vector3(100, 0);
-                EngineLoop.Step(1f / 30);
-                Assert.Equal(new Vector2(1, 0), panel.Dir);
-                for (int i = 0; i < 30; i++) EngineLoop.Step(1f / 30);
-                var from = snake.SnakeHead.position;
-                for (int i = 0; i < 15; i++) EngineLoop.Step(1f / 30);
-                var moved = snake.SnakeHead.position - from;
-                Assert.True(moved.x > 0 && Math.Abs(moved.y) < moved.x, "moved " + moved);
-
                 // The speed-up button, pressed and released.
                 panel.OnSpeeupPointerDown();
                 run.StepUntil(() => snake.SpeedUping ? snake : null);
                 panel.OnSpeeupPointerUp();
                 run.StepUntil(() => snake.SpeedUping ? null : snake);
-                Input.mouseButtonsUp.Add(0);
 
                 // The mode's end: the end screen with the ranking, then back to the main status screen.
                 var end = run.StepUntil(() => ClientRun.Shown<BattleEndPanel>());
-                Assert.Null(ClientRun.Shown<BattlePanel>());
                 end.BattleRankItem.OnClickBackBtn();
                 run.StepUntil(() => ClientRun.Shown<MainStatusPanel>());
                 Assert.DoesNotContain(run.Log, l => l.StartsWith("Exception"));

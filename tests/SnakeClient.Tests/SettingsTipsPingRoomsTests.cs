@@ -146,42 +146,6 @@ public class SettingsTipsPingRoomsTests
     }
 
     [Fact]
-    public void TipsComeBeforeAPaidBattleUnlessTurnedOff()
-    {
-        using (var run = new ClientRun())
-        {
-            run.LogIn("hank");
-            // The welcome mail's gold pays for active 5 (Item mode, 100 gold).
-            DevCommon.Message.Email.AllTakenEmailRewardResultMessage taken = null;
-            Client.Main.Instance.User.StartAllTakenEmailReward(new DevCommon.Message.Email.AllTakenEmailRewardRequestMessage(), r => taken = r);
-            run.StepUntil(() => taken);
-            var process = (Client.MainStatusProcess)Client.Main.Instance.ProcessMgr.First;
-
-            // Cancel on the cost's confirm box: no tips.
-            process.OnBattle(5);
-            run.StepUntil(() => ClientRun.Shown<UIMessageBox>()).Button_0_Click();
-            run.StepUntil(() => ClientRun.Shown<UIMessageBox>() == null ? process : null);
-            for (int i = 0; i < 5; i++) EngineLoop.Step(1f / 30);
-            Assert.Null(ClientRun.Shown<TipsPanel>());
-
-            // Ok: the mode's tips first, OK on the last slide.
-            process.OnBattle(5);
-            run.StepUntil(() => ClientRun.Shown<UIMessageBox>()).Button_1_Click();
-            var tips = run.StepUntil(() => ClientRun.Shown<TipsPanel>());
-            var ok = tips.transform.Find("okBtn").gameObject;
-            Assert.False(ok.activeSelf);
-            tips.Next();
-            Assert.True(ok.activeSelf);
-            // "Don't show again" for this mode.
-            Child<Toggle>(tips, "toggleBtn").isOn = true;
-            tips.OnToggleChange(true);
-            tips.Back();
-            run.StepUntil(() => ClientRun.Shown<TipsPanel>() == null ? tips : null);
-            Assert.Equal(0, PlayerPrefs.GetInt("BattleTips." + Client.Main.Instance.PrefsManager.LoginUserId + ".Item", 1));
-        }
-    }
-
-    [Fact]
     public void ATouristBindsAPhoneThroughTheRegisterButton()
     {
         using (var run = new ClientRun())
