@@ -22,7 +22,8 @@
 //                                the components named are added with those field values (a number
 //                                for an array or list of objects gives that many placeholders), and
 //                                the children named are made (listed before the component; a child
-//                                named after a field, "m_grid" -> "grid", anywhere below, fills it)
+//                                named after a field, "m_grid" -> "grid", anywhere below, fills it);
+//                                "Transform": {"m_LocalPosition": {...}} places the object
 //   other art (Sprite, Texture2D, Material, AudioClip, AudioMixer, Font, Shader...)
 //                                a blank object named after the path; a JSON file fills its fields
 //                                (e.g. an AudioMixer's "groups"); a .png gives its size

@@ -213,10 +213,16 @@ namespace UnityEngine
     {
         private const float FieldOfView = 60f;
 
-        public bool orthographic { get; set; }
-        public float orthographicSize { get; set; } = 5f;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
+        // Serialized, so a prefab's data sets them and Instantiate copies them.
+        [SerializeField] private bool m_Orthographic;
+        [SerializeField] private float m_OrthographicSize = 5f;
+        [SerializeField] private float m_NearClipPlane = 0.3f;
+        [SerializeField] private float m_FarClipPlane = 1000f;
+
+        public bool orthographic { get { return m_Orthographic; } set { m_Orthographic = value; } }
+        public float orthographicSize { get { return m_OrthographicSize; } set { m_OrthographicSize = value; } }
+        public float nearClipPlane { get { return m_NearClipPlane; } set { m_NearClipPlane = value; } }
+        public float farClipPlane { get { return m_FarClipPlane; } set { m_FarClipPlane = value; } }
         public float aspect { get { return Screen.height == 0 ? 1f : (float)Screen.width / Screen.height; } }
 
         /// <summary>The enabled camera tagged "MainCamera"; the scene's "Main Camera" (orthographic) is made when there is none.</summary>

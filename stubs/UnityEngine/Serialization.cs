@@ -245,7 +245,9 @@ namespace UnityEngine
                 var value = p.Value as JObject;
                 if (value == null || p.Name == "children") continue;
                 var ct = AssetFiles.FindComponentType(p.Name);
-                if (ct != null) go.AddComponentInternal(ct, false);
+                // "Transform" places the object: {"Transform": {"m_LocalPosition": {"x": 0, "y": 0, "z": -100}}}.
+                if (ct != null && typeof(Transform).IsAssignableFrom(ct)) FieldSerializer.Populate(value.ToString(), go.transform);
+                else if (ct != null) go.AddComponentInternal(ct, false);
                 else Debug.LogWarning("Prefab " + go.name + ": no component type " + p.Name);
             }
         }

@@ -4,6 +4,7 @@ using DevCommon.Snake.Config.Snake;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -17,6 +18,16 @@ public class OfflineBattleTests
     static BattlingProcess Battle(BattlePanel panel)
     {
         return (BattlingProcess)typeof(BattlePanel).GetField("m_handler", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
+    }
+
+    /// <summary>The unit direction the player's snake moves in over a third of a second of frames.</summary>
+    static Vector2 Heading(BattlingProcess battle, SnakePawn snake)
+    {
+        var sim = ((BattleOfflineProcess)battle).BattleMgr.FindSnakeComponentById(snake.Id);
+        var from = sim.Position;
+        for (int i = 0; i < 10; i++) EngineLoop.Step(1f / 30);
+        var moved = sim.Position - from;
+        return new Vector2(moved.X, moved.Y).normalized;
     }
 
     [Fact]
@@ -38,6 +49,36 @@ public class OfflineBattleTests
                 var battle = Battle(panel);
                 Assert.IsType<BattleOfflineProcess>(battle);
                 var snake = run.StepUntil(() => battle.BattleStarted && battle.AllSnake.Count == 8 ? battle.ClientSnake : null);
+
+                // The player's item of the start is shown on the item button.
+                var itemNum = panel.transform.Find("skillNum").GetComponent<Text>();
+                Assert.True(panel.transform.Find("skillIcon").parent.gameObject.activeSelf);
+                Assert.Equal("1", itemNum.text);
+
+                // Steering: the mouse pressed on the joystick and dragged across the snake's heading;
+                // the snake turns that way (after a respawn too: the panel hands the direction on).
+                var joystick = panel.GetComponentInChildren<UGUIJoystick>();
+                var marker = panel.SmailMapRoot.GetComponentsInChildren<SmailMapFlag>().Single(f => f.m_handler == snake).transform;
+                var markedAt = marker.localPosition;
+                var heading = Vector2.zero;
+                run.StepUntil(() => (heading = Heading(battle, snake)) != Vector2.zero ? snake : null);
+                var across = new Vector2(-heading.y, heading.x);
+                var at = Client.Main.Instance.UIRoot.UICamera.WorldToScreenPoint(joystick.m_frame.position);
+                Input.mousePosition = at;
+                Input.mouseButtonsDown.Add(0);
+                EngineLoop.Step(1f / 30);
+                Input.mousePosition = at + (Vector3)(across * 100);
+                EngineLoop.Step(1f / 30);
+                Assert.True(Vector2.Dot(joystick.Dir, across) > 0.99f, "dir " + joystick.Dir);
+                run.StepUntil(() => Vector2.Dot(Heading(battle, snake), across) > 0.9f ? snake : null);
+                // The minimap's marker of the player follows it.
+                Assert.NotEqual(markedAt, marker.localPosition);
+                Input.mouseButtonsUp.Add(0);
+                EngineLoop.Step(1f / 30);
+                Assert.Equal(Vector2.zero, joystick.Dir);
+
+                // The item button uses the item (pressed again while the snake is down).
+                run.StepUntil(() => { panel.OnUseItemClick(); return itemNum.text == "0" ? itemNum : null; });
 
                 // The speed-up button, pressed and released.
                 panel.OnSpeeupPointerDown();
