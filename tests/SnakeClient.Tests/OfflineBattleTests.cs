@@ -73,18 +73,27 @@ public class OfflineBattleTests
                 run.StepUntil(() => Vector2.Dot(Heading(battle, snake), across) > 0.9f ? snake : null);
                 // The minimap's marker of the player follows it.
                 Assert.NotEqual(markedAt, marker.localPosition);
-                Input.mouseButtonsUp.Add(0);
-                EngineLoop.Step(1f / 30);
-                Assert.Equal(Vector2.zero, joystick.Dir);
 
                 // The item button uses the item (pressed again while the snake is down).
                 run.StepUntil(() => { panel.OnUseItemClick(); return itemNum.text == "0" ? itemNum : null; });
 
-                // The speed-up button, pressed and released.
+                // The player's death: dragged outward with the speed-up button held, the snake dies
+                // (at the map's edge, or on another snake), its marker hides; in this mode it comes
+                // back after DataConfig's RecvTime, the battle going on.
+                var sim = ((BattleOfflineProcess)battle).BattleMgr.FindSnakeComponentById(snake.Id);
+                Input.mousePosition = at + (Vector3)(new Vector2(sim.Position.X, sim.Position.Y).normalized * 100);
                 panel.OnSpeeupPointerDown();
                 run.StepUntil(() => snake.SpeedUping ? snake : null);
+                run.StepUntil(() => snake.IsDead ? snake : null);
+                run.StepUntil(() => marker.gameObject.activeSelf ? null : marker);
+                run.StepUntil(() => snake.IsDead ? null : snake);
+                run.StepUntil(() => marker.gameObject.activeSelf ? marker : null);
+                Assert.NotNull(ClientRun.Shown<BattlePanel>());
                 panel.OnSpeeupPointerUp();
                 run.StepUntil(() => snake.SpeedUping ? null : snake);
+                Input.mouseButtonsUp.Add(0);
+                EngineLoop.Step(1f / 30);
+                Assert.Equal(Vector2.zero, joystick.Dir);
 
                 // The mode's end: the end screen with the ranking, then back to the main status screen.
                 var end = run.StepUntil(() => ClientRun.Shown<BattleEndPanel>());
