@@ -527,17 +527,22 @@ namespace StubServer
                 case OperationCode.UserExchangePointsRank:
                     {
                         // Nothing in the client's code earns exchange points, so every player
-                        // stands at 0 of them and the list is ordered by points.
+                        // stands at 0 of them and the lists are ordered by the points of their
+                        // time (all, this day, week or month; the exchange lists by all points).
                         var q = Read<UserExchangePointsRankRequestMessage>(body);
-                        var ranked = m_players.Values.OrderByDescending(o => o.Entry.Points).ThenBy(o => o.Entry.UserId).ToList();
+                        var time = q.RankType == UserExchangePointsRankRequestMessage.Type.CurrentDay ? UserPointsRankRequestMessage.Type.NowDay
+                            : q.RankType == UserExchangePointsRankRequestMessage.Type.CurrentWeek ? UserPointsRankRequestMessage.Type.NowWeek
+                            : q.RankType == UserExchangePointsRankRequestMessage.Type.CurrentMonth ? UserPointsRankRequestMessage.Type.NowMonth
+                            : UserPointsRankRequestMessage.Type.All;
+                        var ranked = m_players.Values.OrderByDescending(o => Points(o.Entry, time)).ThenBy(o => o.Entry.UserId).ToList();
                         Reply(s, code, new UserExchangePointsRankResultMessage
                         {
                             MessageId = q.MessageId,
                             PointsRankUsers = ranked.Take(50).Select(o => new UserExchangePointsRankResultMessage.PointsRankUser
                             {
-                                UserId = o.Entry.UserId, PlayerName = o.Entry.PlayerName, Level = o.Entry.Level, Sex = o.Entry.Sex, Points = o.Entry.Points,
+                                UserId = o.Entry.UserId, PlayerName = o.Entry.PlayerName, Level = o.Entry.Level, Sex = o.Entry.Sex, Points = Points(o.Entry, time),
                             }).ToList(),
-                            Rank = new UserExchangePointsRankResultMessage.MyRank { Rank = (uint)ranked.IndexOf(p) + 1, Points = e.Points },
+                            Rank = new UserExchangePointsRankResultMessage.MyRank { Rank = (uint)ranked.IndexOf(p) + 1, Points = Points(e, time) },
                         });
                         break;
                     }

@@ -190,4 +190,51 @@ public class ChatRoleInfoRankTests
             }
         }
     }
+    static string[] Row(RankPanelRankingItem row)
+    {
+        return new[] { "m_rank", "m_name", "m_energy" }.Select(f => Field<Text>(row, f).text).ToArray();
+    }
+
+    /// <summary>The rows the rank panel's grid shows, in order, once they are name-ordered as expected.</summary>
+    static RankPanel Rows(RankPanel panel, params string[] names)
+    {
+        var rows = Field<OptimizedGrid>(panel, "m_optimizedGrid").GetComponentsInChildren<RankPanelRankingItem>().Where(r => r.gameObject.activeSelf).Select(r => Field<Text>(r, "m_name").text);
+        return rows.SequenceEqual(names) ? panel : null;
+    }
+
+    [Fact]
+    public void RankListsWithOnesOwnPlace()
+    {
+        using (var run = new ClientRun())
+        {
+            run.Server.Register("carol", "secret");
+            run.Server.Alter("carol", e => { e.PlayerName = "Carol"; e.RefreshPoints(30); e.OwnedPointsDayData.Clear(); });
+            run.Server.Register("dave", "secret");
+            run.Server.Alter("dave", e => { e.PlayerName = "Dave"; e.RefreshPoints(10); });
+            var main = run.LogIn("alice");
+            run.Server.Alter("alice", e => { e.PlayerName = "Alice"; e.RefreshPoints(20); });
+
+            main.OnClickRankBtn();
+            var panel = run.StepUntil(() => ClientRun.Shown<RankPanel>() is RankPanel p ? Rows(p, "Carol", "Alice", "Dave") : null, 5);
+            var mine = Field<RankPanelRankingItem>(panel, "m_myRankingItem");
+            Assert.Equal(new[] { "2", Client.Main.Instance.User.Entry.PlayerName, "20" }, Row(mine));
+
+            // Today's list: Carol's points are all from before today.
+            var today = new GameObject("CurrentDay", typeof(Toggle));
+            today.GetComponent<Toggle>().isOn = true;
+            panel.OnTagClick(today);
+            run.StepUntil(() => Rows(panel, "Alice", "Dave", "Carol"), 5);
+            Assert.Equal("1", Row(mine)[0]);
+
+            DevCommon.Message.User.UserPointsRankResultMessage points = null;
+            Client.Main.Instance.User.StartUserPointsRankRequest(new DevCommon.Message.User.UserPointsRankRequestMessage(), r => points = r);
+            run.StepUntil(() => points, 5);
+            Assert.Equal(new[] { "Carol", "Alice", "Dave" }, points.PointsRankUsers.Select(u => u.PlayerName));
+            Assert.Equal(2u, points.Rank.Rank);
+
+            panel.OnClickCloseBtn();
+            run.StepUntil(() => ClientRun.Shown<RankPanel>() == null ? main : null, 5);
+            Assert.Empty(run.Log.Where(l => l.StartsWith("Exception") || l.StartsWith("Error")));
+        }
+    }
 }
