@@ -169,7 +169,9 @@ class MainStatusPanel : GameUIPanel, ChangeSnakeSkinItem.IHandler
 
     public void ResetPlayerIcon(Texture2D texture)
     {
-        m_playerIcon.GetComponent<IconDownloader>().TextureLoader.Texture = texture;
+        // A player with no image yet has no loader (IconDownloader.Create with no url).
+        var downloader = m_playerIcon.GetComponent<IconDownloader>();
+        if (downloader != null && downloader.TextureLoader != null) downloader.TextureLoader.Texture = texture;
         m_playerIcon.texture = texture;
     }
 

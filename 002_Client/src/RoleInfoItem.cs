@@ -135,7 +135,9 @@ internal class RoleInfoItem : Client.UIItem
     {
         // The downloader's cached texture is replaced too, so it holds the new icon rather than
         // the old one.
-        m_playerIcon.GetComponent<IconDownloader>().TextureLoader.Texture = newImage;
+        // A player with no image yet has no loader (IconDownloader.Create with no url).
+        var downloader = m_playerIcon.GetComponent<IconDownloader>();
+        if (downloader != null && downloader.TextureLoader != null) downloader.TextureLoader.Texture = newImage;
         m_playerIcon.texture = newImage;
     }
 

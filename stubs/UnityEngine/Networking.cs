@@ -45,6 +45,8 @@ namespace UnityEngine
         {
             try
             {
+                // Unity takes "file:////abs/path" (file:/// before an absolute path) as that path; System.Net as a share.
+                if (url.StartsWith("file:", StringComparison.OrdinalIgnoreCase)) url = "file:///" + url.Substring(5).TrimStart('/');
                 var req = WebRequest.Create(url);
                 m_request = req;
                 req.Method = method;

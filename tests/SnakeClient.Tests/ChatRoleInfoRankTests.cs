@@ -237,4 +237,59 @@ public class ChatRoleInfoRankTests
             Assert.Empty(run.Log.Where(l => l.StartsWith("Exception") || l.StartsWith("Error")));
         }
     }
+    /// <summary>A 1x1 PNG, the image the album hands back.</summary>
+    const string Png = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==";
+
+    static object ShowsPng(RawImage image)
+    {
+        var texture = image.texture as Texture2D;
+        return texture != null && Convert.ToBase64String(texture.EncodeToPNG()) == Png ? image : null;
+    }
+
+    [Fact]
+    public void ANewAvatarFromTheAlbumIsSeenByOthers()
+    {
+        using (var run = new ClientRun())
+        {
+            uint bob = 0;
+            run.Server.Register("bob", ClientRun.Password);
+            run.Server.Alter("bob", e => bob = e.UserId);
+            var main = run.LogIn("alice");
+            var alice = Client.Main.Instance.User.Entry.UserId;
+            DevCommon.Message.Follower.YouFollowerResultMessage followed = null;
+            Client.Main.Instance.User.StartYouFollowRequest(new DevCommon.Message.Follower.YouFollowerRequestMessage { FollowerId = bob }, r => followed = r);
+            run.StepUntil(() => followed, 5);
+
+            main.OnPlayerHeadClickEvent();
+            var panel = run.StepUntil(() => ClientRun.Shown<RoleInfoPanel>());
+            var item = panel.RoleInfoItem;
+            run.StepUntil(() => ItemText(item, "m_fansNum").text.Length > 0 ? item : null, 5);
+            item.OnClickChangeIconBtn();
+            // The device's album answers with the picked image.
+            Client.Main.Instance.PickImageCallBack_Base64(Png);
+            run.StepUntil(() => ShowsPng(Field<RawImage>(item, "m_playerIcon")), 5);
+            run.StepUntil(() => ShowsPng(Field<RawImage>(main, "m_playerIcon")), 5);
+
+            // Bob, on another device (no cached images), sees it on his fan's row and in her base info.
+            panel.OnClickBackBtn();
+            run.StepUntil(() => ClientRun.Shown<RoleInfoPanel>() == null ? main : null, 5).SettingEvent();
+            run.StepUntil(() => ClientRun.Shown<SystemSettingsPanel>()).QuitEvent();
+            run.StepUntil(() => ClientRun.Shown<UIMessageBox>()).Button_1_Click();
+            run.StepUntil(() => ClientRun.Shown<LoginPanel>());
+            System.IO.Directory.Delete(Application.persistentDataPath + "/ImageCache", true);
+            run.LogIn("bob").OnPlayerHeadClickEvent();
+            panel = run.StepUntil(() => ClientRun.Shown<RoleInfoPanel>());
+            panel.OnTagClick(new GameObject("Friend"));
+            var friends = run.StepUntil(() => Field<object>(panel.FriendItem, "m_content") != null ? panel.FriendItem : null, 5);
+            var fans = new GameObject("Fenshi", typeof(Toggle));
+            fans.GetComponent<Toggle>().isOn = true;
+            friends.OnTagClick(fans);
+            var fan = run.StepUntil(() => friends.GetComponentsInChildren<FriendDataItem>().FirstOrDefault(f => f.ContentData != null && f.ContentData.UserMessage.UserId == alice), 5);
+            run.StepUntil(() => ShowsPng(Field<RawImage>(fan, "m_icon")), 5);
+            fan.OnClickSee();
+            run.StepUntil(() => Client.Main.Instance.UIRoot.GetComponentsInChildren<RoleInfoPanel>().Select(p => p.RoleInfoItem)
+                .Where(i => i != panel.RoleInfoItem && i.gameObject.activeInHierarchy).Select(i => ShowsPng(Field<RawImage>(i, "m_playerIcon"))).FirstOrDefault(i => i != null), 5);
+            Assert.Empty(run.Log.Where(l => l.StartsWith("Exception") || l.StartsWith("Error")));
+        }
+    }
 }
