@@ -292,4 +292,65 @@ public class ChatRoleInfoRankTests
             Assert.Empty(run.Log.Where(l => l.StartsWith("Exception") || l.StartsWith("Error")));
         }
     }
+    /// <summary>Clicks a tab of the friends list (a Toggle named after the list) as a user does.</summary>
+    static void FriendsTab(FriendItem friends, string name)
+    {
+        var tab = new GameObject(name, typeof(Toggle));
+        tab.GetComponent<Toggle>().isOn = true;
+        friends.OnTagClick(tab);
+    }
+
+    /// <summary>The message box shown with its text, closed with its Ok button.</summary>
+    static string Message(ClientRun run)
+    {
+        var box = run.StepUntil(() => ClientRun.Shown<UIMessageBox>(), 5);
+        var text = Field<TaggedText>(box, "m_message").text;
+        box.Button_0_Click();
+        run.StepUntil(() => ClientRun.Shown<UIMessageBox>() == null ? box : null, 5);
+        return text;
+    }
+
+    [Fact]
+    public void FollowBackSearchAndCancelFromTheFriendsList()
+    {
+        using (var run = new ClientRun())
+        {
+            run.Server.Register("carol", "secret");
+            run.Server.Alter("carol", e => e.PlayerName = "Carol");
+            var main = run.LogIn("alice");
+            using (var bob = new Peer(run, "bob"))
+            {
+                var alice = Client.Main.Instance.User.Entry;
+                DevCommon.Message.Follower.YouFollowerResultMessage followed = null;
+                bob.User.StartYouFollowRequest(new DevCommon.Message.Follower.YouFollowerRequestMessage { FollowerId = alice.UserId }, r => followed = r);
+                bob.Pump(run, () => followed != null);
+
+                main.OnPlayerHeadClickEvent();
+                var panel = run.StepUntil(() => ClientRun.Shown<RoleInfoPanel>());
+                panel.OnTagClick(new GameObject("Friend"));
+                var friends = run.StepUntil(() => Field<object>(panel.FriendItem, "m_content") != null ? panel.FriendItem : null, 5);
+                FriendsTab(friends, "Fenshi");
+                var fan = run.StepUntil(() => friends.GetComponentsInChildren<FriendDataItem>().FirstOrDefault(f => f.ContentData != null && f.ContentData.UserMessage.UserId == bob.User.Entry.UserId), 5);
+                fan.OnClickFollow();
+                Assert.Equal("已关注" + bob.User.Entry.PlayerName, Message(run));
+                Assert.True(fan.ContentData.Friend);
+
+                Field<InputField>(friends, "m_search").text = "Carol";
+                friends.OnSearchClick();
+                Assert.Equal("已关注Carol", Message(run));
+                uint[] follows = null, friendIds = null;
+                run.Server.Alter("alice", e => { follows = e.OwnedScData.FollowerDatas.ToArray(); friendIds = e.OwnedScData.FriendDatas.ToArray(); });
+                Assert.Equal(2, follows.Length);
+                Assert.Equal(new[] { bob.User.Entry.UserId }, friendIds);
+
+                FriendsTab(friends, "Guanzhu");
+                var carol = run.StepUntil(() => friends.GetComponentsInChildren<FriendDataItem>().FirstOrDefault(f => f.ContentData != null && f.ContentData.UserMessage.UserName == "Carol"), 5);
+                carol.OnClickUnFollow();
+                Assert.Equal("已取消关注Carol", Message(run));
+                run.Server.Alter("alice", e => follows = e.OwnedScData.FollowerDatas.ToArray());
+                Assert.Equal(new[] { bob.User.Entry.UserId }, follows);
+                run.Server.Alter("carol", e => Assert.Equal(0u, e.OwnedScData.FanCount));
+            }
+        }
+    }
 }
