@@ -190,6 +190,7 @@ public class ChatRoleInfoRankTests
             }
         }
     }
+
     static string[] Row(RankPanelRankingItem row)
     {
         return new[] { "m_rank", "m_name", "m_energy" }.Select(f => Field<Text>(row, f).text).ToArray();
@@ -237,6 +238,7 @@ public class ChatRoleInfoRankTests
             Assert.Empty(run.Log.Where(l => l.StartsWith("Exception") || l.StartsWith("Error")));
         }
     }
+
     /// <summary>A 1x1 PNG, the image the album hands back.</summary>
     const string Png = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==";
 
@@ -292,6 +294,7 @@ public class ChatRoleInfoRankTests
             Assert.Empty(run.Log.Where(l => l.StartsWith("Exception") || l.StartsWith("Error")));
         }
     }
+
     /// <summary>Clicks a tab of the friends list (a Toggle named after the list) as a user does.</summary>
     static void FriendsTab(FriendItem friends, string name)
     {
