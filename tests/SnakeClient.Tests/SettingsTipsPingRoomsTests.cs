@@ -146,6 +146,51 @@ public class SettingsTipsPingRoomsTests
     }
 
     [Fact]
+    public void TipsComeBeforeAPaidBattleUnlessTurnedOff()
+    {
+        using (var run = new ClientRun())
+        {
+            var main = run.LogIn("hank");
+            // The welcome mail's gold, taken on the mail screen, pays for active 5 (Item mode, 100 gold).
+            main.OnClickMailBtn();
+            var mail = run.StepUntil(() => ClientRun.Shown<MailPanel>());
+            mail.OnClickOneKeyGet();
+            run.StepUntil(() => Client.Main.Instance.User.Entry.GoldAmount > 0 ? mail : null);
+            mail.OnClickClose();
+            run.StepUntil(() => ClientRun.Shown<MailPanel>() == null ? main : null);
+
+            // Cancel on the cost's confirm box: no tips.
+            main.OnGameModeSelectClickEvent(5);
+            run.StepUntil(() => ClientRun.Shown<UIMessageBox>()).Button_0_Click();
+            run.StepUntil(() => ClientRun.Shown<UIMessageBox>() == null ? main : null);
+            for (int i = 0; i < 5; i++) EngineLoop.Step(1f / 30);
+            Assert.Null(ClientRun.Shown<TipsPanel>());
+
+            // Ok: the mode's tips first, OK on the last slide.
+            main.OnGameModeSelectClickEvent(5);
+            run.StepUntil(() => ClientRun.Shown<UIMessageBox>()).Button_1_Click();
+            var tips = run.StepUntil(() => ClientRun.Shown<TipsPanel>());
+            var ok = tips.transform.Find("okBtn").gameObject;
+            Assert.False(ok.activeSelf);
+            tips.Next();
+            Assert.True(ok.activeSelf);
+            // "Don't show again" for this mode.
+            Child<Toggle>(tips, "toggleBtn").isOn = true;
+            tips.OnToggleChange(true);
+            tips.Back();
+            // Closing the tips goes on to the battle; quit it.
+            run.StepUntil(() => ClientRun.Shown<BattlePanel>(), 20).OnQuitButtonClick();
+            run.StepUntil(() => ClientRun.Shown<MainStatusPanel>(), 20);
+            Assert.Null(ClientRun.Shown<TipsPanel>());
+
+            // Turned off: Ok on the cost goes straight to the battle.
+            main.OnGameModeSelectClickEvent(5);
+            run.StepUntil(() => ClientRun.Shown<UIMessageBox>()).Button_1_Click();
+            run.StepUntil(() => { Assert.Null(ClientRun.Shown<TipsPanel>()); return ClientRun.Shown<BattlePanel>(); }, 20);
+        }
+    }
+
+    [Fact]
     public void ATouristBindsAPhoneThroughTheRegisterButton()
     {
         using (var run = new ClientRun())
