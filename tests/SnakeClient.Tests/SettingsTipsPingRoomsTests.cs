@@ -142,6 +142,10 @@ public class SettingsTipsPingRoomsTests
             var ping = Child<Text>(battle, "pingNum");
             run.StepUntil(() => ping.text.EndsWith("ms") ? ping : null);
             Assert.True(Client.Main.Instance.User.PingLogic.NetDelayTime < 100);
+            // The battle camera's ping graph samples the same delay.
+            var view = UnityEngine.Object.FindObjectOfType<PingLineView>();
+            var sample = typeof(PingLineView).GetField("m_pingStr", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            Assert.True(uint.Parse(run.StepUntil(() => (string)sample.GetValue(view))) < 100);
         }
     }
 
