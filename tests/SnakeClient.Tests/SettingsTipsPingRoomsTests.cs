@@ -159,7 +159,10 @@ public class SettingsTipsPingRoomsTests
             main.OnClickMailBtn();
             var mail = run.StepUntil(() => ClientRun.Shown<MailPanel>());
             mail.OnClickOneKeyGet();
+            // The wait spinner shows until the server answers.
+            Assert.NotNull(ClientRun.Shown<UIWaitingPanel>());
             run.StepUntil(() => Client.Main.Instance.User.Entry.GoldAmount > 0 ? mail : null);
+            Assert.Null(ClientRun.Shown<UIWaitingPanel>());
             mail.OnClickClose();
             run.StepUntil(() => ClientRun.Shown<MailPanel>() == null ? main : null);
 
@@ -192,6 +195,28 @@ public class SettingsTipsPingRoomsTests
             run.StepUntil(() => ClientRun.Shown<UIMessageBox>()).Button_1_Click();
             run.StepUntil(() => { Assert.Null(ClientRun.Shown<TipsPanel>()); return ClientRun.Shown<BattlePanel>(); }, 20);
         }
+    }
+
+    [Fact]
+    public void AnOlderPackageAsksForTheUpdateFirst()
+    {
+        // The resource server names a newer package than this one.
+        var data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "snake-res-" + Guid.NewGuid().ToString("N"));
+        System.IO.Directory.CreateDirectory(System.IO.Path.Combine(data, "ResServer", "Android", "apk"));
+        System.IO.File.WriteAllText(System.IO.Path.Combine(data, "ResServer", "Android", "apk", "apkVer.txt"), "9.99");
+        try
+        {
+            using (var run = new ClientRun(data))
+            {
+                var box = run.StepUntil(() => ClientRun.Shown<UIUpdateMessageBox>());
+                Assert.Contains("下载更新包", box.GetComponentsInChildren<Text>().Select(t => t.text));
+                Assert.Null(ClientRun.Shown<LoginPanel>());
+                // The download button asks the platform about the network first.
+                box.Button_1_Click();
+                run.StepUntil(() => run.Log.FirstOrDefault(l => l.Contains("CheckNetWorkSetting")));
+            }
+        }
+        finally { System.IO.Directory.Delete(data, true); }
     }
 
     [Fact]
