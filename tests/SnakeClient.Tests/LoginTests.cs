@@ -93,6 +93,14 @@ public class LoginTests
             run.StepUntil(() => ClientRun.Shown<UIChangeInfoBox>() == null ? main : null);
             Assert.Equal("Snaker", Text(main, "palyerText"));
             Assert.Equal("Snaker", Main.Instance.User.Entry.PlayerName);
+
+            // After the first change, the role info's change-name opens the name-and-sex box again.
+            main.OnPlayerHeadClickEvent();
+            run.StepUntil(() => ClientRun.Shown<RoleInfoPanel>()).RoleInfoItem.OnClickChangeNameBtn();
+            box = run.StepUntil(() => ClientRun.Shown<UIChangeInfoBox>());
+            Assert.Equal("Snaker", box.transform.Find("input").GetComponent<InputField>().text);
+            box.Button_0_Click();
+            run.StepUntil(() => ClientRun.Shown<UIChangeInfoBox>() == null ? main : null);
         }
     }
 
