@@ -196,7 +196,9 @@ public class LoginTests
             Assert.Equal(entry.Progress, main.transform.Find("playerExp").GetComponent<Slider>().value);
             // No avatar uploaded: the back-end's getImg has no url, and IconDownloader shows the default icon.
             var icon = main.transform.Find("playerIcon").GetComponent<RawImage>();
+            // The panel's own request may already be answered in the login's last frame: ask again, as the panel's Reset does.
             icon.texture = new Texture2D(2, 2);
+            IconDownloader.Create(icon, entry.UserId, "avatar");
             run.StepUntil(() => icon.texture == null || icon.texture.width != 2 ? icon : null);
             Assert.Equal(Resources.Load<Texture>("UI/Image/DefaultIcon/mainPlayerPhoto"), icon.texture);
 
