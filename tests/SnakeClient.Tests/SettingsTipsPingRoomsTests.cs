@@ -177,6 +177,9 @@ public class SettingsTipsPingRoomsTests
             main.OnGameModeSelectClickEvent(5);
             run.StepUntil(() => ClientRun.Shown<UIMessageBox>()).Button_1_Click();
             var tips = run.StepUntil(() => ClientRun.Shown<TipsPanel>());
+            // Item mode's two slides, each with its image.
+            var slides = tips.transform.Find("tipsImages").GetComponentsInChildren<Image>();
+            Assert.Equal(new[] { "Item0", "Item1" }, slides.Select(i => i.overrideSprite == null ? null : i.overrideSprite.name));
             var ok = tips.transform.Find("okBtn").gameObject;
             Assert.False(ok.activeSelf);
             tips.Next();
