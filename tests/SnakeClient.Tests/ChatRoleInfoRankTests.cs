@@ -190,4 +190,170 @@ public class ChatRoleInfoRankTests
             }
         }
     }
+
+    static string[] Row(RankPanelRankingItem row)
+    {
+        return new[] { "m_rank", "m_name", "m_energy" }.Select(f => Field<Text>(row, f).text).ToArray();
+    }
+
+    /// <summary>The rows the rank panel's grid shows, in order, once they are name-ordered as expected.</summary>
+    static RankPanel Rows(RankPanel panel, params string[] names)
+    {
+        var rows = Field<OptimizedGrid>(panel, "m_optimizedGrid").GetComponentsInChildren<RankPanelRankingItem>().Where(r => r.gameObject.activeSelf).Select(r => Field<Text>(r, "m_name").text);
+        return rows.SequenceEqual(names) ? panel : null;
+    }
+
+    [Fact]
+    public void RankListsWithOnesOwnPlace()
+    {
+        using (var run = new ClientRun())
+        {
+            run.Server.Register("carol", "secret");
+            run.Server.Alter("carol", e => { e.PlayerName = "Carol"; e.RefreshPoints(30); e.OwnedPointsDayData.Clear(); });
+            run.Server.Register("dave", "secret");
+            run.Server.Alter("dave", e => { e.PlayerName = "Dave"; e.RefreshPoints(10); });
+            var main = run.LogIn("alice");
+            run.Server.Alter("alice", e => { e.PlayerName = "Alice"; e.RefreshPoints(20); });
+
+            main.OnClickRankBtn();
+            var panel = run.StepUntil(() => ClientRun.Shown<RankPanel>() is RankPanel p ? Rows(p, "Carol", "Alice", "Dave") : null, 5);
+            var mine = Field<RankPanelRankingItem>(panel, "m_myRankingItem");
+            Assert.Equal(new[] { "2", Client.Main.Instance.User.Entry.PlayerName, "20" }, Row(mine));
+
+            // Today's list: Carol's points are all from before today.
+            var today = new GameObject("CurrentDay", typeof(Toggle));
+            today.GetComponent<Toggle>().isOn = true;
+            panel.OnTagClick(today);
+            run.StepUntil(() => Rows(panel, "Alice", "Dave", "Carol"), 5);
+            Assert.Equal("1", Row(mine)[0]);
+
+            DevCommon.Message.User.UserPointsRankResultMessage points = null;
+            Client.Main.Instance.User.StartUserPointsRankRequest(new DevCommon.Message.User.UserPointsRankRequestMessage(), r => points = r);
+            run.StepUntil(() => points, 5);
+            Assert.Equal(new[] { "Carol", "Alice", "Dave" }, points.PointsRankUsers.Select(u => u.PlayerName));
+            Assert.Equal(2u, points.Rank.Rank);
+
+            panel.OnClickCloseBtn();
+            run.StepUntil(() => ClientRun.Shown<RankPanel>() == null ? main : null, 5);
+            Assert.Empty(run.Log.Where(l => l.StartsWith("Exception") || l.StartsWith("Error")));
+        }
+    }
+
+    /// <summary>A 1x1 PNG, the image the album hands back.</summary>
+    const string Png = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==";
+
+    static object ShowsPng(RawImage image)
+    {
+        var texture = image.texture as Texture2D;
+        return texture != null && Convert.ToBase64String(texture.EncodeToPNG()) == Png ? image : null;
+    }
+
+    [Fact]
+    public void ANewAvatarFromTheAlbumIsSeenByOthers()
+    {
+        using (var run = new ClientRun())
+        {
+            uint bob = 0;
+            run.Server.Register("bob", ClientRun.Password);
+            run.Server.Alter("bob", e => bob = e.UserId);
+            var main = run.LogIn("alice");
+            var alice = Client.Main.Instance.User.Entry.UserId;
+            DevCommon.Message.Follower.YouFollowerResultMessage followed = null;
+            Client.Main.Instance.User.StartYouFollowRequest(new DevCommon.Message.Follower.YouFollowerRequestMessage { FollowerId = bob }, r => followed = r);
+            run.StepUntil(() => followed, 5);
+
+            main.OnPlayerHeadClickEvent();
+            var panel = run.StepUntil(() => ClientRun.Shown<RoleInfoPanel>());
+            var item = panel.RoleInfoItem;
+            run.StepUntil(() => ItemText(item, "m_fansNum").text.Length > 0 ? item : null, 5);
+            item.OnClickChangeIconBtn();
+            // The device's album answers with the picked image.
+            Client.Main.Instance.PickImageCallBack_Base64(Png);
+            run.StepUntil(() => ShowsPng(Field<RawImage>(item, "m_playerIcon")), 5);
+            run.StepUntil(() => ShowsPng(Field<RawImage>(main, "m_playerIcon")), 5);
+
+            // Bob, on another device (no cached images), sees it on his fan's row and in her base info.
+            panel.OnClickBackBtn();
+            run.StepUntil(() => ClientRun.Shown<RoleInfoPanel>() == null ? main : null, 5).SettingEvent();
+            run.StepUntil(() => ClientRun.Shown<SystemSettingsPanel>()).QuitEvent();
+            run.StepUntil(() => ClientRun.Shown<UIMessageBox>()).Button_1_Click();
+            run.StepUntil(() => ClientRun.Shown<LoginPanel>());
+            System.IO.Directory.Delete(Application.persistentDataPath + "/ImageCache", true);
+            run.LogIn("bob").OnPlayerHeadClickEvent();
+            panel = run.StepUntil(() => ClientRun.Shown<RoleInfoPanel>());
+            panel.OnTagClick(new GameObject("Friend"));
+            var friends = run.StepUntil(() => Field<object>(panel.FriendItem, "m_content") != null ? panel.FriendItem : null, 5);
+            var fans = new GameObject("Fenshi", typeof(Toggle));
+            fans.GetComponent<Toggle>().isOn = true;
+            friends.OnTagClick(fans);
+            var fan = run.StepUntil(() => friends.GetComponentsInChildren<FriendDataItem>().FirstOrDefault(f => f.ContentData != null && f.ContentData.UserMessage.UserId == alice), 5);
+            run.StepUntil(() => ShowsPng(Field<RawImage>(fan, "m_icon")), 5);
+            fan.OnClickSee();
+            run.StepUntil(() => Client.Main.Instance.UIRoot.GetComponentsInChildren<RoleInfoPanel>().Select(p => p.RoleInfoItem)
+                .Where(i => i != panel.RoleInfoItem && i.gameObject.activeInHierarchy).Select(i => ShowsPng(Field<RawImage>(i, "m_playerIcon"))).FirstOrDefault(i => i != null), 5);
+            Assert.Empty(run.Log.Where(l => l.StartsWith("Exception") || l.StartsWith("Error")));
+        }
+    }
+
+    /// <summary>Clicks a tab of the friends list (a Toggle named after the list) as a user does.</summary>
+    static void FriendsTab(FriendItem friends, string name)
+    {
+        var tab = new GameObject(name, typeof(Toggle));
+        tab.GetComponent<Toggle>().isOn = true;
+        friends.OnTagClick(tab);
+    }
+
+    /// <summary>The message box shown with its text, closed with its Ok button.</summary>
+    static string Message(ClientRun run)
+    {
+        var box = run.StepUntil(() => ClientRun.Shown<UIMessageBox>(), 5);
+        var text = Field<TaggedText>(box, "m_message").text;
+        box.Button_0_Click();
+        run.StepUntil(() => ClientRun.Shown<UIMessageBox>() == null ? box : null, 5);
+        return text;
+    }
+
+    [Fact]
+    public void FollowBackSearchAndCancelFromTheFriendsList()
+    {
+        using (var run = new ClientRun())
+        {
+            run.Server.Register("carol", "secret");
+            run.Server.Alter("carol", e => e.PlayerName = "Carol");
+            var main = run.LogIn("alice");
+            using (var bob = new Peer(run, "bob"))
+            {
+                var alice = Client.Main.Instance.User.Entry;
+                DevCommon.Message.Follower.YouFollowerResultMessage followed = null;
+                bob.User.StartYouFollowRequest(new DevCommon.Message.Follower.YouFollowerRequestMessage { FollowerId = alice.UserId }, r => followed = r);
+                bob.Pump(run, () => followed != null);
+
+                main.OnPlayerHeadClickEvent();
+                var panel = run.StepUntil(() => ClientRun.Shown<RoleInfoPanel>());
+                panel.OnTagClick(new GameObject("Friend"));
+                var friends = run.StepUntil(() => Field<object>(panel.FriendItem, "m_content") != null ? panel.FriendItem : null, 5);
+                FriendsTab(friends, "Fenshi");
+                var fan = run.StepUntil(() => friends.GetComponentsInChildren<FriendDataItem>().FirstOrDefault(f => f.ContentData != null && f.ContentData.UserMessage.UserId == bob.User.Entry.UserId), 5);
+                fan.OnClickFollow();
+                Assert.Equal("已关注" + bob.User.Entry.PlayerName, Message(run));
+                Assert.True(fan.ContentData.Friend);
+
+                Field<InputField>(friends, "m_search").text = "Carol";
+                friends.OnSearchClick();
+                Assert.Equal("已关注Carol", Message(run));
+                uint[] follows = null, friendIds = null;
+                run.Server.Alter("alice", e => { follows = e.OwnedScData.FollowerDatas.ToArray(); friendIds = e.OwnedScData.FriendDatas.ToArray(); });
+                Assert.Equal(2, follows.Length);
+                Assert.Equal(new[] { bob.User.Entry.UserId }, friendIds);
+
+                FriendsTab(friends, "Guanzhu");
+                var carol = run.StepUntil(() => friends.GetComponentsInChildren<FriendDataItem>().FirstOrDefault(f => f.ContentData != null && f.ContentData.UserMessage.UserName == "Carol"), 5);
+                carol.OnClickUnFollow();
+                Assert.Equal("已取消关注Carol", Message(run));
+                run.Server.Alter("alice", e => follows = e.OwnedScData.FollowerDatas.ToArray());
+                Assert.Equal(new[] { bob.User.Entry.UserId }, follows);
+                run.Server.Alter("carol", e => Assert.Equal(0u, e.OwnedScData.FanCount));
+            }
+        }
+    }
 }
