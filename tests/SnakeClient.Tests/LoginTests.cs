@@ -93,6 +93,14 @@ public class LoginTests
             run.StepUntil(() => ClientRun.Shown<UIChangeInfoBox>() == null ? main : null);
             Assert.Equal("Snaker", Text(main, "palyerText"));
             Assert.Equal("Snaker", Main.Instance.User.Entry.PlayerName);
+
+            // After the first change, the role info's change-name opens the name-and-sex box again.
+            main.OnPlayerHeadClickEvent();
+            run.StepUntil(() => ClientRun.Shown<RoleInfoPanel>()).RoleInfoItem.OnClickChangeNameBtn();
+            box = run.StepUntil(() => ClientRun.Shown<UIChangeInfoBox>());
+            Assert.Equal("Snaker", box.transform.Find("input").GetComponent<InputField>().text);
+            box.Button_0_Click();
+            run.StepUntil(() => ClientRun.Shown<UIChangeInfoBox>() == null ? main : null);
         }
     }
 
@@ -188,7 +196,9 @@ public class LoginTests
             Assert.Equal(entry.Progress, main.transform.Find("playerExp").GetComponent<Slider>().value);
             // No avatar uploaded: the back-end's getImg has no url, and IconDownloader shows the default icon.
             var icon = main.transform.Find("playerIcon").GetComponent<RawImage>();
+            // The panel's own request may already be answered in the login's last frame: ask again, as the panel's Reset does.
             icon.texture = new Texture2D(2, 2);
+            IconDownloader.Create(icon, entry.UserId, "avatar");
             run.StepUntil(() => icon.texture == null || icon.texture.width != 2 ? icon : null);
             Assert.Equal(Resources.Load<Texture>("UI/Image/DefaultIcon/mainPlayerPhoto"), icon.texture);
 

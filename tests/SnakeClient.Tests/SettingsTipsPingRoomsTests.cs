@@ -142,7 +142,84 @@ public class SettingsTipsPingRoomsTests
             var ping = Child<Text>(battle, "pingNum");
             run.StepUntil(() => ping.text.EndsWith("ms") ? ping : null);
             Assert.True(Client.Main.Instance.User.PingLogic.NetDelayTime < 100);
+            // The battle camera's ping graph samples the same delay.
+            var view = UnityEngine.Object.FindObjectOfType<PingLineView>();
+            var sample = typeof(PingLineView).GetField("m_pingStr", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            Assert.True(uint.Parse(run.StepUntil(() => (string)sample.GetValue(view))) < 100);
         }
+    }
+
+    [Fact]
+    public void TipsComeBeforeAPaidBattleUnlessTurnedOff()
+    {
+        using (var run = new ClientRun())
+        {
+            var main = run.LogIn("hank");
+            // The welcome mail's gold, taken on the mail screen, pays for active 5 (Item mode, 100 gold).
+            main.OnClickMailBtn();
+            var mail = run.StepUntil(() => ClientRun.Shown<MailPanel>());
+            mail.OnClickOneKeyGet();
+            // The wait spinner shows until the server answers.
+            Assert.NotNull(ClientRun.Shown<UIWaitingPanel>());
+            run.StepUntil(() => Client.Main.Instance.User.Entry.GoldAmount > 0 ? mail : null);
+            Assert.Null(ClientRun.Shown<UIWaitingPanel>());
+            mail.OnClickClose();
+            run.StepUntil(() => ClientRun.Shown<MailPanel>() == null ? main : null);
+
+            // Cancel on the cost's confirm box: no tips.
+            main.OnGameModeSelectClickEvent(5);
+            run.StepUntil(() => ClientRun.Shown<UIMessageBox>()).Button_0_Click();
+            run.StepUntil(() => ClientRun.Shown<UIMessageBox>() == null ? main : null);
+            for (int i = 0; i < 5; i++) EngineLoop.Step(1f / 30);
+            Assert.Null(ClientRun.Shown<TipsPanel>());
+
+            // Ok: the mode's tips first, OK on the last slide.
+            main.OnGameModeSelectClickEvent(5);
+            run.StepUntil(() => ClientRun.Shown<UIMessageBox>()).Button_1_Click();
+            var tips = run.StepUntil(() => ClientRun.Shown<TipsPanel>());
+            // Item mode's two slides, each with its image.
+            var slides = tips.transform.Find("tipsImages").GetComponentsInChildren<Image>();
+            Assert.Equal(new[] { "Item0", "Item1" }, slides.Select(i => i.overrideSprite == null ? null : i.overrideSprite.name));
+            var ok = tips.transform.Find("okBtn").gameObject;
+            Assert.False(ok.activeSelf);
+            tips.Next();
+            Assert.True(ok.activeSelf);
+            // "Don't show again" for this mode.
+            Child<Toggle>(tips, "toggleBtn").isOn = true;
+            tips.OnToggleChange(true);
+            tips.Back();
+            // Closing the tips goes on to the battle; quit it.
+            run.StepUntil(() => ClientRun.Shown<BattlePanel>(), 20).OnQuitButtonClick();
+            run.StepUntil(() => ClientRun.Shown<MainStatusPanel>(), 20);
+            Assert.Null(ClientRun.Shown<TipsPanel>());
+
+            // Turned off: Ok on the cost goes straight to the battle.
+            main.OnGameModeSelectClickEvent(5);
+            run.StepUntil(() => ClientRun.Shown<UIMessageBox>()).Button_1_Click();
+            run.StepUntil(() => { Assert.Null(ClientRun.Shown<TipsPanel>()); return ClientRun.Shown<BattlePanel>(); }, 20);
+        }
+    }
+
+    [Fact]
+    public void AnOlderPackageAsksForTheUpdateFirst()
+    {
+        // The resource server names a newer package than this one.
+        var data = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "snake-res-" + Guid.NewGuid().ToString("N"));
+        System.IO.Directory.CreateDirectory(System.IO.Path.Combine(data, "ResServer", "Android", "apk"));
+        System.IO.File.WriteAllText(System.IO.Path.Combine(data, "ResServer", "Android", "apk", "apkVer.txt"), "9.99");
+        try
+        {
+            using (var run = new ClientRun(data))
+            {
+                var box = run.StepUntil(() => ClientRun.Shown<UIUpdateMessageBox>());
+                Assert.Contains("下载更新包", box.GetComponentsInChildren<Text>().Select(t => t.text));
+                Assert.Null(ClientRun.Shown<LoginPanel>());
+                // The download button asks the platform about the network first.
+                box.Button_1_Click();
+                run.StepUntil(() => run.Log.FirstOrDefault(l => l.Contains("CheckNetWorkSetting")));
+            }
+        }
+        finally { System.IO.Directory.Delete(data, true); }
     }
 
     [Fact]
