@@ -258,14 +258,13 @@ public class ChatRoleInfoRankTests
             run.Server.Alter("bob", e => bob = e.UserId);
             var main = run.LogIn("alice");
             var alice = Client.Main.Instance.User.Entry.UserId;
-            DevCommon.Message.Follower.YouFollowerResultMessage followed = null;
-            Client.Main.Instance.User.StartYouFollowRequest(new DevCommon.Message.Follower.YouFollowerRequestMessage { FollowerId = bob }, r => followed = r);
-            run.StepUntil(() => followed, 5);
-
             main.OnPlayerHeadClickEvent();
             var panel = run.StepUntil(() => ClientRun.Shown<RoleInfoPanel>());
             var item = panel.RoleInfoItem;
             run.StepUntil(() => ItemText(item, "m_fansNum").text.Length > 0 ? item : null, 5);
+            // The icons' image lookups have answered (the downloader comes with the answer).
+            run.StepUntil(() => Field<RawImage>(item, "m_playerIcon").GetComponent<IconDownloader>(), 5);
+            run.StepUntil(() => Field<RawImage>(main, "m_playerIcon").GetComponent<IconDownloader>(), 5);
             item.OnClickChangeIconBtn();
             // The device's album answers with the picked image.
             Client.Main.Instance.PickImageCallBack_Base64(Png);
@@ -274,7 +273,12 @@ public class ChatRoleInfoRankTests
 
             // Bob, on another device (no cached images), sees it on his fan's row and in her base info.
             panel.OnClickBackBtn();
-            run.StepUntil(() => ClientRun.Shown<RoleInfoPanel>() == null ? main : null, 5).SettingEvent();
+            run.StepUntil(() => ClientRun.Shown<RoleInfoPanel>() == null ? main : null, 5);
+            // Followed only now: the friends list's icon lookups would answer after the panel is gone.
+            DevCommon.Message.Follower.YouFollowerResultMessage followed = null;
+            Client.Main.Instance.User.StartYouFollowRequest(new DevCommon.Message.Follower.YouFollowerRequestMessage { FollowerId = bob }, r => followed = r);
+            run.StepUntil(() => followed, 5);
+            main.SettingEvent();
             run.StepUntil(() => ClientRun.Shown<SystemSettingsPanel>()).QuitEvent();
             run.StepUntil(() => ClientRun.Shown<UIMessageBox>()).Button_1_Click();
             run.StepUntil(() => ClientRun.Shown<LoginPanel>());
