@@ -262,9 +262,7 @@ public class ChatRoleInfoRankTests
             var panel = run.StepUntil(() => ClientRun.Shown<RoleInfoPanel>());
             var item = panel.RoleInfoItem;
             run.StepUntil(() => ItemText(item, "m_fansNum").text.Length > 0 ? item : null, 5);
-            // The icons' image lookups have answered (the downloader comes with the answer).
-            run.StepUntil(() => Field<RawImage>(item, "m_playerIcon").GetComponent<IconDownloader>(), 5);
-            run.StepUntil(() => Field<RawImage>(main, "m_playerIcon").GetComponent<IconDownloader>(), 5);
+            run.StepUntil(ImageLookupsAnswered, 5);
             item.OnClickChangeIconBtn();
             // The device's album answers with the picked image.
             Client.Main.Instance.PickImageCallBack_Base64(Png);
@@ -274,10 +272,10 @@ public class ChatRoleInfoRankTests
             // Bob, on another device (no cached images), sees it on his fan's row and in her base info.
             panel.OnClickBackBtn();
             run.StepUntil(() => ClientRun.Shown<RoleInfoPanel>() == null ? main : null, 5);
-            // Followed only now: the friends list's icon lookups would answer after the panel is gone.
             DevCommon.Message.Follower.YouFollowerResultMessage followed = null;
             Client.Main.Instance.User.StartYouFollowRequest(new DevCommon.Message.Follower.YouFollowerRequestMessage { FollowerId = bob }, r => followed = r);
             run.StepUntil(() => followed, 5);
+            run.StepUntil(ImageLookupsAnswered, 5);
             main.SettingEvent();
             run.StepUntil(() => ClientRun.Shown<SystemSettingsPanel>()).QuitEvent();
             run.StepUntil(() => ClientRun.Shown<UIMessageBox>()).Button_1_Click();
@@ -297,6 +295,18 @@ public class ChatRoleInfoRankTests
                 .Where(i => i != panel.RoleInfoItem && i.gameObject.activeInHierarchy).Select(i => ShowsPng(Field<RawImage>(i, "m_playerIcon"))).FirstOrDefault(i => i != null), 5);
             Assert.Empty(run.Log.Where(l => l.StartsWith("Exception") || l.StartsWith("Error")));
         }
+    }
+
+    /// <summary>
+    /// No image lookup (HttpClient's getImg request) waits for its answer any more: one answered
+    /// after its panel is gone would set an icon on a destroyed object.
+    /// </summary>
+    static object ImageLookupsAnswered()
+    {
+        var running = (System.Collections.IList)typeof(Coroutine).Assembly.GetType("UnityEngine.CoroutineScheduler")
+            .GetField("s_running", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        var routine = typeof(Coroutine).GetField("m_routine", BindingFlags.NonPublic | BindingFlags.Instance);
+        return running.Cast<object>().Any(c => routine.GetValue(c).GetType().Name.Contains("GetPicPathRequest")) ? null : running;
     }
 
     /// <summary>Clicks a tab of the friends list (a Toggle named after the list) as a user does.</summary>
