@@ -54,11 +54,7 @@ public class BattleSimulationTests
         {
             SnakeComponent a = arena.Snakes[0], b = arena.Snakes[1];
             // The target runs off, then comes straight at the shooter; it fires at 12 units, head-on.
-            var away = b.Position - a.Position;
-            away.Normalize();
-            away = b.Position + away * 30;
-            arena.Steer(b, () => away);
-            arena.StepUntil(() => FVector2.Distance(a.Position, b.Position) >= 14, 5000);
+            arena.RunOff(b, a, 14, 5000);
             arena.Steer(b, () => a.Position);
             arena.StepUntil(() => FVector2.Distance(a.Position, b.Position) <= 12, 10000);
             arena.Battle.UseItem(a.Id);
@@ -210,11 +206,7 @@ public class BattleSimulationTests
             var survival = (SurvivalGameModeTemplate)arena.Battle.GameModeTemplate;
             SnakeComponent a = arena.Snakes[0], b = arena.Snakes[1];
             // Shielded still, b moves off from a; then both circle where they are.
-            var away = b.Position - a.Position;
-            away.Normalize();
-            away = b.Position + away * 30;
-            arena.Steer(b, () => away);
-            arena.StepUntil(() => FVector2.Distance(a.Position, b.Position) >= 10, 3000);
+            arena.RunOff(b, a, 10, 3000);
             arena.Steer(b, null);
             arena.StepUntil(() => arena.World.LiveTrap != null, 7000);
             var trap = arena.World.LiveTrap.Value;
@@ -329,6 +321,16 @@ public class BattleSimulationTests
         public Snake this[SnakeComponent s] { get { return World.ById[s.Id]; } }
 
         public void Steer(SnakeComponent snake, Func<FVector2?> goal) { Goals[Array.IndexOf(Snakes, snake)] = goal; }
+
+        /// <summary>Steers a snake straight away from another until they are the distance apart.</summary>
+        public void RunOff(SnakeComponent snake, SnakeComponent from, float distance, int milliseconds)
+        {
+            var away = snake.Position - from.Position;
+            away.Normalize();
+            away = snake.Position + away * 30;
+            Steer(snake, () => away);
+            StepUntil(() => FVector2.Distance(from.Position, snake.Position) >= distance, milliseconds);
+        }
 
         /// <summary>The last joint of a snake's body, or its head while it has none.</summary>
         public static FVector2 Tail(SnakeComponent s) { return s.HeadPositionList.Count == 0 ? s.Position : s.HeadPositionList[s.HeadPositionList.Count - 1]; }
