@@ -250,6 +250,9 @@ namespace UnityEngine
                 else if (ct != null) go.AddComponentInternal(ct, false);
                 else Debug.LogWarning("Prefab " + go.name + ": no component type " + p.Name);
             }
+            // A ToggleGroup groups the toggles that the file puts below it.
+            var group = go.FindComponent(typeof(UI.ToggleGroup)) as UI.ToggleGroup;
+            if (group != null) foreach (var t in go.GetComponentsInChildren<UI.Toggle>(true)) t.group = group;
         }
 
         public static void Fill(Component c)

@@ -283,9 +283,10 @@ namespace UnityEngine.UI
         public class ToggleEvent : UnityEvent<bool> { }
 
         [SerializeField] private bool m_IsOn;
+        [SerializeField, KeepNull] private ToggleGroup m_Group;
         public ToggleEvent onValueChanged = new ToggleEvent();
 
-        /// <summary>Setting it sends onValueChanged when it changes.</summary>
+        /// <summary>Setting it sends onValueChanged when it changes; turned on, it first turns its group's other toggles off.</summary>
         public bool isOn
         {
             get { return m_IsOn; }
@@ -293,13 +294,42 @@ namespace UnityEngine.UI
             {
                 if (m_IsOn == value) return;
                 m_IsOn = value;
+                if (m_IsOn && m_Group != null) m_Group.NotifyToggleOn(this);
                 onValueChanged.Invoke(m_IsOn);
             }
         }
 
+        public ToggleGroup group
+        {
+            get { return m_Group; }
+            set
+            {
+                if (m_Group != null) m_Group.Unregister(this);
+                m_Group = value;
+                if (m_Group != null && isActiveAndEnabled) m_Group.Register(this);
+            }
+        }
+
+        protected override void OnEnable() { if (m_Group != null) m_Group.Register(this); }
+        protected override void OnDisable() { if (m_Group != null) m_Group.Unregister(this); }
+
         public virtual void OnPointerClick(PointerEventData eventData)
         {
             if (eventData.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable()) isOn = !isOn;
+        }
+    }
+
+    /// <summary>Of the enabled toggles in the group, turning one on turns the others off.</summary>
+    public class ToggleGroup : UIBehaviour
+    {
+        private readonly List<Toggle> m_Toggles = new List<Toggle>();
+
+        internal void Register(Toggle toggle) { if (!m_Toggles.Contains(toggle)) m_Toggles.Add(toggle); }
+        internal void Unregister(Toggle toggle) { m_Toggles.Remove(toggle); }
+
+        internal void NotifyToggleOn(Toggle toggle)
+        {
+            foreach (var t in m_Toggles.ToArray()) { if (t != toggle) t.isOn = false; }
         }
     }
 

@@ -20,31 +20,42 @@ public class SettingsTipsPingRoomsTests
         return run.StepUntil(() => ClientRun.Shown<SystemSettingsPanel>());
     }
 
+    static void Press(Toggle toggle)
+    {
+        toggle.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current));
+    }
+
     [Fact]
-    public void MusicOffIsKeptAcrossARestart()
+    public void MusicOffFromTheCloseToggleIsKeptAcrossARestart()
     {
         using (var run = new ClientRun())
         {
             var main = run.LogIn("carol");
             var settings = OpenSettings(run, main);
-            var open = Child<Toggle>(settings, "musicOpenBtn");
+            var open = Child<Toggle>(settings, "musicGroup/musicOpenBtn");
             Assert.True(open.isOn);
             Assert.True(Client.Main.Instance.AudioManager.AudioOpen);
 
-            // The close toggle shares a group with the open one: picking it turns the open one off.
-            Child<Toggle>(settings, "musicCloseBtn").isOn = true;
-            open.isOn = false;
+            // The close toggle shares a group with the open one: pressing it turns the open one off.
+            Press(Child<Toggle>(settings, "musicGroup/musicCloseBtn"));
+            Assert.False(open.isOn);
             Assert.False(Client.Main.Instance.AudioManager.AudioOpen);
             settings.Back();
             run.StepUntil(() => ClientRun.Shown<SystemSettingsPanel>() == null ? main : null);
 
             settings = OpenSettings(run, main);
-            Assert.False(Child<Toggle>(settings, "musicOpenBtn").isOn);
-            Assert.True(Child<Toggle>(settings, "musicCloseBtn").isOn);
+            Assert.False(Child<Toggle>(settings, "musicGroup/musicOpenBtn").isOn);
+            Assert.True(Child<Toggle>(settings, "musicGroup/musicCloseBtn").isOn);
 
             run.Restart();
             var audio = run.StepUntil(() => Client.Main.Instance != null ? Client.Main.Instance.AudioManager : null);
             Assert.False(audio.AudioOpen);
+
+            // Open pressed alone turns the music back on and the close toggle off.
+            settings = OpenSettings(run, run.StepUntil(() => ClientRun.Shown<MainStatusPanel>()));
+            Press(Child<Toggle>(settings, "musicGroup/musicOpenBtn"));
+            Assert.False(Child<Toggle>(settings, "musicGroup/musicCloseBtn").isOn);
+            Assert.True(Client.Main.Instance.AudioManager.AudioOpen);
         }
     }
 
