@@ -220,6 +220,13 @@ public class ChatRoleInfoRankTests
             var mine = Field<RankPanelRankingItem>(panel, "m_myRankingItem");
             Assert.Equal(new[] { "2", Client.Main.Instance.User.Entry.PlayerName, "20" }, Row(mine));
 
+            // The arrows switch between the screen's two lists.
+            Func<DevCommon.Message.User.UserExchangePointsRankRequestMessage.Type, RankPanel> shows = t => Field<DevCommon.Message.User.UserExchangePointsRankRequestMessage.Type>(panel, "m_rankType") == t ? panel : null;
+            panel.OnRightArrowClick();
+            run.StepUntil(() => shows(DevCommon.Message.User.UserExchangePointsRankRequestMessage.Type.Examination), 5);
+            panel.OnLeftArrowClick();
+            run.StepUntil(() => shows(DevCommon.Message.User.UserExchangePointsRankRequestMessage.Type.ExchangePointsRank), 5);
+
             // Today's list: Carol's points are all from before today.
             var today = new GameObject("CurrentDay", typeof(Toggle));
             today.GetComponent<Toggle>().isOn = true;
@@ -355,6 +362,9 @@ public class ChatRoleInfoRankTests
                 Field<InputField>(friends, "m_search").text = "Carol";
                 friends.OnSearchClick();
                 Assert.Equal("已关注Carol", Message(run));
+                Field<InputField>(friends, "m_search").text = "Nobody";
+                friends.OnSearchClick();
+                Assert.Equal("没有这个玩家", Message(run));
                 uint[] follows = null, friendIds = null;
                 run.Server.Alter("alice", e => { follows = e.OwnedScData.FollowerDatas.ToArray(); friendIds = e.OwnedScData.FriendDatas.ToArray(); });
                 Assert.Equal(2, follows.Length);

@@ -328,6 +328,7 @@ public class ShopMailWelfareTests
             Assert.Equal(GarderobeCommodity.Status.Pay, diamonds.ContentData.Status);
             diamonds.OnClickPayBtn();
             var box = run.StepUntil(() => ClientRun.Shown<UIPayBox>());
+            Assert.Equal("￥" + diamonds.ContentData.PayMoney.ToString("0.00"), Field<Text>(box, "m_money").text);
             Field<Toggle>(box, "m_weChat").isOn = true;
             box.Button_0_Click();
             // The server makes the order, Main.OpenPay hands it to the native pay, which answers unpaid.

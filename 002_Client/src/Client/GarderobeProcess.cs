@@ -193,7 +193,7 @@ namespace Client
             {
                 case Platform.Stage.PC:
                 case Platform.Stage.Android:
-                    UIPayBox.CreateModel(Main.Instance.LocalizationSet.StringTable[content.CommodityName], "￥" + content.PayMoney.ToString("0.00"), delegate (UIPayBox.Button button, bool weChat, System.Action closeAct)
+                    UIPayBox.CreateModel(Main.Instance.LocalizationSet.StringTable[content.CommodityName], content.PayMoney.ToString("0.00"), delegate (UIPayBox.Button button, bool weChat, System.Action closeAct)
                     {
                         if (button != UIPayBox.Button.Ok)
                         {

@@ -20,8 +20,8 @@ namespace DevCommon.Message.User
             CurrentDay,
             CurrentWeek,
             CurrentMonth,
-            ExchangePointsRank,
-            Examination,
+            ExchangePointsRank = 8,
+            Examination = 9,
         }
         
         [ProtoMember(1)]
