@@ -6,18 +6,20 @@
 // a login, "data" with the game account, the session handle (handleId, checked by the Sc server's
 // login) and mcKey, the key that a later "signIn" (the client's quick login) presents in place of
 // the password. "sendSms" sends no message: the server makes a code, keeps it for the phone and
-// logs it (SmsCode reads it).
+// logs it (SmsCode reads it). Under "/point/", the points web page that the client opens (Page).
 namespace StubServer
 {
     using System;
     using System.Collections.Generic;
     using System.Linq;
+    using System.Net;
     using System.Text;
     using Newtonsoft.Json.Linq;
 
     public class HttpBackend
     {
         public const string ApiPath = "/snake/";
+        public const string PointPath = "/point/";
 
         /// <summary>The status values this back-end answers besides "0".</summary>
         public static class Status
@@ -62,6 +64,28 @@ namespace StubServer
         public void AddPhone(string phone, string account)
         {
             lock (m_lock) m_phones[phone] = account;
+        }
+
+        /// <summary>
+        /// The points pages under PointPath (GameConfig.HttpBackstageUrlPointAPI), null when there is
+        /// no such page. "goSignIn": the player's name and points when mcKey is the account's login
+        /// key (userId is the account), else a refusal.
+        /// </summary>
+        public byte[] Page(string name, string query)
+        {
+            if (name != "goSignIn") return null;
+            var q = Parse(query);
+            string account = Field(q, "userId"), key = Field(q, "mcKey"), known = null, body;
+            lock (m_lock) if (account == null || !m_keys.TryGetValue(account, out known) || known != key) known = null;
+            if (known == null) body = "<p>Sign in refused: log in to the game again.</p>";
+            else
+            {
+                string player = null;
+                int points = 0;
+                m_server.Alter(account, e => { player = e.PlayerName; points = e.Points; });
+                body = "<h1>" + WebUtility.HtmlEncode(player) + "</h1><p>Points: " + points + "</p>";
+            }
+            return Encoding.UTF8.GetBytes("<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>Sign in</title></head><body>" + body + "</body></html>");
         }
 
         /// <summary>The answer to request name of the API, null when there is no such request.</summary>

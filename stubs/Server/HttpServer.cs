@@ -7,7 +7,7 @@
 // <data folder>/<Root>; an entry without an Extension is a folder, a key the bundle itself or all of
 // its assets are loaded by, and adds nothing. The data folder is the Data/ that ServerData finds.
 // "/snake/<request>" goes to Backend (HttpBackend.cs), the back-end's login requests, but for the
-// player images (postimg, getImg, img/...: HttpImages.cs).
+// player images (postimg, getImg, img/...: HttpImages.cs); "/point/<page>" to Backend.Page.
 namespace StubServer
 {
     using System;
@@ -88,6 +88,8 @@ namespace StubServer
                 {
                     using (var reader = new StreamReader(context.Request.InputStream)) body = Backend.Serve(path.Substring(HttpBackend.ApiPath.Length), reader.ReadToEnd());
                 }
+                if (body == null && Backend != null && path.StartsWith(HttpBackend.PointPath, StringComparison.Ordinal))
+                    body = Backend.Page(path.Substring(HttpBackend.PointPath.Length), context.Request.Url.Query.TrimStart('?'));
                 if (body != null) status = 200;
             }
             catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is Newtonsoft.Json.JsonException)
@@ -100,7 +102,8 @@ namespace StubServer
             try
             {
                 response.StatusCode = status;
-                response.ContentType = path.EndsWith(".txt", StringComparison.Ordinal) ? "text/plain; charset=utf-8" : "application/octet-stream";
+                response.ContentType = path.EndsWith(".txt", StringComparison.Ordinal) ? "text/plain; charset=utf-8"
+                    : path.StartsWith(HttpBackend.PointPath, StringComparison.Ordinal) ? "text/html; charset=utf-8" : "application/octet-stream";
                 body = body ?? new byte[0];
                 response.ContentLength64 = body.Length;
                 response.OutputStream.Write(body, 0, body.Length);

@@ -41,13 +41,15 @@ public class ShopMailWelfareTests
         using (var run = new ClientRun())
         {
             var main = run.LogIn("mailer");
-            run.Server.SendMail("mailer", "Notice", "No reward here.", 0, 0);
-            run.Server.SendMail("mailer", "Gift", "Some gold.", 1, 200);
+            // The operator's console lines: to one account, with and without a reward, and to all.
+            var console = new System.IO.StringWriter();
+            run.Server.RunConsole(new System.IO.StringReader("mail|mailer|Notice|No reward here.\nmail|mailer|Gift|Some gold.|1|200\nmail|*|Ticket|For all.|3\nmail|nobody|Lost|No one.\n"), console);
+            Assert.EndsWith("no account nobody", console.ToString().Trim());
             main.OnClickMailBtn();
             var panel = run.StepUntil(() => ClientRun.Shown<MailPanel>());
             var count = Field<Text>(panel, "m_numText");
             Func<string, MailDataItem> mail = title => Widgets<MailDataItem>(panel, w => w.ContentData).FirstOrDefault(w => w.ContentData.EmailMessage.Title == title);
-            Assert.Equal("3/100", count.text);
+            Assert.Equal("4/100", count.text);
             Assert.NotNull(mail("Welcome"));
 
             // Read: the info panel opens, the server marks it read, the item shows it.
@@ -60,7 +62,7 @@ public class ShopMailWelfareTests
 
             // Take the welcome reward.
             info.OnClickGet();
-            run.StepUntil(() => count.text == "2/100" ? count : null);
+            run.StepUntil(() => count.text == "3/100" ? count : null);
             Assert.Equal(1000u, Client.Main.Instance.User.Entry.GoldAmount);
             Assert.Equal(1000u, ServerValue(run, "mailer", e => e.GoldAmount));
 
@@ -69,14 +71,24 @@ public class ShopMailWelfareTests
             mail("Notice").OnClickSeeBtn();
             run.StepUntil(() => ClientRun.Shown<MailInfoPanel>());
             info.OnClickDel();
-            run.StepUntil(() => count.text == "1/100" ? count : null);
+            run.StepUntil(() => count.text == "2/100" ? count : null);
             Assert.Null(mail("Notice"));
             Assert.True(ServerValue(run, "mailer", e => e.OwnedDeleteEmailData.Contains(notice)));
+
+            // A mail with a reward is not deleted.
+            mail("Gift").OnClickSeeBtn();
+            run.StepUntil(() => ClientRun.Shown<MailInfoPanel>());
+            info.OnClickDel();
+            var box = run.StepUntil(() => ClientRun.Shown<UIMessageBox>());
+            Assert.Equal("有奖励的邮件不能删除", BoxText(box));
+            box.Button_0_Click();
+            Assert.Equal("2/100", count.text);
 
             // Take all the rewards left.
             panel.OnClickOneKeyGet();
             run.StepUntil(() => count.text == "0/100" ? count : null);
             Assert.Equal(1200u, ServerValue(run, "mailer", e => e.GoldAmount));
+            Assert.Equal(1u, ServerValue(run, "mailer", e => e.Tickets));
             run.StepUntil(() => Client.Main.Instance.User.Entry.GoldAmount == 1200u ? count : null);
             panel.OnClickClose();
             run.StepUntil(() => ClientRun.Shown<MainStatusPanel>());
@@ -310,6 +322,14 @@ public class ShopMailWelfareTests
             var url = run.StepUntil(() => run.Log.FirstOrDefault(l => l.Contains("goSignIn?userId=")));
             Assert.Contains("http://127.0.0.1:8080/point/goSignIn", url);
             Assert.Contains("nickName=" + Client.Main.Instance.User.Entry.PlayerName, url);
+            // The back-end's page: the player's name and points for the login key, a refusal for another.
+            url = url.Substring(url.IndexOf("http://", StringComparison.Ordinal));
+            using (var web = new System.Net.WebClient { Encoding = System.Text.Encoding.UTF8 })
+            {
+                var page = web.DownloadString(url);
+                Assert.Contains(Client.Main.Instance.User.Entry.PlayerName + "</h1><p>Points: 0</p>", page);
+                Assert.Contains("refused", web.DownloadString(url.Replace("mcKey=", "mcKey=x")));
+            }
             panel.QuitEvent();
             run.StepUntil(() => ClientRun.Shown<UniWebViewPanel>() == null ? main : null);
             NoExceptions(run);
