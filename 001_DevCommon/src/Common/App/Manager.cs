@@ -9,6 +9,8 @@ namespace DevCommon.Common.App
 
         private uint m_nextId = 0;
 
+        private int m_updateIndex = -1;
+
         private DevCommon.Common.Behavior.Time m_time = new DevCommon.Common.Behavior.Time();
 
         public DevCommon.Common.Behavior.Time Time
@@ -32,9 +34,14 @@ namespace DevCommon.Common.App
 
         public virtual void RemoveComponent(Component component)
         {
-            // Removing during Update shifts the list, so the next component is skipped for that
-            // tick.
-            m_components.Remove(component);
+            // Removing during Update shifts the list, so the update index is moved back to match.
+            int index = m_components.IndexOf(component);
+            if (index >= 0)
+            {
+                m_components.RemoveAt(index);
+                if (index <= m_updateIndex)
+                    --m_updateIndex;
+            }
             component.Destroy();
         }
 
@@ -44,8 +51,9 @@ namespace DevCommon.Common.App
             // tick.
             m_time.DeltaTime = deltaTime;
             m_time.CurrentTime += deltaTime;
-            for (int i = 0; i < m_components.Count; ++i)
-                m_components[i].MainUpdate();
+            for (m_updateIndex = 0; m_updateIndex < m_components.Count; ++m_updateIndex)
+                m_components[m_updateIndex].MainUpdate();
+            m_updateIndex = -1;
 
             // The manager's own coroutines run after all components have updated.
             UpdateCoroutine(deltaTime);
