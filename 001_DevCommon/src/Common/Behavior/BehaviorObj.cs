@@ -62,7 +62,14 @@ namespace DevCommon.Common.Behavior
                 var itor = m_updateList[i];
                 // A new coroutine is primed once so it has a current wait to check.
                 if (itor.Current == null)
-                    itor.MoveNext();
+                {
+                    if (!itor.MoveNext())
+                    {
+                        m_updateList.RemoveAt(i);
+                        --i;
+                        continue;
+                    }
+                }
 
                 while (itor.Current != null)
                 {
