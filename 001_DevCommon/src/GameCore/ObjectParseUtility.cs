@@ -98,6 +98,8 @@ namespace GameCore
             {
                 sb.Append(line);
                 line = sr.ReadLine();
+                if (line != null)
+                    sb.AppendLine();
             }
             sr.Close();
             fs.Close();
