@@ -42,13 +42,15 @@ namespace DevCommon.Message.Battle
         }
 
         /// <summary>
-        /// Copies only MessageId; ActiveId and ServerId on the clone keep their defaults of zero.
+        /// Copies MessageId, ActiveId and ServerId to the clone.
         /// </summary>
         public ConnectBattleServerRequestMessage DeepClone()
         {
             return new ConnectBattleServerRequestMessage
             {
-                MessageId = this.MessageId
+                MessageId = this.MessageId,
+                ActiveId = this.ActiveId,
+                ServerId = this.ServerId
             };
         }
     }
