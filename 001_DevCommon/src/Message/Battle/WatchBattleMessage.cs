@@ -73,7 +73,7 @@ namespace DevCommon.Message.Battle
 
 
         /// <summary>
-        /// Progress is not copied, so a clone reports the default WatchProgress.
+        /// Progress is copied, so a clone reports the same WatchProgress.
         /// </summary>
         public BattleWatchResultMessage DeepClone()
         {
@@ -81,6 +81,7 @@ namespace DevCommon.Message.Battle
             {
                 MessageId = this.MessageId,
                 R = this.R,
+                Progress = this.Progress,
             };
         }
 
