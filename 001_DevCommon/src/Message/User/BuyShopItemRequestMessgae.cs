@@ -34,14 +34,15 @@ namespace DevCommon.Message.User
         }
 
         /// <summary>
-        /// BuyNum is not copied, so the clone always has BuyNum 0.
+        /// All fields, BuyNum included, are copied to the clone.
         /// </summary>
         public BuyShopItemRequestMessgae DeepClone()
         {
             return new BuyShopItemRequestMessgae()
             {
                 MessageId = MessageId,
-                ShopItemId = ShopItemId
+                ShopItemId = ShopItemId,
+                BuyNum = BuyNum
             };
         }
     }
