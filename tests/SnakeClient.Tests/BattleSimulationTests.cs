@@ -47,6 +47,25 @@ public class BattleSimulationTests
     }
 
     [Fact]
+    public void JointsFollowTheHeadOneRadiusApart()
+    {
+        using (var arena = new Arena(1, 1, 0, 60000))
+        {
+            var a = arena.Snakes[0];
+            // It runs straight on for two seconds.
+            var heading = a.SnakeCtrl.HeadCurrentAngle * 0.01745329f;
+            var goal = a.Position + new FVector2(FMathf.Cos(heading), FMathf.Sin(heading)) * 1000;
+            arena.Steer(a, () => goal);
+            arena.StepFor(2000);
+            var joints = arena[a].Joints;
+            var radius = a.SnakeAttributes.CacheRadius;
+            Assert.True(joints.Count >= 3);
+            for (var i = 1; i < joints.Count; i++)
+                Assert.InRange(FVector2.Distance(joints[i - 1], joints[i]), radius * 0.98f, radius * 1.02f);
+        }
+    }
+
+    [Fact]
     public void MissileFliesToTheNearestSnakeAndKillsIt()
     {
         // Snakes pass through each other here: only the missile kills.
@@ -389,11 +408,17 @@ public class BattleSimulationTests
         public readonly List<bool> FlyEnds = new List<bool>();
         /// <summary>Each change of the energy, new less old.</summary>
         public readonly List<long> Energy = new List<long>();
+        /// <summary>The joints last handed on, the head first.</summary>
+        public List<FVector2> Joints = new List<FVector2>();
 
         public void OnStart(uint id, string name, string skinId) { Id = id; }
         public void OnCreat(uint cacheEnergy, FVector2 pos, FVector2 dir) { Start = pos; }
         public void OnEnd() { }
-        public void OnUpdatePoint(List<FVector2> pos) { if (Start.HasValue && pos.Count > 0) Moved = Math.Max(Moved, FVector2.Distance(Start.Value, pos[0])); }
+        public void OnUpdatePoint(List<FVector2> pos)
+        {
+            Joints = new List<FVector2>(pos);
+            if (Start.HasValue && pos.Count > 0) Moved = Math.Max(Moved, FVector2.Distance(Start.Value, pos[0]));
+        }
         public void OnRecv(FVector2 pos, FVector2 dir) { Start = pos; }
         public void OnUpdateHeadPos(FVector2 pos) { }
         public void OnWhoSkillWho(uint murdererKillNum, uint continuousKillNum, uint killedId) { Killed.Add(killedId); }

@@ -159,6 +159,7 @@ namespace DevCommon.Snake.Battle
                         // units from its neighbour instead of 4. The division by currentDeltaDist
                         // assumes that step is non-zero.
                         m_headPositionList[i] = m_headPositionList[i + 1] + (currentDeltaDist - overMaxLength) * (normal / currentDeltaDist);
+                        m_headPerPointDistList[i + 1] = currentDeltaDist - overMaxLength;
                         lastNeedIndex = i;
                     }
                     // Only the first segment that crosses maxLength is trimmed. Everything older
@@ -221,10 +222,10 @@ namespace DevCommon.Snake.Battle
                 if (resultTotalDist >= SnakeAttributes.CacheRadius)
                 {
                     resultTotalDist -= SnakeAttributes.CacheRadius;
-                    // Places the joint along the direction recorded for that step. The joint count
+                    // Places the joint back along the direction recorded for that step. The joint count
                     // follows from path length divided by CacheRadius, which ApplyMove limits to
                     // CacheRadius*(CurrentCount-1).
-                    resultPoint = m_headPositionList[i + 1] + normal * SnakeAttributes.CacheRadius;
+                    resultPoint = m_headPositionList[i + 1] - normal * (m_headPerPointDistList[i + 1] - resultTotalDist);
                     m_fixedPointPositon.Add(resultPoint);
                     resultOldPoint = resultPoint;
                 }
