@@ -340,7 +340,8 @@ namespace DevCommon.Snake.Battle
                     {
                         break;
                     }
-                    first.OnNearestObstract( sqrDist, FirstEatPoint, sqrRadiusSum );     
+                    if (FirstEatPoint.HasValue)
+                        first.OnNearestObstract( sqrDistMin, FirstEatPoint, sqrRadiusSum );     
                 }
             }
         }
