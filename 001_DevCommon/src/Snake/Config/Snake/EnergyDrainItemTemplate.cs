@@ -31,7 +31,7 @@ namespace DevCommon.Snake.Config.Snake
         }
 
         /// <summary>
-        /// Copies Id, Num, Time and Range only; Interval, Count, Icon and Resource stay at their
+        /// Copies Id, Num, Time, Range, Interval and Count only; Icon and Resource stay at their
         /// defaults.
         /// </summary>
         public EnergyDrainItemTemplate DeepClone()
@@ -41,7 +41,9 @@ namespace DevCommon.Snake.Config.Snake
                 Id = this.Id,
                 Num = this.Num,
                 Time = this.Time,
-                Range = this.Range
+                Range = this.Range,
+                Interval = this.Interval,
+                Count = this.Count
             };
         }
     }
