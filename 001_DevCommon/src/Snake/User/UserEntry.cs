@@ -491,9 +491,11 @@ namespace DevCommon.Snake.User
             result.MessageId = request.MessageId;
             result.R = SignAccumulateResultMessgae.Result.Ok;
 
-            // Day is checked to be at most 31, but the actual gate is the one that follows: the
-            // day must not exceed the days already signed. Day 0 passes both checks.
-            if (request.Day < 0 || request.Day > 31)
+            CheckPerMonthIsClear();
+
+            // Day is checked to be between 1 and 31, but the actual gate is the one that follows:
+            // the day must not exceed the days already signed.
+            if (request.Day < 1 || request.Day > 31)
             {
                 result.R = SignAccumulateResultMessgae.Result.InvalidDateTimeFormatOutDay;
                 return result;
@@ -998,10 +1000,14 @@ namespace DevCommon.Snake.User
         {
             if (OwnedReawrdEmailData == null)
                 OwnedReawrdEmailData = new List<uint>();
+            if (OwnedDeleteEmailData == null)
+                OwnedDeleteEmailData = new List<uint>();
+            if (OwnedReadEmailData == null)
+                OwnedReadEmailData = new List<uint>();
 
             // Taking an email's reward also marks it deleted and read, so a rewarded email is
-            // moved out of the mailbox. Only the reward list is created when missing. The delete
-            // and read lists are used as they stand.
+            // moved out of the mailbox. The reward, delete and read lists are created when
+            // missing.
             OwnedReawrdEmailData.Add(emailId);
             OwnedDeleteEmailData.Add(emailId);
 
