@@ -40,6 +40,23 @@ public class ConfigAndProtocolTests
     }
 
     [Fact]
+    public void DataConfigReadsItsDecimalsWhereACommaIsTheDecimalSign()
+    {
+        var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+        try
+        {
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            TestData.LoadDataConfig();
+            Assert.Equal(0.5f, DevCommon.Snake.Config.DataConfig.Instance.MinRadius);
+        }
+        finally
+        {
+            System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            TestData.LoadDataConfig();
+        }
+    }
+
+    [Fact]
     public void MessageRoundTripsThroughTheSerializer()
     {
         ProtocolModule.Initailize();

@@ -3,6 +3,7 @@ using System.Linq;
 using System;
 using System.Xml;
 using System.Reflection;
+using System.Globalization;
 using System.Xml.Serialization;
 using DevCommon.Snake.Config;
 using DevCommon.Snake.Config.Snake;
@@ -159,11 +160,15 @@ namespace Xml.Parse {
                         ParseAttributes(objType, type, xmlNodes[i].Attributes[j]);
                     //子类解析
                     if (!string.IsNullOrEmpty(xmlNodes[i].InnerXml)) {
-                        XmlDocument temDocument = new XmlDocument();
-                        temDocument.LoadXml(xmlNodes[i].InnerXml);
-                        FieldInfo info = type.GetField(temDocument.DocumentElement.Name);
-                        object obj = ParseXml(info.FieldType, temDocument);
-                        info.SetValue(objType, obj);
+                        string elementName = ((XmlElementAttribute)objs[0]).ElementName;
+                        XmlNode childNode = xmlNodes[i].SelectSingleNode(string.IsNullOrEmpty(elementName) ? member.Name : elementName);
+                        if (childNode != null) {
+                            XmlDocument temDocument = new XmlDocument();
+                            temDocument.LoadXml(childNode.OuterXml);
+                            FieldInfo info = (FieldInfo)member;
+                            object obj = ParseXml(info.FieldType, temDocument);
+                            info.SetValue(objType, obj);
+                        }
                     }
                 }
             }
@@ -200,10 +205,10 @@ namespace Xml.Parse {
         /// <param name="elementName"></param>
         /// <returns></returns>
         private object ParseArrayFromClass(Type type, Type fieldType, XmlDocument xmlDocument, string elementName) {
-            XmlNode node = xmlDocument.SelectSingleNode(type.Name);
+            XmlNode node = xmlDocument.SelectSingleNode(type.Name + "/" + elementName);
             XmlDocument temDocument = new XmlDocument();
             try {
-                temDocument.LoadXml(node.InnerXml);
+                temDocument.LoadXml(node.OuterXml);
             }
             catch(Exception) {
                 throw new ArgumentNullException("no such root " + elementName);
@@ -429,7 +434,7 @@ namespace Xml.Parse {
         }
 
         private float ParseFloat(string innerText) {
-            return float.Parse(innerText);
+            return float.Parse(innerText, CultureInfo.InvariantCulture);
         }
         #endregion
 
