@@ -412,7 +412,10 @@ public class AssetBundleManager
             this.m_refCount = 0;
             // Unload(false) keeps the objects that have already been loaded and only frees the
             // bundle itself.
-            this.m_assetbundle.Unload(false);
+            if (this.m_assetbundle != null)
+            {
+                this.m_assetbundle.Unload(false);
+            }
             this.m_stage = AssetBundleManager.Stage.NotLoaded;
             this.m_assetbundle = null;
             GC.Collect();
