@@ -158,6 +158,8 @@ public class BattleGameObjectPool : MonoBehaviour
         m_prefabPool.Clear();
         m_assetParameter.Dispose();
         m_assetParameter = null;
+        Destroy(gameObject);
+        s_instance = null;
     }
 
     /// <summary>
