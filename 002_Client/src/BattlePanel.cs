@@ -307,22 +307,31 @@ internal class BattlePanel : Client.GameUIPanel
     }
 
     /// <summary>
-    /// Adds array.Length more copies of the own-rank row each call, then fills the first
-    /// array.Length items with ranks 1..n in array order. The incoming order is taken to be the
-    /// standing.
+    /// Adds copies of the own-rank row only when fewer than array.Length exist, then fills the first
+    /// array.Length items with ranks 1..n in array order and hides the rest. The incoming order is
+    /// taken to be the standing.
     /// </summary>
     private void ResetOrderData()
     {
         int myRank = 0;
         BattlePanelRankingItem.Content[] array = m_handler.OnGetRankingDatas(out myRank);
-        BattlePanelRankingItem[] array2 = TransformHelper.AddChild<BattlePanelRankingItem>(m_rankContent, m_myRankContent.transform, array.Length);
+        BattlePanelRankingItem[] array2 = new BattlePanelRankingItem[0];
+        if (array.Length > m_battlePanelRankingItems.Count)
+        {
+            array2 = TransformHelper.AddChild<BattlePanelRankingItem>(m_rankContent, m_myRankContent.transform, array.Length - m_battlePanelRankingItems.Count);
+        }
         m_battlePanelRankingItems.AddRange(array2);
         // myRank comes back zero-based; the row shows it one-based.
         m_myRankContent.ResetRank(myRank + 1);
         for (int i = 0; i < array.Length; i++)
         {
             array[i].Rank = i + 1;
+            m_battlePanelRankingItems[i].gameObject.SetActive(value: true);
             m_battlePanelRankingItems[i].Reset(array[i]);
+        }
+        for (int k = array.Length; k < m_battlePanelRankingItems.Count; k++)
+        {
+            m_battlePanelRankingItems[k].gameObject.SetActive(value: false);
         }
         for (int j = 0; j < array2.Length; j++)
         {

@@ -72,13 +72,12 @@ public static class TransformHelper
     }
 
     /// <summary>
-    /// Adds copies of template under parent until it holds count children and returns the T
-    /// components of the copies added (none when it holds as many already).
+    /// Adds count copies of template under parent and returns their T components.
     /// </summary>
     public static T[] AddChild<T>(Transform parent, Transform template, int count) where T : Component
     {
-        var items = new T[Mathf.Max(0, count - parent.childCount)];
-        for (int i = 0; i < items.Length; i++)
+        var items = new T[count];
+        for (int i = 0; i < count; i++)
         {
             Transform child = AddChild(parent, template);
             child.gameObject.SetActive(true);

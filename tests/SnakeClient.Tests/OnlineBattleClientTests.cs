@@ -54,6 +54,14 @@ public class OnlineBattleClientTests : Entry.User.IHandler
             LoadBattles(5000);
             main.BattleEvent();
             var panel = run.StepUntil(() => ClientRun.Shown<BattlePanel>(), 20);
+            // The ranking, made again each second, shows one row a snake.
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            var rows = (Transform)typeof(BattlePanel).GetField("m_rankContent", flags).GetValue(panel);
+            var handler = (BattlePanel.IHandler)typeof(BattlePanel).GetField("m_handler", flags).GetValue(panel);
+            var frames = 0;
+            run.StepUntil(() => rows.childCount > 0 && ++frames > 90 ? panel : null, 20);
+            int mine;
+            Assert.Equal(handler.OnGetRankingDatas(out mine).Length, rows.Cast<Transform>().Count(t => t.gameObject.activeSelf));
             panel.OnQuitButtonClick();
             run.StepUntil(() => ClientRun.Shown<MainStatusPanel>(), 20);
             Assert.Null(ClientRun.Shown<BattlePanel>());
