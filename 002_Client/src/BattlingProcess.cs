@@ -42,6 +42,7 @@ internal class BattlingProcess : GameProcess, BattlePanel.IHandler
     private GameModeTemplate m_gameModeTemplate;
 
     private FixedUpdateTime m_fixedUpdateTime;
+    private float m_fixedUpdateRemainder;
     private TraditionBattleEndMessage m_traditionBattleEndMessage;
     private InfectBattleEndMessage m_infectBattleEndMessage;
     private VipBattleEndMessage m_vipBattleEndMessage;
@@ -100,9 +101,12 @@ internal class BattlingProcess : GameProcess, BattlePanel.IHandler
             case Stage.Null:
                 return null;
             case Stage.Normal:
-                // Frame time is turned into whole milliseconds before the fixed stepper sees it,
-                // so a 16.7 ms frame counts as 16.
-                m_fixedUpdateTime.Update((uint)(Time.deltaTime * 1000), OnFixedUpdate);
+                // Frame time is turned into whole milliseconds before the fixed stepper sees it;
+                // the fractional part carries over to the next frame.
+                float frameMs = Time.deltaTime * 1000 + m_fixedUpdateRemainder;
+                uint wholeMs = (uint)frameMs;
+                m_fixedUpdateRemainder = frameMs - wholeMs;
+                m_fixedUpdateTime.Update(wholeMs, OnFixedUpdate);
                 return this;
             case Stage.TraditionEnd:
                 // The callback moves this process to Null, so it pops itself on its next update
