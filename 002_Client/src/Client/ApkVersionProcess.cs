@@ -30,6 +30,11 @@ namespace Client
                         (Main.Instance.GameConfig.ResUrl + "apk/apkVer.txt", typeof(TextLoader), (s) =>
                         {
                             Debug.Log("error: " + s);
+                            UIUpdateMessageBox.CreateModel("版本更新", string.Format("请检测网络是否正常"),
+                                UIUpdateMessageBox.Style.CustomCancel, (button) =>
+                                {
+                                    Application.Quit();
+                                }, "确定");
                         });
                     fileLoader.Act = (s) =>
                         {
@@ -109,6 +114,7 @@ namespace Client
                          {
                              if (button == UIUpdateMessageBox.Button.Custom)
                              {
+                                 m_downloadApkState = -100;
                                  Main.StartDownloadApk(m_newApkUrl);
                              }
                              else
