@@ -248,7 +248,7 @@ namespace Client
 				{
 					{"userId", Main.Instance.PrefsManager.LoginUserId},
 	                {"mcKey", Main.Instance.PrefsManager.LoginMcKey}
-				}, s => { Debug.Log(s); }, s =>
+				}, s => { Debug.Log(s); OpenLoginPanel(); }, s =>
 				{
 					var result = JsonUtility.FromJson<HttpClient.HttpLoginResult>(s);
 					if (result.status == "0")
