@@ -82,7 +82,8 @@ namespace Client
                 else
                 {
                     // 本地版本大于服务器版本
-                    throw new System.ArgumentNullException("m_serverVer > m_localVer.Value" + m_serverVer + ">" + m_localVer.Value);
+                    TextLoader loader = Main.Instance.Downloader.TryGetFileNoInDict(Main.Instance.GameConfig.ResUrl + "AssetBundleFieMainfest.txt", typeof(TextLoader), s => { Debug.Log("ResourceVerProcess.CheckFileList: " + s); }) as TextLoader;
+                    loader.Act = StartCheckDiffVersion;
                 }
             }
         }
