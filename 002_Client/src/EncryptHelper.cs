@@ -154,6 +154,6 @@ public static class EncryptHelper {
         cStream.Write(ret, 0, ret.Length);
         cStream.FlushFinalBlock();
         cStream.Close();
-        return System.Text.Encoding.UTF8.GetString(mStream.ToArray());
+        return System.Text.Encoding.UTF8.GetString(mStream.ToArray()).TrimEnd('\0');
     }
 }
