@@ -99,7 +99,7 @@ internal class FriendItem : Client.UIItem, OptimizedGrid.IHandler
                 {
                     foreach (FollowInfoResultMessage.UserMessgae follow in m_content.Follow)
                     {
-                        bool tempisFriend = m_content.Friend != null &&
+                        bool tempisFriend = m_content.Fan != null &&
                             m_content.Fan.FirstOrDefault(f => f.UserId == follow.UserId) != null;
                         m_friendDataItemContents.Add(new FriendDataItem.Content()
                         {
@@ -143,7 +143,7 @@ internal class FriendItem : Client.UIItem, OptimizedGrid.IHandler
             };
             m_friendDataItemContents.Add(tempContent);
         }
-        if (m_content.Fan.FirstOrDefault(f =>f.UserId == userMessage.UserId) != null)
+        if (m_content.Fan != null && m_content.Fan.FirstOrDefault(f =>f.UserId == userMessage.UserId) != null)
         {
             m_content.Friend.Add(userMessage);
             tempContent.Friend = true;
