@@ -63,7 +63,7 @@ public class GameConfig : ScriptableObject {
     }
     
     public string HttpBackstageUrlPointAPI {
-        get { return m_httpBackstagePointApi; }
+        get { return m_httpBackstageUrl + m_httpBackstagePointApi; }
     }
 
     public float CameraTweenDuration {
