@@ -61,7 +61,7 @@ public class Gradient : BaseMeshEffect
                         {
                             topY = yPos;
                         }
-                        else if (leftX < bottomY)
+                        if (leftX < bottomY)
                         {
                             bottomY = leftX;
                         }
@@ -95,7 +95,7 @@ public class Gradient : BaseMeshEffect
                         {
                             rightX1 = yPos1;
                         }
-                        else if (xPos < leftX1)
+                        if (xPos < leftX1)
                         {
                             leftX1 = xPos;
                         }
