@@ -257,7 +257,7 @@ public class LetterSpacingText : Text
 
             // Stops when glyphs run out, which happens when text is truncated or overflows.
             if (idx_3 > verts.Count - 1)
-                return;
+                break;
 
             UIVertex uiVertex_0 = verts[idx_0];
             UIVertex uiVertex_1 = verts[idx_1];
