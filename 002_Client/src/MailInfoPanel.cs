@@ -73,6 +73,7 @@ internal class MailInfoPanel : GameUIPanel
                         DropItemTemplate = dropItemTemplate,
                         Num = content.EmailMessage.RewardCount,
                     }, ((MailProcess)m_handler).AssetParameter);
+                    TransformHelper.HideChild(m_awardGrid, 1);
                 }
             }
             else
