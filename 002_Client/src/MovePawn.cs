@@ -85,15 +85,15 @@ public class MovePawn : MonoBehaviour {
         if (m_headSyncPos.Count == 0)
         {
             newPointInfo.Dist = Vector3.Distance(newPoint, m_currentPos);
-            // A point equal to the reference position gives a Dist of zero, so Dir divides by
-            // zero.
-            newPointInfo.Dir = (newPoint - m_currentPos) / newPointInfo.Dist;
+            // A point equal to the reference position gives a Dist of zero, so Dir is left as
+            // the zero vector.
+            newPointInfo.Dir = (newPoint - m_currentPos).normalized;
         }
         else
         {
             MovePoint peekPoint = m_headSyncPos.Peek();
             newPointInfo.Dist = Vector3.Distance(peekPoint.Pos, newPoint);
-            newPointInfo.Dir = (newPoint - peekPoint.Pos) / newPointInfo.Dist;
+            newPointInfo.Dir = (newPoint - peekPoint.Pos).normalized;
         }
 
         newPointInfo.Angle = BattleHelper.GetAngleByDir(newPointInfo.Dir);
