@@ -388,7 +388,7 @@ public partial class OptimizedGrid : UIBehaviour
     private void SetLayoutHorizontal()
     {
         // Content moves left as it scrolls, so x is negated to get a positive column.
-        var col = Mathf.FloorToInt(-(m_rectTransform.localPosition.x - m_left + m_spacing.x)
+        var col = Mathf.FloorToInt((-m_rectTransform.localPosition.x - m_left + m_spacing.x)
             / (m_cellSize.x + m_spacing.x));
 
         col = col < 0 ? 0 : col > m_totalCol ? m_totalCol : col;
