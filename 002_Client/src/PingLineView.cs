@@ -29,15 +29,16 @@ public class PingLineView : MonoBehaviour
     [SerializeField]
     private Material m_mat;
     /// <summary>
-    /// Starts the graph 150 px left of screen centre; the width is read once, when the component is
-    /// created.
+    /// Starts the graph 150 px left of screen centre; the width is read once, when the component
+    /// starts.
     /// </summary>
-    private float m_baseX = Screen.width / 2 - 150;
+    private float m_baseX;
     private float m_delaytime = 0.5f;
 
     // Use this for initialization
     void Start ()
     {
+        m_baseX = Screen.width / 2 - 150;
         // Replaces any inspector material with a runtime Sprites/Default material.
         m_mat = new Material(Shader.Find("Sprites/Default"));
         StartCoroutine(GetPoint());
