@@ -62,7 +62,7 @@ public class ReusableScrollView : MonoBehaviour, IDragHandler, IEndDragHandler, 
 	/// </summary>
 	public class ContentManager
 	{
-		private IList<ReusableScrollViewItem.Content> Data;
+		private IList<ReusableScrollViewItem.Content> Data = new List<ReusableScrollViewItem.Content>();
 
 		public ContentManager(bool isAddFront)
 		{
