@@ -39,7 +39,7 @@ public class SamplePing
         {
             // Ping.time can be negative, and casting a negative int to uint wraps it to a very
             // large value; the readout clamps to zero instead.
-            return (uint)s_instance.m_time;
+            return (uint)Mathf.Max(0, s_instance.m_time);
         }
     }
 
