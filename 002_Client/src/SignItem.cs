@@ -37,8 +37,8 @@ internal class SignItem : Client.UIItem
     }
 
     /// <summary>
-    /// Every call allocates new day cells under m_days, one per day of the month, with m_oneDay as
-    /// day 1 ahead of them; the list therefore has daysInMonth + 1 entries.
+    /// Every call allocates new day cells under m_days, one per day of the month after day 1, with
+    /// m_oneDay as day 1 ahead of them; the list therefore has daysInMonth entries.
     /// </summary>
     public SignItem Reset(IHandler handler, Content content)
     {
@@ -47,8 +47,9 @@ internal class SignItem : Client.UIItem
         int daysInMonth = TimeHelper.GetDaysInMonth();
         m_registerDayItems = new List<SignDayItem>();
         m_registerDayItems.Add(m_oneDay);
-        m_registerDayItems.AddRange(TransformHelper.AddChild<SignDayItem>(m_days, daysInMonth));
+        m_registerDayItems.AddRange(TransformHelper.AddChild<SignDayItem>(m_days, daysInMonth - 1));
         DateTime monthFirstDay = TimeHelper.GetMonthFirstDay();
+        bool accumulateOneTaken = false;
         m_receivedEffect.SetActive(false);
         TransformHelper.SetSortingOrder(m_receivedEffect.transform, 11);
         for (int i = 0; i < m_registerDayItems.Count; i++)
@@ -87,12 +88,12 @@ internal class SignItem : Client.UIItem
             if (signTemplate.Accumulate != null)
             {
                 var accumulateItem = m_accumulateOneDay;
-                // Slot one counts as taken once its Data is set, which also holds after an earlier
-                // Reset call.
-                if (m_accumulateOneDay.Data != null)
+                // Slot one counts as taken once an earlier day in this call has filled it.
+                if (accumulateOneTaken)
                 {
                     accumulateItem = m_accumulateTwoDay;
                 }
+                accumulateOneTaken = true;
                 receiveStage = SignDayItem.ReceiveStage.DoNotReceive;
                 // A bonus is claimable once the signed-day count reaches its day within the month
                 // of the last claim, and shows as claimed once its day is listed in
