@@ -68,9 +68,9 @@ internal class SmailSnakePawn : ItemPawn
                 }
                 else
                 {
-                    // Both operands are uint, so a snake shorter than DataConfig.JointNum wraps
-                    // around to a huge value instead of a negative one.
-                    var reduceJointNum = JointNum - DataConfig.Instance.JointNum;
+                    // Subtracted as float, so a snake shorter than DataConfig.JointNum gives a
+                    // negative value.
+                    var reduceJointNum = (float)JointNum - DataConfig.Instance.JointNum;
                     var unLimitSpeed = DataConfig.Instance.MaxSpeed - reduceJointNum * DataConfig.Instance.ReduceSpeed;
                     // The clamp keeps normal speed between MinSpeed and MaxSpeed before it is
                     // scaled.
