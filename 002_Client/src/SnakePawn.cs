@@ -189,14 +189,14 @@ class SnakePawn : MovePawn ,DevCommon.Snake.Battle.SnakeComponent.IHandler
 
         // The position must be set before the skin loads, because LoadSnakeSkin places the head at
         // CurrentPos.
-        InitializePos(pos[0]);
+        InitializePos(pos[pos.Length - 1]);
 
         m_snakeCtrl = new SnakeController();
         m_snakeCtrl.SetDir(BattleHelper.ToFVector2(dir), false);
 
 		m_syncDir = dir;
 		m_isOutSyncPos = false;
-		m_syncPos = pos[0];
+		m_syncPos = pos[pos.Length - 1];
 
 		m_cacheTailPos = pos[0];
 		// The head angle is cached as the tail angle on purpose; the UpdateHeadMesh calls below

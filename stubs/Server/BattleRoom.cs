@@ -370,7 +370,8 @@ namespace StubServer
                         Id = k.Id,
                         PlayerName = k.PlayerName,
                         SkinId = k.SkinId,
-                        FVector2Messages = k.HeadPositionList.Count == 0 ? null : k.HeadPositionList.Select(V).ToArray(),
+                        // The joints are head first; the client rebuilds the body from the tail to the head.
+                        FVector2Messages = k.HeadPositionList.Count == 0 ? null : Enumerable.Reverse(k.HeadPositionList).Select(V).ToArray(),
                         Dir = V(k.SnakeCtrl.Dir),
                         ItemId = k.ItemId,
                         BuffUseCount = k.SnakeUseItem == null ? (uint?)null : k.SnakeUseItem.UseCount,

@@ -191,7 +191,7 @@ namespace DevCommon.Message.Battle
         public string SkinId { get; set; }//皮肤id 
 
         /// <summary>
-        /// Body positions of the snake, probably ordered from the head.
+        /// Body positions of the snake, from the tail to the head, as SnakePawn rebuilds it.
         /// </summary>
         [ProtoMember(4)]
         public FVector2Message[] FVector2Messages { get; set; }
