@@ -50,6 +50,7 @@ public class ToggleObjects : MonoBehaviour {
     }
 
     void FadeOperation(CanvasGroup cg, bool isFadeIn) {
+        cg.DOKill();
         if(isFadeIn) {
             cg.gameObject.SetActive(true);
             // Alpha is reset to 0 before fading so the fade always starts from fully transparent,

@@ -35,6 +35,7 @@ namespace DG.Tweening
         internal TweenCallback onComplete;
         internal bool started;
         internal bool active = true;
+        internal object target;
 
         public bool IsPlaying()
         {
@@ -182,6 +183,21 @@ namespace DG.Tweening
             return Add(new ValueTweener<Vector3>(getter, setter, endValue, duration, (a, b, t) => a + (b - a) * t));
         }
 
+        /// <summary>Stops the tweens of one target; complete sets each at its end value first.</summary>
+        public static int Kill(object target, bool complete = false)
+        {
+            int count = 0;
+            foreach (var tween in s_tweens.ToArray())
+            {
+                if (tween.active && tween.target == target)
+                {
+                    tween.Kill(complete);
+                    count++;
+                }
+            }
+            return count;
+        }
+
         /// <summary>Stops every tween; complete sets each at its end value first and calls its callbacks.</summary>
         public static int KillAll(bool complete = false)
         {
@@ -239,6 +255,12 @@ namespace DG.Tweening
             return t;
         }
 
+        public static T SetTarget<T>(this T t, object target) where T : Tween
+        {
+            t.target = target;
+            return t;
+        }
+
         public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
         {
             t.onUpdate = action;
@@ -254,9 +276,15 @@ namespace DG.Tweening
 
     public static class ShortcutExtensions
     {
+        /// <summary>Stops the tweens that the shortcuts started on this component.</summary>
+        public static int DOKill(this Component target, bool complete = false)
+        {
+            return DOTween.Kill(target, complete);
+        }
+
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
         {
-            return DOTween.To(() => target.localScale, v => target.localScale = v, endValue, duration);
+            return DOTween.To(() => target.localScale, v => target.localScale = v, endValue, duration).SetTarget(target);
         }
 
         public static Tweener DOScale(this Transform target, float endValue, float duration)
@@ -266,12 +294,12 @@ namespace DG.Tweening
 
         public static Tweener DOScaleX(this Transform target, float endValue, float duration)
         {
-            return DOTween.To(() => target.localScale.x, v => { var s = target.localScale; s.x = v; target.localScale = s; }, endValue, duration);
+            return DOTween.To(() => target.localScale.x, v => { var s = target.localScale; s.x = v; target.localScale = s; }, endValue, duration).SetTarget(target);
         }
 
         public static Tweener DOScaleY(this Transform target, float endValue, float duration)
         {
-            return DOTween.To(() => target.localScale.y, v => { var s = target.localScale; s.y = v; target.localScale = s; }, endValue, duration);
+            return DOTween.To(() => target.localScale.y, v => { var s = target.localScale; s.y = v; target.localScale = s; }, endValue, duration).SetTarget(target);
         }
 
         public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false)
@@ -281,22 +309,22 @@ namespace DG.Tweening
                 var p = target.localPosition;
                 p.x = snapping ? Mathf.Round(v) : v;
                 target.localPosition = p;
-            }, endValue, duration);
+            }, endValue, duration).SetTarget(target);
         }
 
         public static Tweener DOOrthoSize(this Camera target, float endValue, float duration)
         {
-            return DOTween.To(() => target.orthographicSize, v => target.orthographicSize = v, endValue, duration);
+            return DOTween.To(() => target.orthographicSize, v => target.orthographicSize = v, endValue, duration).SetTarget(target);
         }
 
         public static Tweener DOFade(this CanvasGroup target, float endValue, float duration)
         {
-            return DOTween.To(() => target.alpha, v => target.alpha = v, endValue, duration);
+            return DOTween.To(() => target.alpha, v => target.alpha = v, endValue, duration).SetTarget(target);
         }
 
         public static Tweener DOValue(this Slider target, float endValue, float duration, bool snapping = false)
         {
-            return DOTween.To(() => target.value, v => target.value = snapping ? Mathf.Round(v) : v, endValue, duration);
+            return DOTween.To(() => target.value, v => target.value = snapping ? Mathf.Round(v) : v, endValue, duration).SetTarget(target);
         }
     }
 }
