@@ -306,6 +306,7 @@ public class TrailMeshRenderer : MonoBehaviour
         {
             // 无长度限制时，尾部即当前点
             m_tailPos = point;
+            m_passDist = m_movedDeltaDist.Skip(1).Sum();
         }
     }
 
