@@ -126,13 +126,14 @@ class UIBattleTipsMessage : Client.GameUIPanel
                         return;
                     }
                 }
-                // Dequeues before the shrink tween, so the next entry can start while it plays.
-                if ((DateTime.Now - content.ShowTime).TotalSeconds >= MaxShowTimeV)
+                // Dequeues once the shrink tween has finished, so the next entry starts after it.
+                if (!content.IsTweening && (DateTime.Now - content.ShowTime).TotalSeconds >= MaxShowTimeV)
                 {
-                    m_UiBattleTipsMessages.Dequeue();
+                    content.IsTweening = true;
                     m_tipsMessages.DOScaleX(2, 0.1f);
                     m_tipsMessages.DOScaleY(0, 0.1f).OnComplete(() =>
                     {
+                        m_UiBattleTipsMessages.Dequeue();
                         m_tipsMessages.gameObject.SetActive(false);
                     });
                 }
