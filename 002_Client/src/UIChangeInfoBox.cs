@@ -155,7 +155,12 @@ class UIChangeInfoBox : Client.GameUIPanel
             UIMessageBox.CreateModel("InputTextError", null);
             return;
         }
-        // m_handler is null when CreateModel had no onFinish, and a click would then throw here.
+        // m_handler is null when CreateModel had no onFinish; a click then just closes the dialog.
+        if (m_handler == null)
+        {
+            Destroy(gameObject);
+            return;
+        }
         m_handler.OnClick(button, m_input.text, m_sexBoy.isOn, () => { Destroy(gameObject); });
     }
 
