@@ -125,6 +125,11 @@ class UIInputBox : Client.GameUIPanel
             UIMessageBox.CreateModel("InputTextError", null);
             return;
         }
+        if (m_handler == null)
+        {
+            Destroy(gameObject);
+            return;
+        }
         m_handler.OnClick(button, m_input.text, () => { Destroy(gameObject); });
     }
 
