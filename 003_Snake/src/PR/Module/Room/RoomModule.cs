@@ -34,9 +34,9 @@ namespace PR.Module.Room
 		internal void OnExecuteLeaveRoomResultMessage(DevCommon.Message.Room.LeaveRoomResultMessage leaveRoomResultMessage)
 		{
 			// Runs after SetCacheData, so WhoLeaveUserId is already set; it also runs for
-			// broadcasts and unmatched ids. Actors is null after a failed join, in which case this
-			// throws.
-			m_leaveRoomLogic.OnExecuteResultMessage(leaveRoomResultMessage, () => m_joinRoomLogic.Actors.RemoveAll(s => m_leaveRoomLogic.WhoLeaveUserId == s.UserId));
+			// broadcasts and unmatched ids. Actors is null after a failed join, in which case there
+			// is nothing to remove.
+			m_leaveRoomLogic.OnExecuteResultMessage(leaveRoomResultMessage, () => m_joinRoomLogic.Actors?.RemoveAll(s => m_leaveRoomLogic.WhoLeaveUserId == s.UserId));
 		}
 
 		public void StartCreatRoomRequest(DevCommon.Message.Room.CreatRoomRequestMessage request, Action<DevCommon.Message.Room.CreatRoomResultMessage> executeResultMessage)
