@@ -19,6 +19,7 @@ internal class BattleOfflineProcess : BattlingProcess, BattleManager.IHandler, W
 {
     private BattleManager m_battleMgr;
     private FixedUpdateTime m_fixedUpdateTime1;
+    private float m_fixedUpdateRemainder1;
 
     public BattleOfflineProcess(uint activeId, Action<GameProcess> onPop)
         : base(activeId, onPop)
@@ -43,9 +44,12 @@ internal class BattleOfflineProcess : BattlingProcess, BattleManager.IHandler, W
                 m_battleMgr.AddEnergy(ClientSnake.Id, -10);
             }
 
-            // deltaTime in seconds is converted to whole milliseconds; the cast truncates the
-            // fraction.
-            m_fixedUpdateTime1.Update((uint)(Time.deltaTime * 1000), OnFixedBattleUpdate);
+            // deltaTime in seconds is converted to whole milliseconds; the fraction carries over
+            // to the next frame.
+            float frameMs = Time.deltaTime * 1000 + m_fixedUpdateRemainder1;
+            uint wholeMs = (uint)frameMs;
+            m_fixedUpdateRemainder1 = frameMs - wholeMs;
+            m_fixedUpdateTime1.Update(wholeMs, OnFixedBattleUpdate);
         }    
         return base.Update();
     }
