@@ -27,14 +27,15 @@ namespace DevCommon.Message.User
         }
 
         /// <summary>
-        /// Sex is not copied, so the clone has Sex 0.
+        /// Sex is copied too, so the clone asks for the same change.
         /// </summary>
         public ChangeUserDataRequestMessgae DeepClone()
         {
             return new ChangeUserDataRequestMessgae()
             {
                 MessageId = MessageId,
-                Name = Name
+                Name = Name,
+                Sex = Sex
             };
         }
     }

@@ -24,7 +24,7 @@ namespace DevCommon.Message.User
         }
 
         /// <summary>
-        /// SkinId is not copied, so the clone has a null SkinId.
+        /// SkinId is copied too, so the clone names the same skin.
         /// </summary>
         public UserSnakeSkinResultMessage DeepClone()
         {
@@ -32,6 +32,7 @@ namespace DevCommon.Message.User
             {
                 MessageId = MessageId,
                 R = R,
+                SkinId = SkinId,
             };
         }
 

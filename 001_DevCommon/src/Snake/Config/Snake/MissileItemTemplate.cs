@@ -30,7 +30,7 @@ namespace DevCommon.Snake.Config.Snake
         }
 
         /// <summary>
-        /// Copies Id, Num, Time, Speed and AngularSpeed. DefaultDist, Icon and Resource keep their
+        /// Copies Id, Num, Time, DefaultDist, Speed and AngularSpeed. Icon and Resource keep their
         /// defaults.
         /// </summary>
         public MissileItemTemplate DeepClone()
@@ -40,6 +40,7 @@ namespace DevCommon.Snake.Config.Snake
                 Id = this.Id,
                 Num = this.Num,
                 Time = this.Time,
+                DefaultDist = this.DefaultDist,
                  Speed=Speed,
                   AngularSpeed=AngularSpeed,
                    
