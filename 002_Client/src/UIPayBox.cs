@@ -100,10 +100,16 @@ internal class UIPayBox : GameUIPanel
 
     /// <summary>
     /// The handler receives a close callback instead of the box closing itself, so the box stays
-    /// open until the handler invokes it. A null handler throws here.
+    /// open until the handler invokes it. A null handler (CreateModel had no onFinish) just
+    /// closes the box.
     /// </summary>
     private void ClickButton(Button button)
     {
+        if (m_handler == null)
+        {
+            Destroy(gameObject);
+            return;
+        }
         m_handler.OnClick(button, m_weChat.isOn, () => { Destroy(gameObject); });
                
     }
