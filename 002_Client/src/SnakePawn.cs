@@ -399,10 +399,10 @@ class SnakePawn : MovePawn ,DevCommon.Snake.Battle.SnakeComponent.IHandler
         }
         else
         {
-            // JointCount and JointNum are uint, so if JointCount is below JointNum the subtraction
-            // can wrap before the clamp; the clamp bounds the result between MinSpeed and
-            // MaxSpeed.
-            var speed = DataConfig.Instance.MaxSpeed - (JointCount - DataConfig.Instance.JointNum) * DataConfig.Instance.ReduceSpeed;
+            // JointCount and JointNum are uint, so they are subtracted as float: a snake shorter
+            // than JointNum gives a negative value, and the clamp bounds the result between
+            // MinSpeed and MaxSpeed.
+            var speed = DataConfig.Instance.MaxSpeed - ((float)JointCount - DataConfig.Instance.JointNum) * DataConfig.Instance.ReduceSpeed;
             return FMathf.Clamp(speed, DataConfig.Instance.MinSpeed, DataConfig.Instance.MaxSpeed);
         }
     }
@@ -417,7 +417,7 @@ class SnakePawn : MovePawn ,DevCommon.Snake.Battle.SnakeComponent.IHandler
         else
         {
             // The same rule as the normal speed in CalSpeed, applied to the turning rate.
-            var angularSpeed = DataConfig.Instance.MaxAngularSpeed - (JointCount - DataConfig.Instance.JointNum) * DataConfig.Instance.ReduceAngularSpeed;
+            var angularSpeed = DataConfig.Instance.MaxAngularSpeed - ((float)JointCount - DataConfig.Instance.JointNum) * DataConfig.Instance.ReduceAngularSpeed;
             return FMathf.Clamp(angularSpeed, DataConfig.Instance.MinAngularSpeed, DataConfig.Instance.MaxAngularSpeed);
         }
     }
@@ -1386,7 +1386,7 @@ class SnakePawn : MovePawn ,DevCommon.Snake.Battle.SnakeComponent.IHandler
         {
             // Each joint past JointNum adds MinRadius * GrowRadio to the radius, clamped between
             // MinRadius and MaxRadius.
-            var num = JointCount - DataConfig.Instance.JointNum;
+            var num = (float)JointCount - DataConfig.Instance.JointNum;
             var grow = DataConfig.Instance.MinRadius * DataConfig.Instance.GrowRadio;
             var result = DataConfig.Instance.MinRadius + grow * num;
 
@@ -1532,7 +1532,7 @@ class SnakePawn : MovePawn ,DevCommon.Snake.Battle.SnakeComponent.IHandler
 	{
 		get 
 		{
-			var num = (JointCount-DataConfig.Instance.JointNum);
+			var num = ((float)JointCount-DataConfig.Instance.JointNum);
 			var target = FMathf.Clamp(DataConfig.Instance.MinRadius+DataConfig.Instance.MinRadius*DataConfig.Instance.GrowRadio*num,DataConfig.Instance.MinRadius,DataConfig.Instance.MaxRadius);
 			// Scale is the radius relative to MinRadius: at MinRadius it is 1, and at twice
 			// MinRadius it is 2.
