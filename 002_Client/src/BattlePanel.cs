@@ -167,8 +167,8 @@ internal class BattlePanel : Client.GameUIPanel
     /// </summary>
     public static BattlePanel Creat(BattlePanel.IHandler handler, AssetParameter assetParameter)
     {
-        GameObject gameObject = AssetBundleManager.LoadAsset<GameObject>("UI/Prefabs/BattlePanel/BattlePanel", assetParameter);
-        BattlePanel component = ((GameObject)UnityEngine.Object.Instantiate(gameObject)).GetComponent<BattlePanel>();
+        GameObject prefab = AssetBundleManager.LoadAsset<GameObject>("UI/Prefabs/BattlePanel/BattlePanel", assetParameter);
+        BattlePanel component = UnityEngine.Object.Instantiate(prefab).GetComponent<BattlePanel>();
         component.m_handler = handler;
         component.LoadEffect(assetParameter);
         component.InitializePanel();
@@ -188,20 +188,20 @@ internal class BattlePanel : Client.GameUIPanel
         m_vipObject.SetActive(gameModeTemplate.Mode == GameModeTemplate.GameMode.Vip);
         m_injectObject.SetActive(gameModeTemplate.Mode == GameModeTemplate.GameMode.Infect);
         m_energyTextObject.SetActive(gameModeTemplate.Mode != GameModeTemplate.GameMode.Infect);
-        bool flag = gameModeTemplate.Mode == GameModeTemplate.GameMode.Survival;
-        m_survivorObject.SetActive(flag);
+        bool isSurvival = gameModeTemplate.Mode == GameModeTemplate.GameMode.Survival;
+        m_survivorObject.SetActive(isSurvival);
         m_assaultObject.SetActive(value: false);
-        if (flag)
+        if (isSurvival)
         {
             // The HP bar is one sprite width per HP point, e.g. a 20 px sprite and PerHp 5 gives a
             // 100 px bar.
             uint perHp = ((SurvivalGameModeTemplate)gameModeTemplate).PerHp;
-            float num = (float)(double)m_survivorHpIcon.sprite.rect.size.x * (float)perHp;
-            m_survivorNullHpIcon.rectTransform.sizeDelta = new Vector2(num, m_survivorHpIcon.sprite.rect.size.y);
-            m_survivorHpIcon.rectTransform.sizeDelta = new Vector2(num, m_survivorHpIcon.sprite.rect.size.y);
+            float hpBarWidth = m_survivorHpIcon.sprite.rect.size.x * perHp;
+            m_survivorNullHpIcon.rectTransform.sizeDelta = new Vector2(hpBarWidth, m_survivorHpIcon.sprite.rect.size.y);
+            m_survivorHpIcon.rectTransform.sizeDelta = new Vector2(hpBarWidth, m_survivorHpIcon.sprite.rect.size.y);
             // Moving to the left edge and pivoting on x = 0 makes later width changes in
             // SetSurvivorHp shrink the bar from the right, keeping its left end fixed.
-            m_survivorHpIcon.rectTransform.localPosition = new Vector3((0f - num) / 2f, m_survivorHpIcon.rectTransform.localPosition.y);
+            m_survivorHpIcon.rectTransform.localPosition = new Vector3((0f - hpBarWidth) / 2f, m_survivorHpIcon.rectTransform.localPosition.y);
             m_survivorHpIcon.rectTransform.pivot = new Vector2(0f, 0.5f);
         }
         if (m_rankObject.activeSelf)
@@ -216,7 +216,7 @@ internal class BattlePanel : Client.GameUIPanel
     {
         // Ping polling starts only when a user is present, since GetPing reads that user every
         // tick.
-        if ((object)Client.Main.Instance.User != null)
+        if (Client.Main.Instance.User != null)
         {
             StartCoroutine(GetPing());
         }
@@ -257,7 +257,7 @@ internal class BattlePanel : Client.GameUIPanel
 
     private void LoadEffect(AssetParameter assetParameter)
     {
-        m_speedupEffect = UnityEngine.Object.Instantiate(AssetBundleManager.LoadAsset<GameObject>("Effects/Prefabs/efb_003", assetParameter), m_speedupButton) as GameObject;
+        m_speedupEffect = UnityEngine.Object.Instantiate(AssetBundleManager.LoadAsset<GameObject>("Effects/Prefabs/efb_003", assetParameter), m_speedupButton);
         TransformHelper.Reset(m_speedupEffect.transform);
         m_speedupEffect.transform.localPosition = new Vector3(0f, 0f, 1f);
         m_speedupEffect.SetActive(value: false);
@@ -268,22 +268,22 @@ internal class BattlePanel : Client.GameUIPanel
         // m_useJoystick is set to true right before it is read, so the keyboard axes below are
         // never used and the joystick direction always applies.
         m_useJoystick = true;
-        Vector2 vector = m_uGUIJoystick.Dir;
+        Vector2 moveDir = m_uGUIJoystick.Dir;
         if (!m_useJoystick)
         {
-            float axisRaw = Input.GetAxisRaw("Horizontal");
-            float axisRaw2 = Input.GetAxisRaw("Vertical");
-            vector = new Vector2(axisRaw, axisRaw2).normalized;
+            float horizontal = Input.GetAxisRaw("Horizontal");
+            float vertical = Input.GetAxisRaw("Vertical");
+            moveDir = new Vector2(horizontal, vertical).normalized;
         }
         // The handler hears only about changes of direction, and a zero vector (stick released) is
         // stored without being sent, so the snake keeps its last heading.
-        if (m_lastMoveDir != vector)
+        if (m_lastMoveDir != moveDir)
         {
-            if (Vector2.zero != vector && m_handler != null)
+            if (Vector2.zero != moveDir && m_handler != null)
             {
-                m_handler.OnJoyStickCallback(vector);
+                m_handler.OnJoyStickCallback(moveDir);
             }
-            m_lastMoveDir = vector;
+            m_lastMoveDir = moveDir;
         }
     }
 
@@ -307,37 +307,37 @@ internal class BattlePanel : Client.GameUIPanel
     }
 
     /// <summary>
-    /// Adds copies of the own-rank row only when fewer than array.Length exist, then fills the first
-    /// array.Length items with ranks 1..n in array order and hides the rest. The incoming order is
-    /// taken to be the standing.
+    /// Adds copies of the own-rank row only when fewer than rankingDatas.Length exist, then fills
+    /// the first rankingDatas.Length items with ranks 1..n in array order and hides the rest. The
+    /// incoming order is taken to be the standing.
     /// </summary>
     private void ResetOrderData()
     {
         int myRank = 0;
-        BattlePanelRankingItem.Content[] array = m_handler.OnGetRankingDatas(out myRank);
-        BattlePanelRankingItem[] array2 = new BattlePanelRankingItem[0];
-        if (array.Length > m_battlePanelRankingItems.Count)
+        BattlePanelRankingItem.Content[] rankingDatas = m_handler.OnGetRankingDatas(out myRank);
+        BattlePanelRankingItem[] newRankingItems = new BattlePanelRankingItem[0];
+        if (rankingDatas.Length > m_battlePanelRankingItems.Count)
         {
-            array2 = TransformHelper.AddChild<BattlePanelRankingItem>(m_rankContent, m_myRankContent.transform, array.Length - m_battlePanelRankingItems.Count);
+            newRankingItems = TransformHelper.AddChild<BattlePanelRankingItem>(m_rankContent, m_myRankContent.transform, rankingDatas.Length - m_battlePanelRankingItems.Count);
         }
-        m_battlePanelRankingItems.AddRange(array2);
+        m_battlePanelRankingItems.AddRange(newRankingItems);
         // myRank comes back zero-based; the row shows it one-based.
         m_myRankContent.ResetRank(myRank + 1);
-        for (int i = 0; i < array.Length; i++)
+        for (int i = 0; i < rankingDatas.Length; i++)
         {
-            array[i].Rank = i + 1;
+            rankingDatas[i].Rank = i + 1;
             m_battlePanelRankingItems[i].gameObject.SetActive(value: true);
-            m_battlePanelRankingItems[i].Reset(array[i]);
+            m_battlePanelRankingItems[i].Reset(rankingDatas[i]);
         }
-        for (int k = array.Length; k < m_battlePanelRankingItems.Count; k++)
+        for (int k = rankingDatas.Length; k < m_battlePanelRankingItems.Count; k++)
         {
             m_battlePanelRankingItems[k].gameObject.SetActive(value: false);
         }
-        for (int j = 0; j < array2.Length; j++)
+        for (int j = 0; j < newRankingItems.Length; j++)
         {
             // Only the rows made in this call get colours, and the handler is cast to
             // BattlingProcess to get its asset parameter.
-            array2[j].SetColorAndTopImage(((BattlingProcess)m_handler).AssetParameter);
+            newRankingItems[j].SetColorAndTopImage(((BattlingProcess)m_handler).AssetParameter);
         }
     }
 
@@ -404,10 +404,10 @@ internal class BattlePanel : Client.GameUIPanel
 
     public void SetVipData(string vipName)
     {
-        bool flag = !string.IsNullOrEmpty(vipName);
-        if (m_vipText.gameObject.activeSelf != flag)
+        bool hasVip = !string.IsNullOrEmpty(vipName);
+        if (m_vipText.gameObject.activeSelf != hasVip)
         {
-            m_vipText.gameObject.SetActive(flag);
+            m_vipText.gameObject.SetActive(hasVip);
         }
         m_vipText.text = string.Format(Client.Main.Instance.LocalizationSet.StringTable["BattlePanel.Text.VIP"], vipName);
     }
@@ -418,7 +418,7 @@ internal class BattlePanel : Client.GameUIPanel
     /// </summary>
     public void SetSurvivorHp(uint HpNum)
     {
-        m_survivorHpIcon.rectTransform.sizeDelta = new Vector2((float)(HpNum * m_survivorHpIcon.sprite.rect.size.x), m_survivorHpIcon.sprite.rect.size.y);
+        m_survivorHpIcon.rectTransform.sizeDelta = new Vector2(HpNum * m_survivorHpIcon.sprite.rect.size.x, m_survivorHpIcon.sprite.rect.size.y);
     }
 
     public void SetSurvivorNum(int survivorNum)

@@ -66,27 +66,27 @@ internal class BattlePanelRankingItem : Client.UIItem
     /// </summary>
     public void SetColorAndTopImage(AssetParameter assetParameter)
     {
-        LetterSpacingText[] componentsInChildren = base.transform.GetComponentsInChildren<LetterSpacingText>();
-        for (int i = 0; i < componentsInChildren.Length; i++)
+        LetterSpacingText[] rowTexts = base.transform.GetComponentsInChildren<LetterSpacingText>();
+        for (int i = 0; i < rowTexts.Length; i++)
         {
             if (m_content.Rank == 1)
             {
                 m_topImage.overrideSprite = AssetBundleManager.LoadAsset<Sprite>("UI/Image/Battle/battle1st", assetParameter);
-                componentsInChildren[i].color = Color.yellow;
+                rowTexts[i].color = Color.yellow;
             }
             else if (m_content.Rank == 2)
             {
                 m_topImage.overrideSprite = AssetBundleManager.LoadAsset<Sprite>("UI/Image/Battle/battle2nd", assetParameter);
-                componentsInChildren[i].color = Color.magenta;
+                rowTexts[i].color = Color.magenta;
             }
             else if (m_content.Rank == 3)
             {
                 m_topImage.overrideSprite = AssetBundleManager.LoadAsset<Sprite>("UI/Image/Battle/battle3rd", assetParameter);
-                componentsInChildren[i].color = Color.green;
+                rowTexts[i].color = Color.green;
             }
             else
             {
-                componentsInChildren[i].color = new Color(1f, 1f, 1f, (float)(12 - m_content.Rank) / 10f);
+                rowTexts[i].color = new Color(1f, 1f, 1f, (float)(12 - m_content.Rank) / 10f);
             }
         }
         // The medal image is only shown for the top three.

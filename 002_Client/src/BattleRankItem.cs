@@ -103,19 +103,19 @@ internal class BattleRankItem : Client.UIItem, OptimizedGrid.IHandler
             case GameMode.Item:
                 {
                     TraditionBattleEndMessage traditionBattleEndMessage = (TraditionBattleEndMessage)battleEndParam.BattleEndMessgae;
-                    foreach (TraditionBattleEndMessage.SnakeData snakeData2 in traditionBattleEndMessage.SnakeDatas)
+                    foreach (TraditionBattleEndMessage.SnakeData snakeData in traditionBattleEndMessage.SnakeDatas)
                     {
                         // A row is marked followed only when it carries a user id that the local
                         // user's follower list contains.
                         m_battleEndPanelRankingItemContents.Add(new BattleEndPanelRankingItem.Content
                         {
-                            Followed = (snakeData2.UserId.HasValue && Client.Main.Instance.User.Entry.OwnedClientData.FollowerId.Contains(snakeData2.UserId.Value)),
+                            Followed = (snakeData.UserId.HasValue && Client.Main.Instance.User.Entry.OwnedClientData.FollowerId.Contains(snakeData.UserId.Value)),
                             GameMode = m_gameMode,
-                            UserId = snakeData2.UserId,
-                            PlayerName = snakeData2.PlayerName,
-                            Energy = snakeData2.FinallyEnergy,
-                            TotalKillNum = snakeData2.TotalKillNum,
-                            Rank = snakeData2.Rank
+                            UserId = snakeData.UserId,
+                            PlayerName = snakeData.PlayerName,
+                            Energy = snakeData.FinallyEnergy,
+                            TotalKillNum = snakeData.TotalKillNum,
+                            Rank = snakeData.Rank
                         });
                     }
                     break;
@@ -123,17 +123,17 @@ internal class BattleRankItem : Client.UIItem, OptimizedGrid.IHandler
             case GameMode.Survival:
                 {
                     SurvivalBattleEndMessage survivalBattleEndMessage = (SurvivalBattleEndMessage)battleEndParam.BattleEndMessgae;
-                    foreach (SurvivalBattleEndMessage.SnakeData snakeData3 in survivalBattleEndMessage.SnakeDatas)
+                    foreach (SurvivalBattleEndMessage.SnakeData snakeData in survivalBattleEndMessage.SnakeDatas)
                     {
                         m_battleEndPanelRankingItemContents.Add(new BattleEndPanelRankingItem.Content
                         {
-                            Followed = (snakeData3.UserId.HasValue && Client.Main.Instance.User.Entry.OwnedClientData.FollowerId.Contains(snakeData3.UserId.Value)),
+                            Followed = (snakeData.UserId.HasValue && Client.Main.Instance.User.Entry.OwnedClientData.FollowerId.Contains(snakeData.UserId.Value)),
                             GameMode = m_gameMode,
-                            UserId = snakeData3.UserId,
-                            PlayerName = snakeData3.PlayerName,
-                            leftTime = new TimeSpan(0, 0, 0, 0, (int)snakeData3.LeftTime),
-                            TotalKillNum = snakeData3.TotalKillNum,
-                            Rank = snakeData3.Rank
+                            UserId = snakeData.UserId,
+                            PlayerName = snakeData.PlayerName,
+                            leftTime = new TimeSpan(0, 0, 0, 0, (int)snakeData.LeftTime),
+                            TotalKillNum = snakeData.TotalKillNum,
+                            Rank = snakeData.Rank
                         });
                     }
                     break;
@@ -141,18 +141,18 @@ internal class BattleRankItem : Client.UIItem, OptimizedGrid.IHandler
             case GameMode.Infect:
                 {
                     InfectBattleEndMessage infectBattleEndMessage = (InfectBattleEndMessage)battleEndParam.BattleEndMessgae;
-                    foreach (InfectBattleEndMessage.SnakeData snakeData4 in infectBattleEndMessage.SnakeDatas)
+                    foreach (InfectBattleEndMessage.SnakeData snakeData in infectBattleEndMessage.SnakeDatas)
                     {
                         m_battleEndPanelRankingItemContents.Add(new BattleEndPanelRankingItem.Content
                         {
-                            Followed = (snakeData4.UserId.HasValue && Client.Main.Instance.User.Entry.OwnedClientData.FollowerId.Contains(snakeData4.UserId.Value)),
+                            Followed = (snakeData.UserId.HasValue && Client.Main.Instance.User.Entry.OwnedClientData.FollowerId.Contains(snakeData.UserId.Value)),
                             GameMode = m_gameMode,
-                            UserId = snakeData4.UserId,
-                            PlayerName = snakeData4.PlayerName,
-                            Energy = snakeData4.FinallyEnergy,
-                            KillInjectNum = snakeData4.KillInjectNum,
-                            KillSurvivorsCount = snakeData4.KillSurvivorsCount,
-                            Rank = snakeData4.Rank
+                            UserId = snakeData.UserId,
+                            PlayerName = snakeData.PlayerName,
+                            Energy = snakeData.FinallyEnergy,
+                            KillInjectNum = snakeData.KillInjectNum,
+                            KillSurvivorsCount = snakeData.KillSurvivorsCount,
+                            Rank = snakeData.Rank
                         });
                     }
                     break;

@@ -57,9 +57,9 @@ internal class BattleSettlementItem : UIItem
 	public void Reset(BattleSettlementItem.IHandler handler, BattleEndProcess.BattleEndParam battleEndParam)
 	{
 		this.m_handler = handler;
-		// num holds the local player's 1-based rank. num2 = rank - 1 indexes RewardCount and Exps,
-		// so rank 1 reads element 0.
-		int num = 0;
+		// rank holds the local player's 1-based rank. rankIndex = rank - 1 indexes RewardCount and
+		// Exps, so rank 1 reads element 0.
+		int rank = 0;
 		switch (battleEndParam.GameMode)
 		{
 		case GameMode.Tradition:
@@ -74,79 +74,79 @@ internal class BattleSettlementItem : UIItem
 				this.m_handler.Next();
 				return;
 			}
-			num = snakeData.Rank;
+			rank = snakeData.Rank;
 			break;
 		}
 		case GameMode.Survival:
 		{
 			SurvivalBattleEndMessage survivalBattleEndMessage = (SurvivalBattleEndMessage)battleEndParam.BattleEndMessgae;
-			SurvivalBattleEndMessage.SnakeData snakeData2 = survivalBattleEndMessage.SnakeDatas.FirstOrDefault((SurvivalBattleEndMessage.SnakeData r) => r.UserId == Main.Instance.User.Entry.UserId);
-			if (snakeData2 == null)
+			SurvivalBattleEndMessage.SnakeData snakeData = survivalBattleEndMessage.SnakeDatas.FirstOrDefault((SurvivalBattleEndMessage.SnakeData r) => r.UserId == Main.Instance.User.Entry.UserId);
+			if (snakeData == null)
 			{
 				this.m_handler.Next();
 				return;
 			}
-			num = snakeData2.Rank;
+			rank = snakeData.Rank;
 			break;
 		}
 		case GameMode.Infect:
 		{
 			InfectBattleEndMessage infectBattleEndMessage = (InfectBattleEndMessage)battleEndParam.BattleEndMessgae;
-			InfectBattleEndMessage.SnakeData snakeData3 = infectBattleEndMessage.SnakeDatas.FirstOrDefault((InfectBattleEndMessage.SnakeData r) => r.UserId == Main.Instance.User.Entry.UserId);
-			if (snakeData3 == null)
+			InfectBattleEndMessage.SnakeData snakeData = infectBattleEndMessage.SnakeDatas.FirstOrDefault((InfectBattleEndMessage.SnakeData r) => r.UserId == Main.Instance.User.Entry.UserId);
+			if (snakeData == null)
 			{
 				this.m_handler.Next();
 				return;
 			}
-			num = snakeData3.Rank;
+			rank = snakeData.Rank;
 			break;
 		}
 		case GameMode.Vip:
 		{
 			VipBattleEndMessage vipBattleEndMessage = (VipBattleEndMessage)battleEndParam.BattleEndMessgae;
-			VipBattleEndMessage.SnakeData snakeData4 = vipBattleEndMessage.SnakeDatas.FirstOrDefault((VipBattleEndMessage.SnakeData r) => r.UserId == Main.Instance.User.Entry.UserId);
-			if (snakeData4 == null)
+			VipBattleEndMessage.SnakeData snakeData = vipBattleEndMessage.SnakeDatas.FirstOrDefault((VipBattleEndMessage.SnakeData r) => r.UserId == Main.Instance.User.Entry.UserId);
+			if (snakeData == null)
 			{
 				this.m_handler.Next();
 				return;
 			}
-			num = snakeData4.Rank;
+			rank = snakeData.Rank;
 			break;
 		}
 		// Any game mode without a case here throws instead of showing a card.
 		default:
 			throw new ExecutionEngineException("Unknow GameMode");
 		}
-		this.m_rankNum.text = string.Format(Main.Instance.LocalizationSet.StringTable["BattleEndPanel.Text.RankNum"], num);
-		int num2 = num - 1;
+		this.m_rankNum.text = string.Format(Main.Instance.LocalizationSet.StringTable["BattleEndPanel.Text.RankNum"], rank);
+		int rankIndex = rank - 1;
 		// A points reward shows the points counter. Any other reward type shows an icon loaded by
 		// the reward type's name.
 		this.m_awardIcon.gameObject.SetActive(battleEndParam.ActiveTemplate.RewardType != ActiveTemplate.ActiveRewardType.Points);
 		this.m_points.gameObject.SetActive(battleEndParam.ActiveTemplate.RewardType == ActiveTemplate.ActiveRewardType.Points);
 		this.m_award.SetActive(battleEndParam.ActiveTemplate.RewardType != ActiveTemplate.ActiveRewardType.Points);
 		this.m_addPoints.gameObject.SetActive(battleEndParam.ActiveTemplate.RewardType == ActiveTemplate.ActiveRewardType.Points);
-		int num3 = battleEndParam.ActiveTemplate.RewardCount[num2];
+		int rewardCount = battleEndParam.ActiveTemplate.RewardCount[rankIndex];
 		if (battleEndParam.ActiveTemplate.RewardType != ActiveTemplate.ActiveRewardType.Points)
 		{
 			this.m_awardIcon.overrideSprite = AssetBundleManager.LoadAsset<Sprite>("UI/Image/SnakePreview/Currency/" + battleEndParam.ActiveTemplate.RewardType.ToString(), ((BattleEndProcess)this.m_handler).AssetParameter);
-			this.m_awardNum.text = num3.ToString();
+			this.m_awardNum.text = rewardCount.ToString();
 		}
 		else
 		{
 			// The current total is shown first. AddPoints then counts it up by the reward;
 			// Entry.Points itself is not changed here.
 			this.m_awardNum.text = Main.Instance.User.Entry.Points.ToString();
-			this.m_addPoints.text = num3.ToString();
-			base.StartCoroutine(this.AddPoints(num3));
+			this.m_addPoints.text = rewardCount.ToString();
+			base.StartCoroutine(this.AddPoints(rewardCount));
 		}
-		uint num4 = battleEndParam.ActiveTemplate.Exps[num2];
-		this.m_addExp.text = string.Format(Main.Instance.LocalizationSet.StringTable["BattleEndPanel.Text.AddExp"], num4);
+		uint expReward = battleEndParam.ActiveTemplate.Exps[rankIndex];
+		this.m_addExp.text = string.Format(Main.Instance.LocalizationSet.StringTable["BattleEndPanel.Text.AddExp"], expReward);
 		// Level is 1-based, so level 1 reads ExpTemplates[0]. The bar starts at RealExp / MaxExp,
 		// e.g. 30 of 120 gives 0.25.
-		uint realExp = DataConfig.Instance.ExpTemplates[Main.Instance.User.Entry.Level - 1u].MaxExp;
-		this.m_sliderExp.value = (float)Main.Instance.User.Entry.RealExp * 1f / (float)realExp;
+		uint levelMaxExp = DataConfig.Instance.ExpTemplates[Main.Instance.User.Entry.Level - 1u].MaxExp;
+		this.m_sliderExp.value = (float)Main.Instance.User.Entry.RealExp / levelMaxExp;
 		this.m_level.text = Main.Instance.User.Entry.Level.ToString();
-		base.StartCoroutine(this.AddExp(num4));
+		base.StartCoroutine(this.AddExp(expReward));
 	}
 
 	/// <summary>
@@ -157,11 +157,10 @@ internal class BattleSettlementItem : UIItem
 	{
 		yield return new WaitForSeconds(2f);
 		float number = 0f;
-		int endNumber = points;
 		DOTween.To(() => number, delegate(float x)
 		{
 			number = x;
-		}, (float)endNumber, 0.5f).OnUpdate(delegate
+		}, points, 0.5f).OnUpdate(delegate
 		{
 			this.m_awardNum.text = ((int)number + Main.Instance.User.Entry.Points).ToString();
 			this.m_addPoints.text = (points - (int)number).ToString();
@@ -182,10 +181,10 @@ internal class BattleSettlementItem : UIItem
 			uint maxExp = DataConfig.Instance.ExpTemplates[Main.Instance.User.Entry.Level - 1u].MaxExp;
 			// Takes only what fits in this level: adding 100 at 30/120 takes 90 and leaves 10 for
 			// the next pass.
-			uint num = DevCommon.Common.Lib.FMathf.Min(addExp, maxExp - Main.Instance.User.Entry.RealExp);
-			addExp -= num;
-			Main.Instance.User.Entry.RealExp += num;
-			float endValue = DevCommon.Common.Lib.FMathf.Min((float)Main.Instance.User.Entry.RealExp * 1f / (float)maxExp, 1f);
+			uint expThisLevel = DevCommon.Common.Lib.FMathf.Min(addExp, maxExp - Main.Instance.User.Entry.RealExp);
+			addExp -= expThisLevel;
+			Main.Instance.User.Entry.RealExp += expThisLevel;
+			float endValue = DevCommon.Common.Lib.FMathf.Min((float)Main.Instance.User.Entry.RealExp / maxExp, 1f);
 			this.m_sliderExp.DOValue(endValue, 0.5f, false).OnComplete(delegate
 			{
 				// A full bar wraps: MaxExp is subtracted and the level rises, clamped to the table

@@ -30,8 +30,8 @@ internal class PlayerInfoItem : UIItem
     /// </summary>
     private void LateUpdate()
     {
-        Vector3 vector3 = Camera.main.WorldToScreenPoint(this.m_handler.GetHeadPos + this.m_offset * Vector2.up);
-        base.transform.position = UIRoot.UICamera.ScreenToWorldPoint(vector3);
+        Vector3 screenPos = Camera.main.WorldToScreenPoint(this.m_handler.GetHeadPos + this.m_offset * Vector2.up);
+        base.transform.position = UIRoot.UICamera.ScreenToWorldPoint(screenPos);
     }
 
     public class Content

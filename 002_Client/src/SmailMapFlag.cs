@@ -76,17 +76,17 @@ internal class SmailMapFlag : UIItem
 
     private void SetPoint()
     {
-        Vector2? vector2 = this.m_handler.OnGetPoint();
+        Vector2? mapPoint = this.m_handler.OnGetPoint();
         // Hidden while the handler returns null. SetActive is only called when visibility changes.
-        if (base.gameObject.activeSelf != vector2.HasValue)
+        if (base.gameObject.activeSelf != mapPoint.HasValue)
         {
-            base.gameObject.SetActive(vector2.HasValue);
+            base.gameObject.SetActive(mapPoint.HasValue);
         }
-        if (!vector2.HasValue)
+        if (!mapPoint.HasValue)
         {
             return;
         }
-        base.transform.localPosition =  Vector2.Scale(vector2.Value, this.m_smailMapSize);
+        base.transform.localPosition =  Vector2.Scale(mapPoint.Value, this.m_smailMapSize);
     }
 
     public enum Flag : uint
