@@ -18,8 +18,8 @@ using DevCommon;
 internal class BattleOfflineProcess : BattlingProcess, BattleManager.IHandler, WorldComponent.IHandler
 {
     private BattleManager m_battleMgr;
-    private FixedUpdateTime m_fixedUpdateTime1;
-    private float m_fixedUpdateRemainder1;
+    private FixedUpdateTime m_battleFixedUpdateTime;
+    private float m_battleFixedUpdateRemainder;
 
     public BattleOfflineProcess(uint activeId, Action<GameProcess> onPop)
         : base(activeId, onPop)
@@ -27,7 +27,7 @@ internal class BattleOfflineProcess : BattlingProcess, BattleManager.IHandler, W
         m_battleMgr = new BattleManager(this, DataConfig.Instance.ActiveTemplate.Find(activeId), true);
         // The simulation advances in fixed steps through FixedUpdateTime, so results do not depend
         // on the frame rate.
-        m_fixedUpdateTime1 = new FixedUpdateTime(1);
+        m_battleFixedUpdateTime = new FixedUpdateTime(1);
     }
 
     public override GameProcess Update()
@@ -46,10 +46,10 @@ internal class BattleOfflineProcess : BattlingProcess, BattleManager.IHandler, W
 
             // deltaTime in seconds is converted to whole milliseconds; the fraction carries over
             // to the next frame.
-            float frameMs = Time.deltaTime * 1000 + m_fixedUpdateRemainder1;
+            float frameMs = Time.deltaTime * 1000 + m_battleFixedUpdateRemainder;
             uint wholeMs = (uint)frameMs;
-            m_fixedUpdateRemainder1 = frameMs - wholeMs;
-            m_fixedUpdateTime1.Update(wholeMs, OnFixedBattleUpdate);
+            m_battleFixedUpdateRemainder = frameMs - wholeMs;
+            m_battleFixedUpdateTime.Update(wholeMs, OnFixedBattleUpdate);
         }    
         return base.Update();
     }

@@ -9,8 +9,8 @@ public class FixedUpdateTime {
     private uint m_localTime;
     private uint m_fixedDeltaTime;
     
-    public FixedUpdateTime(uint num) {
-        m_fixedDeltaTime = DeltaTime * num;
+    public FixedUpdateTime(uint baseSteps) {
+        m_fixedDeltaTime = DeltaTime * baseSteps;
     }
 
     public void Update(uint delta, Action<uint> update) {
