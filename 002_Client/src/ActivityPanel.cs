@@ -22,8 +22,8 @@ internal class ActivityPanel : Client.GameUIPanel
 	/// </summary>
 	public static ActivityPanel Creat(AssetParameter assetParameter)
 	{
-		GameObject o = AssetBundleManager.LoadAsset<GameObject>("UI/Prefabs/ActivityPanel/ActivityPanel", assetParameter);
-		ActivityPanel activityPanel = UnityEngine.Object.Instantiate(o.GetComponent<ActivityPanel>());
+		GameObject prefab = AssetBundleManager.LoadAsset<GameObject>("UI/Prefabs/ActivityPanel/ActivityPanel", assetParameter);
+		ActivityPanel activityPanel = UnityEngine.Object.Instantiate(prefab.GetComponent<ActivityPanel>());
 		activityPanel.Initialize();
 		
 		return activityPanel;

@@ -21,8 +21,8 @@ internal class BattleEndPanel : Client.GameUIPanel
     /// </summary>
     public static BattleEndPanel Creat(AssetParameter assetParameter)
     {
-        GameObject o = AssetBundleManager.LoadAsset<GameObject>("UI/Prefabs/BattlePanel/BattleEndPanel", assetParameter);
-        BattleEndPanel battleEndPanel = UnityEngine.Object.Instantiate(o.GetComponent<BattleEndPanel>());
+        GameObject prefab = AssetBundleManager.LoadAsset<GameObject>("UI/Prefabs/BattlePanel/BattleEndPanel", assetParameter);
+        BattleEndPanel battleEndPanel = UnityEngine.Object.Instantiate(prefab.GetComponent<BattleEndPanel>());
         battleEndPanel.InitializePanel(null);
         battleEndPanel.m_battleEndRankItem.Initialize();
         return battleEndPanel;

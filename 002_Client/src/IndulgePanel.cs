@@ -26,10 +26,10 @@ internal class IndulgePanel : Client.GameUIPanel
 
     public static IndulgePanel Creat(uint time, IndulgePanel.IHandler handler)
     {
-        IndulgePanel indulgePanel = UnityEngine.Resources.Load<IndulgePanel>("UI/Prefab/IndulgePanel");
-        IndulgePanel indulgePanel2 = UnityEngine.Object.Instantiate<IndulgePanel>(indulgePanel);
-        indulgePanel2.Initialize(time, handler);
-        return indulgePanel2;
+        IndulgePanel prefab = UnityEngine.Resources.Load<IndulgePanel>("UI/Prefab/IndulgePanel");
+        IndulgePanel indulgePanel = UnityEngine.Object.Instantiate<IndulgePanel>(prefab);
+        indulgePanel.Initialize(time, handler);
+        return indulgePanel;
     }
 
     private void Update()

@@ -179,9 +179,9 @@ internal class RankPanel : GameUIPanel, OptimizedGrid.IHandler
     OptimizedGrid.IGridWidget OptimizedGrid.IHandler.Create(Transform parent)
     {
         // Grid widgets are copies of the player's own row item, so they share its layout.
-        var obj = GameObject.Instantiate<RankPanelRankingItem>(m_myRankingItem);
-        obj.Initialize(m_handler, parent);
-        return obj;
+        var rankingItem = GameObject.Instantiate<RankPanelRankingItem>(m_myRankingItem);
+        rankingItem.Initialize(m_handler, parent);
+        return rankingItem;
     }
 
     public interface IHandler : RankPanelRankingItem.IHandler, OptimizedGrid.IGridWidgetHandler

@@ -44,9 +44,9 @@ internal class RoleInfoPanel : GameUIPanel
 
     public static RoleInfoPanel Creat(AssetParameter assetParameter)
     {
-        GameObject gameObject = AssetBundleManager.LoadAsset<GameObject>("UI/Prefabs/RoleInfo/RoleInfoPanel", assetParameter);
+        GameObject prefab = AssetBundleManager.LoadAsset<GameObject>("UI/Prefabs/RoleInfo/RoleInfoPanel", assetParameter);
 
-        RoleInfoPanel roleInfoPanel = Instantiate(gameObject.GetComponent<RoleInfoPanel>());
+        RoleInfoPanel roleInfoPanel = Instantiate(prefab.GetComponent<RoleInfoPanel>());
         roleInfoPanel.InitializePanel(null);
 
         return roleInfoPanel;

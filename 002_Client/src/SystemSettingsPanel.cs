@@ -24,9 +24,9 @@ internal class SystemSettingsPanel : GameUIPanel
 
     public static SystemSettingsPanel Creat(AssetParameter assetParameter)
     {
-        GameObject gameObject = AssetBundleManager.LoadAsset<GameObject>("UI/Prefabs/SystemSettingsPanel/SystemSettingsPanel", assetParameter);
+        GameObject prefab = AssetBundleManager.LoadAsset<GameObject>("UI/Prefabs/SystemSettingsPanel/SystemSettingsPanel", assetParameter);
 
-        SystemSettingsPanel systemSettingsPanel = Instantiate(gameObject.GetComponent<SystemSettingsPanel>());
+        SystemSettingsPanel systemSettingsPanel = Instantiate(prefab.GetComponent<SystemSettingsPanel>());
         systemSettingsPanel.Initialize();
 
         return systemSettingsPanel;

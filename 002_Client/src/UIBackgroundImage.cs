@@ -18,11 +18,11 @@ internal class UIBackgroundImage : Client.UIItem, IPointerClickHandler
     /// </summary>
     public static UIBackgroundImage Creat(IHandler iHandler)
     {
-        var obj = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/Prefab/UIBackgroundImage"));
-        var UIBackgroundImage = obj.GetComponent<UIBackgroundImage>();
-        UIBackgroundImage.InitializeItem(((Client.GameUIPanel)iHandler).transform);
-        UIBackgroundImage.m_iHandler = iHandler;
-        return UIBackgroundImage;
+        var instance = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/Prefab/UIBackgroundImage"));
+        var backgroundImage = instance.GetComponent<UIBackgroundImage>();
+        backgroundImage.InitializeItem(((Client.GameUIPanel)iHandler).transform);
+        backgroundImage.m_iHandler = iHandler;
+        return backgroundImage;
     }
 
     /// <summary>

@@ -92,9 +92,9 @@ internal class UIPayBox : GameUIPanel
 
     private void SetButtonText(Transform buttons, string buttonName, Button button)
     {
-        Transform go = buttons.Find(buttonName);
-        go.gameObject.SetActive(true);
-        Text text = go.Find("Text").GetComponent<Text>();
+        Transform buttonTransform = buttons.Find(buttonName);
+        buttonTransform.gameObject.SetActive(true);
+        Text text = buttonTransform.Find("Text").GetComponent<Text>();
         text.text = Main.Instance.LocalizationSet.StringTable["UiMessageBox.Btn." + button.ToString()];
     }
 

@@ -27,9 +27,9 @@ internal class UITipsMessage : GameUIPanel
     {
         if (s_instance == null)
         {
-            GameObject _GO = AssetBundleManager.LoadAsset<GameObject>("UI/Prefabs/UIMessageBox/UITipsMessage", assetParameter);
+            GameObject prefab = AssetBundleManager.LoadAsset<GameObject>("UI/Prefabs/UIMessageBox/UITipsMessage", assetParameter);
 
-            s_instance = UITipsMessage.Instantiate(_GO.GetComponent<UITipsMessage>());
+            s_instance = UITipsMessage.Instantiate(prefab.GetComponent<UITipsMessage>());
         }
 
         s_instance.InitializePanel(null);

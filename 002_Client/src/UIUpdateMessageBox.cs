@@ -127,9 +127,9 @@ internal class UIUpdateMessageBox : GameUIPanel
 	/// </summary>
 	private void SetButtonText(Transform buttons, string buttonName, Button button)
 	{
-		Transform go = buttons.Find(buttonName);
-		go.gameObject.SetActive(true);
-		Text text = go.Find("Text").GetComponent<Text>();
+		Transform buttonTransform = buttons.Find(buttonName);
+		buttonTransform.gameObject.SetActive(true);
+		Text text = buttonTransform.Find("Text").GetComponent<Text>();
 		if (button == Button.Custom)
 		{
 			text.text = m_customButtonName;

@@ -21,9 +21,9 @@ internal class UIWaitingPanel : GameUIPanel
     {
         if (s_instance == null)
         {
-            GameObject _GO = AssetBundleManager.LoadAsset<GameObject>("UI/Prefabs/UIMessageBox/UIWaitingPanel", Main.Instance.AssetParameter);
+            GameObject prefab = AssetBundleManager.LoadAsset<GameObject>("UI/Prefabs/UIMessageBox/UIWaitingPanel", Main.Instance.AssetParameter);
 
-            s_instance = UnityEngine.Object.Instantiate(_GO.GetComponent<UIWaitingPanel>());
+            s_instance = UnityEngine.Object.Instantiate(prefab.GetComponent<UIWaitingPanel>());
             s_instance.InitializePanel(null);
             // Sorting order 99 draws the spinner above lower-ordered UI.
             TransformHelper.SetSortingOrder(s_instance.m_waitingPic, 99);

@@ -16,10 +16,10 @@ internal class UniWebViewPanel : GameUIPanel
 
     public static UniWebViewPanel Creat(AssetParameter assetParameter)
     {
-        GameObject _GO = AssetBundleManager.LoadAsset<GameObject>("UI/Prefabs/UniWebViewPanel/UniWebViewPanel", assetParameter);
-        UniWebViewPanel _Window = Instantiate(_GO.GetComponent<UniWebViewPanel>());
-        _Window.Initialize();
-        return _Window;
+        GameObject prefab = AssetBundleManager.LoadAsset<GameObject>("UI/Prefabs/UniWebViewPanel/UniWebViewPanel", assetParameter);
+        UniWebViewPanel panel = Instantiate(prefab.GetComponent<UniWebViewPanel>());
+        panel.Initialize();
+        return panel;
     }
 
     public void Initialize(IHandler handler)
