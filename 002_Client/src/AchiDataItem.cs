@@ -104,20 +104,18 @@ internal class AchiDataItem : Client.UIItem, OptimizedGrid.IGridWidget, Optimize
         // rewards.
         GameEntry.PackDropItemTemplate packDropItemTemplate = (GameEntry.PackDropItemTemplate)DataConfig.Instance.DropItemTemplate[content.achievementTemplate.Reward];
         // Extra pairs beyond the available slots are dropped, and unused slots are hidden.
-        int num = Mathf.Min(m_rewards.Length, packDropItemTemplate.DropItemList.Length / 2);
+        int shownRewardCount = Mathf.Min(m_rewards.Length, packDropItemTemplate.DropItemList.Length / 2);
         // The handler is assumed to be a WelfareProcess; any other handler fails this cast.
         AssetParameter assetParameter = ((Client.WelfareProcess)m_handler).AssetParameter;
         for (int i = 0; i < m_rewards.Length; i++)
         {
-            m_rewards[i].gameObject.SetActive(num > i);
-            if (num > i)
+            m_rewards[i].gameObject.SetActive(shownRewardCount > i);
+            if (shownRewardCount > i)
             {
-                ItemGrid.Content content2 = new ItemGrid.Content();
-                GameEntry.DropItemTemplate dropItemTemplate = DataConfig.Instance.DropItemTemplate[packDropItemTemplate.DropItemList[(2 * i) + 0]];
-                uint num2 = packDropItemTemplate.DropItemList[(2 * i) + 1];
-                content2.DropItemTemplate = dropItemTemplate;
-                content2.Num = num2;
-                m_rewards[i].Reset(content2, assetParameter);
+                ItemGrid.Content rewardContent = new ItemGrid.Content();
+                rewardContent.DropItemTemplate = DataConfig.Instance.DropItemTemplate[packDropItemTemplate.DropItemList[(2 * i) + 0]];
+                rewardContent.Num = packDropItemTemplate.DropItemList[(2 * i) + 1];
+                m_rewards[i].Reset(rewardContent, assetParameter);
             }
         }
         // Resource[0] names the icon sprite and Resource[1] the star sprite, both under the

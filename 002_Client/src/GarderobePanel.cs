@@ -58,8 +58,8 @@ internal class GarderobePanel : Client.GameUIPanel, OptimizedGrid.IHandler
     /// </summary>
     public static GarderobePanel Creat(AssetParameter assetParameter)
     {
-        UnityEngine.GameObject gameObject = AssetBundleManager.LoadAsset<UnityEngine.GameObject>("UI/Prefabs/GarderobePanel/GarderobePanel", assetParameter);
-        GarderobePanel garderobePanel = UnityEngine.Object.Instantiate<GarderobePanel>(gameObject.GetComponent<GarderobePanel>());
+        UnityEngine.GameObject prefab = AssetBundleManager.LoadAsset<UnityEngine.GameObject>("UI/Prefabs/GarderobePanel/GarderobePanel", assetParameter);
+        GarderobePanel garderobePanel = UnityEngine.Object.Instantiate<GarderobePanel>(prefab.GetComponent<GarderobePanel>());
         garderobePanel.Initialize();
         return garderobePanel;
     }
@@ -110,25 +110,25 @@ internal class GarderobePanel : Client.GameUIPanel, OptimizedGrid.IHandler
                 // The equipped skin is compared by skin id to choose between Remove and Use for
                 // each owned skin.
                 string skinId = Client.Main.Instance.User.Entry.SkinId;
-                System.Collections.Generic.IEnumerable<DevCommon.Snake.Config.GameEntry.ShopItemTemplate> source = System.Linq.Enumerable.Where<DevCommon.Snake.Config.GameEntry.ShopItemTemplate>(DevCommon.Snake.Config.DataConfig.Instance.ShopItemTemplate.TElements, (DevCommon.Snake.Config.GameEntry.ShopItemTemplate t) => t.Type == DevCommon.Snake.Config.GameEntry.ShopItemTemplate.ShopType.Skin);
+                System.Collections.Generic.IEnumerable<DevCommon.Snake.Config.GameEntry.ShopItemTemplate> skinItems = System.Linq.Enumerable.Where<DevCommon.Snake.Config.GameEntry.ShopItemTemplate>(DevCommon.Snake.Config.DataConfig.Instance.ShopItemTemplate.TElements, (DevCommon.Snake.Config.GameEntry.ShopItemTemplate t) => t.Type == DevCommon.Snake.Config.GameEntry.ShopItemTemplate.ShopType.Skin);
                 // Counts every skin shop item, owned or not. SetHaveText shows max minus owned as
                 // the missing count.
-                this.m_skinMaxCount = System.Linq.Enumerable.Count<DevCommon.Snake.Config.GameEntry.ShopItemTemplate>(source);
-                int num = 0;
-                foreach (DevCommon.Snake.Config.GameEntry.ShopItemTemplate current in source)
+                this.m_skinMaxCount = System.Linq.Enumerable.Count<DevCommon.Snake.Config.GameEntry.ShopItemTemplate>(skinItems);
+                int ownedSkinCount = 0;
+                foreach (DevCommon.Snake.Config.GameEntry.ShopItemTemplate shopItem in skinItems)
                 {
                     DevCommon.Snake.Config.GameEntry.DropItemTemplate fragmentItemTemplate = null;
                     uint fragmentNum = 0u;
                     // Both lookups index configuration directly, and the cast assumes every skin
                     // shop item drops a SkinDropItemTemplate. Inconsistent configuration fails
                     // here rather than being skipped.
-                    DevCommon.Snake.Config.GameEntry.DropItemTemplate dropItemTemplate = DevCommon.Snake.Config.DataConfig.Instance.DropItemTemplate[current.ActiveItemTemplate.DropItemId];
+                    DevCommon.Snake.Config.GameEntry.DropItemTemplate dropItemTemplate = DevCommon.Snake.Config.DataConfig.Instance.DropItemTemplate[shopItem.ActiveItemTemplate.DropItemId];
                     DevCommon.Snake.Config.Snake.SnakeSkinTemplate snakeSkin = DevCommon.Snake.Config.DataConfig.Instance.SnakeSkinTemplates[((DevCommon.Snake.Config.GameEntry.SkinDropItemTemplate)dropItemTemplate).SkinId];
                     GarderobeCommodity.Status status = GarderobeCommodity.Status.Buy;
                     DevCommon.Snake.User.UserEntry.DropItemData dropItemData;
                     // Owning the drop item takes priority over fragments. An owned skin is never
                     // offered for composite.
-                    if (this.m_content.OwnedDropItems.TryGetValue(current.ActiveItemTemplate.DropItemId, out dropItemData))
+                    if (this.m_content.OwnedDropItems.TryGetValue(shopItem.ActiveItemTemplate.DropItemId, out dropItemData))
                     {
                         if (snakeSkin.Id == skinId)
                         {
@@ -138,25 +138,25 @@ internal class GarderobePanel : Client.GameUIPanel, OptimizedGrid.IHandler
                         {
                             status = GarderobeCommodity.Status.Use;
                         }
-                        num++;
+                        ownedSkinCount++;
                     }
-                    else if (current.FragmentId.HasValue)
+                    else if (shopItem.FragmentId.HasValue)
                     {
                         status = GarderobeCommodity.Status.Composite;
-                        fragmentItemTemplate = DevCommon.Snake.Config.DataConfig.Instance.DropItemTemplate[current.FragmentId.Value];
-                        if (this.m_content.OwnedDropItems.TryGetValue(current.FragmentId.Value, out dropItemData))
+                        fragmentItemTemplate = DevCommon.Snake.Config.DataConfig.Instance.DropItemTemplate[shopItem.FragmentId.Value];
+                        if (this.m_content.OwnedDropItems.TryGetValue(shopItem.FragmentId.Value, out dropItemData))
                         {
                             fragmentNum = dropItemData.Amount;
                         }
                     }
                     this.m_snakeCommodityContents.Add(new GarderobeCommodity.Content
                     {
-                        CommodityId = current.Id,
+                        CommodityId = shopItem.Id,
                         SkinId = snakeSkin.Id,
                         CommodityName = dropItemTemplate.Name,
                         CommodityType = Client.GarderobeProcess.ShopType.Skin,
-                        CurrencyTemplate = current.CurrencyTypeTemplate,
-                        CommodityIcon = "Skins/" + current.Resource,
+                        CurrencyTemplate = shopItem.CurrencyTypeTemplate,
+                        CommodityIcon = "Skins/" + shopItem.Resource,
                         Status = status,
                         DropItemTemplate = fragmentItemTemplate,
                         FragmentNum = fragmentNum
@@ -164,16 +164,16 @@ internal class GarderobePanel : Client.GameUIPanel, OptimizedGrid.IHandler
                 }
                 // Assigned through the property so both counters are redrawn after m_skinMaxCount
                 // has been updated.
-                this.SkinCount = num;
+                this.SkinCount = ownedSkinCount;
                 this.m_optimizedGrid.Reset(this.m_snakeCommodityContents.Count, this.m_handler);
                 break;
             }
             case Client.GarderobeProcess.ShopType.Diamond:
             {
-                DevCommon.Snake.Config.GameEntry.PayTemplate[] tElements = DevCommon.Snake.Config.DataConfig.Instance.PayTemplate.TElements;
-                for (int i = 0; i < tElements.Length; i++)
+                DevCommon.Snake.Config.GameEntry.PayTemplate[] payTemplates = DevCommon.Snake.Config.DataConfig.Instance.PayTemplate.TElements;
+                for (int i = 0; i < payTemplates.Length; i++)
                 {
-                    DevCommon.Snake.Config.GameEntry.PayTemplate payTemplate = tElements[i];
+                    DevCommon.Snake.Config.GameEntry.PayTemplate payTemplate = payTemplates[i];
                     this.m_snakeCommodityContents.Add(new GarderobeCommodity.Content
                     {
                         CommodityId = payTemplate.PayId,
@@ -189,18 +189,18 @@ internal class GarderobePanel : Client.GameUIPanel, OptimizedGrid.IHandler
             }
             case Client.GarderobeProcess.ShopType.Gold:
             {
-                System.Collections.Generic.IEnumerable<DevCommon.Snake.Config.GameEntry.ShopItemTemplate> source2 = System.Linq.Enumerable.Where<DevCommon.Snake.Config.GameEntry.ShopItemTemplate>(DevCommon.Snake.Config.DataConfig.Instance.ShopItemTemplate.TElements, (DevCommon.Snake.Config.GameEntry.ShopItemTemplate t) => t.Type == DevCommon.Snake.Config.GameEntry.ShopItemTemplate.ShopType.Currency);
-                foreach (DevCommon.Snake.Config.GameEntry.ShopItemTemplate current2 in source2)
+                System.Collections.Generic.IEnumerable<DevCommon.Snake.Config.GameEntry.ShopItemTemplate> currencyItems = System.Linq.Enumerable.Where<DevCommon.Snake.Config.GameEntry.ShopItemTemplate>(DevCommon.Snake.Config.DataConfig.Instance.ShopItemTemplate.TElements, (DevCommon.Snake.Config.GameEntry.ShopItemTemplate t) => t.Type == DevCommon.Snake.Config.GameEntry.ShopItemTemplate.ShopType.Currency);
+                foreach (DevCommon.Snake.Config.GameEntry.ShopItemTemplate shopItem in currencyItems)
                 {
                     this.m_snakeCommodityContents.Add(new GarderobeCommodity.Content
                     {
-                        CommodityId = current2.Id,
-                        CommodityName = current2.Name,
+                        CommodityId = shopItem.Id,
+                        CommodityName = shopItem.Name,
                         CommodityType = Client.GarderobeProcess.ShopType.Gold,
-                        CurrencyTemplate = current2.CurrencyTypeTemplate,
-                        CommodityIcon = "Currency/" + current2.Resource,
+                        CurrencyTemplate = shopItem.CurrencyTypeTemplate,
+                        CommodityIcon = "Currency/" + shopItem.Resource,
                         Status = GarderobeCommodity.Status.Buy,
-                        DropItemTemplate = DevCommon.Snake.Config.DataConfig.Instance.DropItemTemplate[current2.ActiveItemTemplate.DropItemId]
+                        DropItemTemplate = DevCommon.Snake.Config.DataConfig.Instance.DropItemTemplate[shopItem.ActiveItemTemplate.DropItemId]
                     });
                 }
                 this.m_optimizedGrid.Reset(this.m_snakeCommodityContents.Count, this.m_handler);

@@ -52,8 +52,8 @@ internal class GarderobeSkinInfo : Client.GameUIPanel, SmailSnakePawn.ISmailSnak
 
     public static GarderobeSkinInfo Creat(GarderobeSkinInfo.IHandler handler, AssetParameter assetParameter)
     {
-        UnityEngine.GameObject gameObject = AssetBundleManager.LoadAsset<UnityEngine.GameObject>("UI/Prefabs/GarderobePanel/GarderobeSkinInfo", assetParameter);
-        GarderobeSkinInfo garderobeSkinInfo = UnityEngine.Object.Instantiate<GarderobeSkinInfo>(gameObject.GetComponent<GarderobeSkinInfo>());
+        UnityEngine.GameObject prefab = AssetBundleManager.LoadAsset<UnityEngine.GameObject>("UI/Prefabs/GarderobePanel/GarderobeSkinInfo", assetParameter);
+        GarderobeSkinInfo garderobeSkinInfo = UnityEngine.Object.Instantiate<GarderobeSkinInfo>(prefab.GetComponent<GarderobeSkinInfo>());
         garderobeSkinInfo.m_handler = handler;
         // Ticks the preview in fixed steps fed by Update.
         garderobeSkinInfo.m_fixedUpdateTime = new FixedUpdateTime(1u);
@@ -82,18 +82,12 @@ internal class GarderobeSkinInfo : Client.GameUIPanel, SmailSnakePawn.ISmailSnak
 
     public void OnClickRemoveBtn()
     {
-        this.m_handler.OnRemove(this.m_content, delegate (GarderobeCommodity.Content obj)
-        {
-            this.Reset(obj);
-        });
+        this.m_handler.OnRemove(this.m_content, this.Reset);
     }
 
     public void OnClickUseBtn()
     {
-        this.m_handler.OnUse(this.m_content, delegate (GarderobeCommodity.Content obj)
-        {
-            this.Reset(obj);
-        });
+        this.m_handler.OnUse(this.m_content, this.Reset);
     }
 
     public override void OnClickBackground()
@@ -111,10 +105,7 @@ internal class GarderobeSkinInfo : Client.GameUIPanel, SmailSnakePawn.ISmailSnak
                 // other types.
                 if (this.m_content.CommodityType == Client.GarderobeProcess.ShopType.Skin)
                 {
-                    this.m_handler.OnBuy(this.m_content, delegate (GarderobeCommodity.Content obj)
-                    {
-                        this.Reset(obj);
-                    });
+                    this.m_handler.OnBuy(this.m_content, this.Reset);
                 }
                 else
                 {
@@ -128,13 +119,12 @@ internal class GarderobeSkinInfo : Client.GameUIPanel, SmailSnakePawn.ISmailSnak
     {
         // deltaTime is converted to whole milliseconds, so fractions of a millisecond are dropped
         // on each frame.
-        this.m_fixedUpdateTime.Update((uint)(UnityEngine.Time.deltaTime * 1000f), new System.Action<uint>(this.OnFixedUpdate));
+        this.m_fixedUpdateTime.Update((uint)(UnityEngine.Time.deltaTime * 1000f), this.OnFixedUpdate);
     }
 
     private void OnFixedUpdate(uint delta)
     {
-        float num = (float)delta * 0.001f;
-        this.m_snakePawn.OnUpdate(num);
+        this.m_snakePawn.OnUpdate(delta * 0.001f);
     }
 
     /// <summary>
@@ -151,8 +141,8 @@ internal class GarderobeSkinInfo : Client.GameUIPanel, SmailSnakePawn.ISmailSnak
         {
             this.m_nowIndex = 0;
             // The initial heading points from the first point toward the second.
-            UnityEngine.Vector3 b = this.m_movePoint[1] - this.m_movePoint[0];
-            this.m_snakePawn = SmailSnakePawn.CreatSnakePawn(this, new SmailSnakePawn.SnakeContent(1u, DevCommon.Snake.Config.DataConfig.Instance.SnakeSkinTemplates[content.SkinId], DevCommon.Snake.Config.DataConfig.Instance.JointNum, this.m_movePoint[0], b, 2.5f), this.m_snakeTransform, ((Client.GarderobeProcess)this.m_handler).AssetParameter);
+            UnityEngine.Vector3 startDir = this.m_movePoint[1] - this.m_movePoint[0];
+            this.m_snakePawn = SmailSnakePawn.CreatSnakePawn(this, new SmailSnakePawn.SnakeContent(1u, DevCommon.Snake.Config.DataConfig.Instance.SnakeSkinTemplates[content.SkinId], DevCommon.Snake.Config.DataConfig.Instance.JointNum, this.m_movePoint[0], startDir, 2.5f), this.m_snakeTransform, ((Client.GarderobeProcess)this.m_handler).AssetParameter);
             TransformHelper.SetLayer(this.m_snakePawn.transform, 5);
             this.m_snakePawn.SetSortingOrder(30);
         }
@@ -183,14 +173,14 @@ internal class GarderobeSkinInfo : Client.GameUIPanel, SmailSnakePawn.ISmailSnak
     UnityEngine.Vector3 SmailSnakePawn.ISmailSnakeHandler.GetNextPosition()
     {
         this.m_nowIndex++;
-        int num = this.m_movePoint.Length;
-        int num2 = this.m_nowIndex % num;
-        bool speedUp = num2 >= this.m_speedUpIndex;
+        int pointCount = this.m_movePoint.Length;
+        int pointIndex = this.m_nowIndex % pointCount;
+        bool speedUp = pointIndex >= this.m_speedUpIndex;
         if (speedUp != this.m_snakePawn.Data.SpeedUp)
         {
             this.m_snakePawn.Data.SpeedUp = speedUp;
         }
-        return this.m_movePoint[num2];
+        return this.m_movePoint[pointIndex];
     }
 
     public interface IHandler : GarderobeCommodity.IHandler, OptimizedGrid.IGridWidgetHandler

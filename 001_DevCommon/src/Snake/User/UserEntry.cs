@@ -638,11 +638,11 @@ namespace DevCommon.Snake.User
                         // bought 2 times yields 6 of item 7.
                         for (int i = 0; i < packDropItemTemplate.DropItemList.Length;)
                         {
-                            uint itemId2 = packDropItemTemplate.DropItemList[i];
-                            uint num2 = packDropItemTemplate.DropItemList[i + 1];
+                            uint packItemId = packDropItemTemplate.DropItemList[i];
+                            uint packItemAmount = packDropItemTemplate.DropItemList[i + 1];
                             // Packs recurse, so nested packs are expanded to their leaf items. A
                             // pack that contains itself would recurse without end.
-                            dropItemDatas.AddRange(SaveDropItem(itemId2, num2 * num));
+                            dropItemDatas.AddRange(SaveDropItem(packItemId, packItemAmount * num));
 
                             i += 2;
                         }
