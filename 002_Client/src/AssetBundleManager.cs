@@ -50,28 +50,26 @@ public class AssetBundleManager
     internal static int? GetLocalVersion(out bool isInPack)
     {
         isInPack = true;
-        string str = ObjectParseUtility.ReadText(AssetBundlePath + "version.txt");
-        int? nullable = null;
-        if (!string.IsNullOrEmpty(str))
+        string versionText = ObjectParseUtility.ReadText(AssetBundlePath + "version.txt");
+        int? downloadedVersion = null;
+        if (!string.IsNullOrEmpty(versionText))
         {
             // int.Parse throws on non-numeric text; null or empty text counts as no download.
-            nullable = int.Parse(str);
+            downloadedVersion = int.Parse(versionText);
         }
         AssetBundleEntry fromRes = GetFromRes();
         if (fromRes == null)
         {
             isInPack = false;
-            return nullable;
+            return downloadedVersion;
         }
-        if (nullable != null)
+        if (downloadedVersion != null)
         {
-            int? nullable2 = nullable;
-            int num = fromRes.Ver;
             // A null downloaded version falls through and returns the packaged one.
-            if ((nullable2.GetValueOrDefault() > num) && nullable2.HasValue)
+            if (downloadedVersion > fromRes.Ver)
             {
                 isInPack = false;
-                return nullable;
+                return downloadedVersion;
             }
         }
         return fromRes.Ver;
@@ -84,24 +82,24 @@ public class AssetBundleManager
     internal static AssetBundleFieMainfest GetLocalFileList()
     {
         string json = ObjectParseUtility.ReadText(AssetBundlePath + "AssetBundleFieMainfest.txt");
-        AssetBundleFieMainfest mainfest = null;
+        AssetBundleFieMainfest downloadedManifest = null;
         if (!string.IsNullOrEmpty(json))
         {
-            mainfest = JsonUtility.FromJson<AssetBundleFieMainfest>(json);
+            downloadedManifest = JsonUtility.FromJson<AssetBundleFieMainfest>(json);
         }
         AssetBundleEntry fromRes = GetFromRes();
         if (fromRes == null)
         {
-            return mainfest;
+            return downloadedManifest;
         }
-        if (mainfest != null)
+        if (downloadedManifest != null)
         {
-            AssetBundleFieMainfest mainfest3 = new AssetBundleFieMainfest {
+            AssetBundleFieMainfest packagedManifest = new AssetBundleFieMainfest {
                 AssetBundleVers = fromRes.AssetBundleVers
             };
             // The packaged side is the receiver, so each name takes the higher version, and names
             // that exist only in the download are kept as out-of-pack.
-            return mainfest3.Merge(mainfest, false);
+            return packagedManifest.Merge(downloadedManifest, false);
         }
         return new AssetBundleFieMainfest { AssetBundleVers = fromRes.AssetBundleVers.Select<AssetBundleVer, AssetBundleVer>(delegate (AssetBundleVer s) {
             return new AssetBundleVer { IsInpack = true, Name = s.Name, Ver = s.Ver };
@@ -146,10 +144,10 @@ public class AssetBundleManager
         }
         else
         {
-            string str = ObjectParseUtility.ReadText(AssetBundlePath + "GameAssetBunldeManifest.txt");
-            if (!string.IsNullOrEmpty(str))
+            string manifestJson = ObjectParseUtility.ReadText(AssetBundlePath + "GameAssetBunldeManifest.txt");
+            if (!string.IsNullOrEmpty(manifestJson))
             {
-                manifest = JsonUtility.FromJson<GameAssetBunldeManifest>(str);
+                manifest = JsonUtility.FromJson<GameAssetBunldeManifest>(manifestJson);
             }
         }
         if (manifest == null)
@@ -173,13 +171,13 @@ public class AssetBundleManager
                 }).ToArray<AssetBundleEnum>();
                 Bundle bundle = new Bundle(assetBundleEnums);
                 s_instance.m_assetbundeNameDatas.Add(@enum.AssetBundleName, bundle);
-                foreach (AssetBundleEnum enum3 in assetBundleEnums)
+                foreach (AssetBundleEnum bundleEnum in assetBundleEnums)
                 {
-                    if (s_instance.m_assetDatas.ContainsKey(enum3.RootWithOutExtension))
+                    if (s_instance.m_assetDatas.ContainsKey(bundleEnum.RootWithOutExtension))
                     {
-                        throw new ArgumentNullException(enum3.RootWithOutExtension + " has exist!");
+                        throw new ArgumentNullException(bundleEnum.RootWithOutExtension + " has exist!");
                     }
-                    s_instance.m_assetDatas.Add(enum3.RootWithOutExtension, bundle);
+                    s_instance.m_assetDatas.Add(bundleEnum.RootWithOutExtension, bundle);
                 }
             }
         }
@@ -222,24 +220,24 @@ public class AssetBundleManager
 
     public static T LoadAsset<T>(string assetPath, AssetParameter parameter) where T: UnityEngine.Object
     {
-        T local = default(T);
-        string str = string.Empty;
+        T asset = default(T);
+        string lowerPath = string.Empty;
         if (!EditorMode)
         {
             if (!s_instance.m_isInitailizeOk)
             {
                 throw new ArgumentException("assetbundlemgr need initailize");
             }
-            str = assetPath.ToLower();
-            LoadAssetBundle(str, parameter, delegate (Bundle bundle, string filePath) {
-                local = bundle.LoadAsset<T>(filePath);
+            lowerPath = assetPath.ToLower();
+            LoadAssetBundle(lowerPath, parameter, delegate (Bundle bundle, string filePath) {
+                asset = bundle.LoadAsset<T>(filePath);
             });
         }
-        if (local == null)
+        if (asset == null)
         {
             throw new ArgumentException("canot find asset at path:" + assetPath);
         }
-        return local;
+        return asset;
     }
 
     /// <summary>

@@ -24,46 +24,46 @@ public class AssetBundleFieMainfest
     public AssetBundleFieMainfest Merge(AssetBundleFieMainfest outPackFileList, bool ignoreExtra = false)
     {
         AssetBundleFieMainfest mainfest = new AssetBundleFieMainfest();
-        List<AssetBundleVer> list = new List<AssetBundleVer>();
-        List<string> list2 = new List<string>();
+        List<AssetBundleVer> mergedVers = new List<AssetBundleVer>();
+        List<string> seenNames = new List<string>();
         for (int i = 0; i < this.AssetBundleVers.Length; i++)
         {
             AssetBundleVer inPackItem = this.AssetBundleVers[i];
-            if (!list2.Contains(inPackItem.Name))
+            if (!seenNames.Contains(inPackItem.Name))
             {
-                list2.Add(inPackItem.Name);
+                seenNames.Add(inPackItem.Name);
             }
             else
             {
                 continue;
             }
-            AssetBundleVer item = outPackFileList.AssetBundleVers.FirstOrDefault<AssetBundleVer>(s => s.Name == inPackItem.Name);
-            if (item != null)
+            AssetBundleVer outPackItem = outPackFileList.AssetBundleVers.FirstOrDefault<AssetBundleVer>(s => s.Name == inPackItem.Name);
+            if (outPackItem != null)
             {
-                list.Add(new AssetBundleVer { Name = inPackItem.Name, Ver = Mathf.Max(inPackItem.Ver, item.Ver), IsInpack = inPackItem.Ver >= item.Ver });
+                mergedVers.Add(new AssetBundleVer { Name = inPackItem.Name, Ver = Mathf.Max(inPackItem.Ver, outPackItem.Ver), IsInpack = inPackItem.Ver >= outPackItem.Ver });
             }
             else
             {
-                list.Add(new AssetBundleVer { Name = inPackItem.Name, Ver = inPackItem.Ver, IsInpack = true });
+                mergedVers.Add(new AssetBundleVer { Name = inPackItem.Name, Ver = inPackItem.Ver, IsInpack = true });
             }
         }
         if (!ignoreExtra)
         {
             for (int j = 0; j < outPackFileList.AssetBundleVers.Length; j++)
             {
-                AssetBundleVer ver3 = outPackFileList.AssetBundleVers[j];
-                if (!list2.Contains(ver3.Name))
+                AssetBundleVer extraItem = outPackFileList.AssetBundleVers[j];
+                if (!seenNames.Contains(extraItem.Name))
                 {
-                    list2.Add(ver3.Name);
+                    seenNames.Add(extraItem.Name);
                 }
                 else
                 {
                     continue;
                 }
-                list.Add(new AssetBundleVer { Name = ver3.Name, Ver = ver3.Ver, IsInpack = false });
+                mergedVers.Add(new AssetBundleVer { Name = extraItem.Name, Ver = extraItem.Ver, IsInpack = false });
             }
         }
-        mainfest.AssetBundleVers = list.ToArray();
+        mainfest.AssetBundleVers = mergedVers.ToArray();
         return mainfest;
     }
 

@@ -207,17 +207,17 @@ public abstract class DownloaderData
     /// </summary>
     internal bool CheckDownloadOk()
     {
-        bool b = string.IsNullOrEmpty(m_www.error);
-        if (b)
+        bool succeeded = string.IsNullOrEmpty(m_www.error);
+        if (succeeded)
         {
-            bool isActive = true;
+            bool deliver = true;
             if (m_www.responseHeaders.ContainsKey("CONTENT-TYPE") && m_www.responseHeaders["CONTENT-TYPE"] == "json")
             {
-                isActive = false;
+                deliver = false;
                 Debug.Log(m_www.text);
             }
 
-            if (isActive)
+            if (deliver)
                 OnDownloadOk(m_www);
             m_isOk = true;
 

@@ -54,10 +54,10 @@ namespace Client
                 }, OnUpdate);
         }
 
-        private void OnUpdate(float obj)
+        private void OnUpdate(float bundleProgress)
         {
             if (m_onUpdate != null)
-                m_onUpdate((m_loadingCount + obj)/3.2f);
+                m_onUpdate((m_loadingCount + bundleProgress)/3.2f);
         }
 
         private void InitResStep()
