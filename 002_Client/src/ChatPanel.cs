@@ -129,10 +129,10 @@ internal class ChatPanel : GameUIPanel
 
     public void SelectBtn(ChatType type, bool selected)
     {
-        Transform transform = this.m_tagBtrs.Find(type.ToString());
-        transform.localPosition = transform.localPosition + new Vector3(0f, (float)(5 * (selected ? 1 : -1)), 0f);
-        string str = (selected ? "UI/Image/Chat/chatYellowLabel" : "UI/Image/Chat/chatBlueLabel");
-        transform.GetComponent<Image>().overrideSprite = AssetBundleManager.LoadAsset<Sprite>(str, ((ChatProcess)this.m_handler).AssetParameter);
+        Transform tabButton = this.m_tagBtrs.Find(type.ToString());
+        tabButton.localPosition = tabButton.localPosition + new Vector3(0f, 5 * (selected ? 1 : -1), 0f);
+        string spritePath = (selected ? "UI/Image/Chat/chatYellowLabel" : "UI/Image/Chat/chatBlueLabel");
+        tabButton.GetComponent<Image>().overrideSprite = AssetBundleManager.LoadAsset<Sprite>(spritePath, ((ChatProcess)this.m_handler).AssetParameter);
     }
 
     public interface IHandler : PublicItem.IHandler, PrivateItem.IHandler, ChatFriendDataItem.IHandler, OptimizedGrid.IGridWidgetHandler

@@ -49,21 +49,21 @@ public class Gradient : BaseMeshEffect
                     //1.Traverse all orthogonal coordinates
                     float bottomY = verts[0].position.y;
                     float topY = verts[0].position.y;
-                    float yPos = verts[0].position.y;
-                    float leftX = verts[0].position.y;
+                    float quadTopY = verts[0].position.y;
+                    float quadBottomY = verts[0].position.y;
                     // Steps by 6 because the stream holds two triangles per glyph quad. The first
                     // vertex of each quad is treated as its top and the third as its bottom.
                     for (int i = 0; i < count; i += 6)
                     {
-                        yPos = verts[i].position.y;
-                        leftX = verts[i + 2].position.y;
-                        if (yPos > topY)
+                        quadTopY = verts[i].position.y;
+                        quadBottomY = verts[i + 2].position.y;
+                        if (quadTopY > topY)
                         {
-                            topY = yPos;
+                            topY = quadTopY;
                         }
-                        if (leftX < bottomY)
+                        if (quadBottomY < bottomY)
                         {
-                            bottomY = leftX;
+                            bottomY = quadBottomY;
                         }
                     }
                     //2.Get Y range
@@ -85,19 +85,19 @@ public class Gradient : BaseMeshEffect
                     //1.Traverse all orthogonal coordinates
                     float leftX1 = verts[0].position.x;
                     float rightX1 = verts[0].position.x;
-                    float xPos = verts[0].position.x;
-                    float yPos1 = verts[0].position.x;
+                    float quadLeftX = verts[0].position.x;
+                    float quadRightX = verts[0].position.x;
                     for (int i = 0; i < count; i += 6)
                     {
-                        xPos = verts[i].position.x;
-                        yPos1 = verts[i + 1].position.x;
-                        if (yPos1 > rightX1)
+                        quadLeftX = verts[i].position.x;
+                        quadRightX = verts[i + 1].position.x;
+                        if (quadRightX > rightX1)
                         {
-                            rightX1 = yPos1;
+                            rightX1 = quadRightX;
                         }
-                        if (xPos < leftX1)
+                        if (quadLeftX < leftX1)
                         {
-                            leftX1 = xPos;
+                            leftX1 = quadLeftX;
                         }
                     }
                     //2.Get X range
@@ -148,18 +148,18 @@ public class Gradient : BaseMeshEffect
                     break;
                 case Movement.Horizontal:
                     int branch2 = 0;
-                    float shang2;
-                    float xia2;
+                    float leftX;
+                    float rightX;
                     UIVertex vertex3 = new UIVertex();
                     while (branch2 < helper.currentVertCount)
                     {
                         helper.PopulateUIVertex(ref vertex3, branch2);
-                        shang2 = vertex3.position.x;
+                        leftX = vertex3.position.x;
                         helper.PopulateUIVertex(ref vertex3, branch2 + 1);
-                        xia2 = vertex3.position.x;
+                        rightX = vertex3.position.x;
 
                         //计算x的波动范围,也可以是（max  -  min）/每个单位间距
-                        float deviation = 1 / (xia2 - shang2);
+                        float deviation = 1 / (rightX - leftX);
 
                         // Horizontally, vertices 0 and 1 of a quad are taken as its left and right
                         // edges.
@@ -167,7 +167,7 @@ public class Gradient : BaseMeshEffect
                         {
                             helper.PopulateUIVertex(ref vertex3, j + branch2);
                             vertex3.color = Color32.Lerp(m_startColor, m_endColor,
-                                                        (vertex3.position.x - shang2) * deviation - m_offset);
+                                                        (vertex3.position.x - leftX) * deviation - m_offset);
                             helper.SetUIVertex(vertex3, j + branch2);
                         }
                         branch2 += 4;

@@ -76,13 +76,13 @@ class SensitiveWords
     /// </summary>
     public string GetX(string s1)
     {
-        string s2 = string.Empty;
+        string mask = string.Empty;
         for (int i = 0; i < s1.Length; ++i)
         {
-            s2 += "*";
+            mask += "*";
         }
 
-        return s2;
+        return mask;
     }
     
     public Dictionary<char, List<string>> SensitiveWordsTable

@@ -35,8 +35,8 @@ public class UGUIJoystick : UnityEngine.MonoBehaviour
         UnityEngine.Vector3 localPosition = this.m_frame.localPosition;
         // The response area is a square reaching twice the radius from the resting position in
         // each direction. For a 100-wide frame that is 100 units each side.
-        float num = this.m_radius * this.m_responseOffset;
-        this.m_responseArea = new UnityEngine.Vector4(localPosition.x - num, localPosition.x + num, localPosition.y - num, localPosition.y + num);
+        float responseHalfSize = this.m_radius * this.m_responseOffset;
+        this.m_responseArea = new UnityEngine.Vector4(localPosition.x - responseHalfSize, localPosition.x + responseHalfSize, localPosition.y - responseHalfSize, localPosition.y + responseHalfSize);
     }
 
     private void Update()
@@ -89,7 +89,7 @@ public class UGUIJoystick : UnityEngine.MonoBehaviour
         if (UnityEngine.Input.GetMouseButtonDown(0) && this.IsInRect(pos))
         {
             // -1 marks a mouse drag in place of a touch id.
-            this.m_fingerId = new int?(-1);
+            this.m_fingerId = -1;
         }
         if (UnityEngine.Input.GetMouseButtonUp(0))
         {
@@ -100,28 +100,26 @@ public class UGUIJoystick : UnityEngine.MonoBehaviour
 
     private UnityEngine.Vector2 TouchControl(UnityEngine.Vector2 pos)
     {
-        UnityEngine.Touch? touch = default(UnityEngine.Touch?);
+        UnityEngine.Touch? candidate = null;
         UnityEngine.Touch[] touches = UnityEngine.Input.touches;
         for (int i = 0; i < touches.Length; i++)
         {
-            UnityEngine.Touch touch2 = touches[i];
-            int fingerId = touch2.fingerId;
-            int? num = this.m_fingerId;
+            UnityEngine.Touch current = touches[i];
             // The tracked finger has priority. Otherwise the last touch inside the area is
             // adopted, and a lost finger ends the drag.
-            if (fingerId == num.GetValueOrDefault() && num.HasValue)
+            if (current.fingerId == this.m_fingerId)
             {
-                return touch2.position;
+                return current.position;
             }
-            if (this.IsInRect(touch2.position))
+            if (this.IsInRect(current.position))
             {
-                touch = new UnityEngine.Touch?(touch2);
+                candidate = current;
             }
         }
-        if (touch.HasValue)
+        if (candidate.HasValue)
         {
-            pos = touch.Value.position;
-            this.m_fingerId = new int?(touch.Value.fingerId);
+            pos = candidate.Value.position;
+            this.m_fingerId = candidate.Value.fingerId;
         }
         else
         {
@@ -132,15 +130,15 @@ public class UGUIJoystick : UnityEngine.MonoBehaviour
 
     private bool IsInRect(UnityEngine.Vector2 pos)
     {
-        UnityEngine.Vector2 vector;
+        UnityEngine.Vector2 localPoint;
         // A point that cannot be projected counts as inside.
-        if (UnityEngine.RectTransformUtility.ScreenPointToLocalPointInRectangle(this.m_frame, pos, Client.Main.Instance.UIRoot.UICamera, out vector))
+        if (UnityEngine.RectTransformUtility.ScreenPointToLocalPointInRectangle(this.m_frame, pos, Client.Main.Instance.UIRoot.UICamera, out localPoint))
         {
-            if (vector.x < this.m_responseArea.x || vector.x > this.m_responseArea.y)
+            if (localPoint.x < this.m_responseArea.x || localPoint.x > this.m_responseArea.y)
             {
                 return false;
             }
-            if (vector.y < this.m_responseArea.z || vector.y > this.m_responseArea.w)
+            if (localPoint.y < this.m_responseArea.z || localPoint.y > this.m_responseArea.w)
             {
                 return false;
             }
