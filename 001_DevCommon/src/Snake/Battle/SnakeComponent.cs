@@ -549,7 +549,7 @@ namespace DevCommon.Snake.Battle
         
         bool WorldComponent.IColliderHandler.OnCollisionPoint(WorldComponent.IColliderHandler whoKillYou, string name)
         {
-            if (name == "MapPoint")
+            if (name == WorldComponent.MapPointTrigger)
             {
                 AddEnergy(DataConfig.Instance.PerMapPointEnergy, true);
                     if (m_sampleAi != null)
@@ -557,7 +557,7 @@ namespace DevCommon.Snake.Battle
                         m_sampleAi.EatPointOk();
                     }
             }
-            else if (name == "DeadPoint")
+            else if (name == WorldComponent.DeadPointTrigger)
             {
                 AddEnergy(DataConfig.Instance.DeadPerPointEnergy, true);
                 if (m_sampleAi != null)
@@ -565,7 +565,7 @@ namespace DevCommon.Snake.Battle
                     m_sampleAi.EatPointOk();
                 }
             }
-            else if (name == "Edge" || name == "SnakeToSnake" || name == "Trap")
+            else if (name == WorldComponent.EdgeTrigger || name == WorldComponent.SnakeToSnakeTrigger || name == WorldComponent.TrapTrigger)
             {
                 // Death from an edge or a trap has no killer. Only snake kills go through the
                 // infection check.
@@ -773,32 +773,32 @@ namespace DevCommon.Snake.Battle
         {
             switch (tag)
             {
-                case "Injected":
+                case WorldComponent.InfectTag:
                     {
                         m_snakeAttributes.IsRootInfect = true;
                         return;
                     }
-                case "EatAntidoteTag":
+                case WorldComponent.EatAntidoteTag:
                     {
                         EatAntidoteSetValue(true);
                         return;
                     }
-                case "EatVipTag":
+                case WorldComponent.EatVipTag:
                     {
                         EatVipSetValue(true);
                         return;
                     }
-                case "VipEnergyAdditionTag":
+                case WorldComponent.VipEnergyAdditionTag:
                     {
                         AddEnergy(tagParam.Addition, true);
                         return;
                     }
-                case "YouPersistenceQuit":
+                case WorldComponent.YouPersistenceQuit:
                     {
                         CalSurvivalResult(true);
                         return;
                     }
-                case "TempOutEdge":
+                case WorldComponent.TempOutEdgeTrigger:
                     break;
                 default:
                     // Any tag not listed throws, so a new tag must be added to this switch.
@@ -807,9 +807,9 @@ namespace DevCommon.Snake.Battle
             // While outside the shrinking edge, energy drains each frame at a rate in units per
             // second times DeltaTime in milliseconds, with at least 1 per frame. The snake dies
             // once energy falls to the initial level or below, leaving dead points behind.
-            float runSpeed = tagParam.SurvivalGameModeTemplate.ReduceRadiusRadio * 0.001f * Time.DeltaTime;
-            float minSpeed = FMathf.Max(1, runSpeed);
-            AddEnergy((uint)minSpeed, false);
+            float drain = tagParam.SurvivalGameModeTemplate.ReduceRadiusRadio * 0.001f * Time.DeltaTime;
+            float drainThisFrame = FMathf.Max(1, drain);
+            AddEnergy((uint)drainThisFrame, false);
 
             if (m_snakeAttributes.CacheEnergy <= m_snakeAttributes.InitalizeEnergy)
                 SetDead(null, true);
