@@ -159,7 +159,7 @@ internal class GarderobeSkinInfo : Client.GameUIPanel, SmailSnakePawn.ISmailSnak
         this.m_compositeBtn.SetActive(content.Status == GarderobeCommodity.Status.Composite);
         if (content.Status == GarderobeCommodity.Status.Composite)
         {
-            this.m_FragmentImage.overrideSprite = AssetBundleManager.LoadAsset<UnityEngine.Sprite>("UI/Image/SnakePreview/" + this.m_content.DropItemTemplate.Resource, ((Client.GarderobeProcess)this.m_handler).AssetParameter);
+            this.m_FragmentImage.overrideSprite = AssetBundleManager.LoadAsset<UnityEngine.Sprite>(GarderobeCommodity.SnakePreviewPath + this.m_content.DropItemTemplate.Resource, ((Client.GarderobeProcess)this.m_handler).AssetParameter);
             // Shows held fragments against the amount the fragment template requires.
             this.m_FragmentNum.text = string.Format(Client.Main.Instance.LocalizationSet.StringTable["GarderobePanel.Currency.Num"], this.m_content.FragmentNum, content.DropItemTemplate.Amount.ToString());
         }
