@@ -19,7 +19,6 @@ internal class BattleOfflineProcess : BattlingProcess, BattleManager.IHandler, W
 {
     private BattleManager m_battleMgr;
     private FixedUpdateTime m_battleFixedUpdateTime;
-    private float m_battleFixedUpdateRemainder;
 
     public BattleOfflineProcess(uint activeId, Action<GameProcess> onPop)
         : base(activeId, onPop)
@@ -44,12 +43,8 @@ internal class BattleOfflineProcess : BattlingProcess, BattleManager.IHandler, W
                 m_battleMgr.AddEnergy(ClientSnake.Id, -10);
             }
 
-            // deltaTime in seconds is converted to whole milliseconds; the fraction carries over
-            // to the next frame.
-            float frameMs = Time.deltaTime * 1000 + m_battleFixedUpdateRemainder;
-            uint wholeMs = (uint)frameMs;
-            m_battleFixedUpdateRemainder = frameMs - wholeMs;
-            m_battleFixedUpdateTime.Update(wholeMs, OnFixedBattleUpdate);
+            // The fixed stepper carries the fraction of a millisecond over to the next frame.
+            m_battleFixedUpdateTime.Update(Time.deltaTime, OnFixedBattleUpdate);
         }    
         return base.Update();
     }

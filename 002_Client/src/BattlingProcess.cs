@@ -42,7 +42,6 @@ internal class BattlingProcess : GameProcess, BattlePanel.IHandler
     private GameModeTemplate m_gameModeTemplate;
 
     private FixedUpdateTime m_fixedUpdateTime;
-    private float m_fixedUpdateRemainder;
     private TraditionBattleEndMessage m_traditionBattleEndMessage;
     private InfectBattleEndMessage m_infectBattleEndMessage;
     private VipBattleEndMessage m_vipBattleEndMessage;
@@ -101,12 +100,8 @@ internal class BattlingProcess : GameProcess, BattlePanel.IHandler
             case Stage.Null:
                 return null;
             case Stage.Normal:
-                // Frame time is turned into whole milliseconds before the fixed stepper sees it;
-                // the fractional part carries over to the next frame.
-                float frameMs = Time.deltaTime * 1000 + m_fixedUpdateRemainder;
-                uint wholeMs = (uint)frameMs;
-                m_fixedUpdateRemainder = frameMs - wholeMs;
-                m_fixedUpdateTime.Update(wholeMs, OnFixedUpdate);
+                // The fixed stepper carries the fraction of a millisecond over to the next frame.
+                m_fixedUpdateTime.Update(Time.deltaTime, OnFixedUpdate);
                 return this;
             case Stage.TraditionEnd:
                 // The callback moves this process to Null, so it pops itself on its next update

@@ -8,6 +8,7 @@ public class FixedUpdateTime {
     private uint m_passTime;
     private uint m_localTime;
     private uint m_fixedDeltaTime;
+    private float m_remainderMs;
     
     public FixedUpdateTime(uint baseSteps) {
         m_fixedDeltaTime = DeltaTime * baseSteps;
@@ -20,5 +21,16 @@ public class FixedUpdateTime {
             update(m_fixedDeltaTime);
             m_passTime -= m_fixedDeltaTime;
         }
+    }
+
+    /// <summary>
+    /// Frame time in seconds, stepped in whole milliseconds; the fraction carries over to the
+    /// next frame, so the steps keep up with real time.
+    /// </summary>
+    public void Update(float deltaSeconds, Action<uint> update) {
+        float frameMs = deltaSeconds * 1000 + m_remainderMs;
+        uint wholeMs = (uint)frameMs;
+        m_remainderMs = frameMs - wholeMs;
+        Update(wholeMs, update);
     }
 }
