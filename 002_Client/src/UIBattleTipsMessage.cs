@@ -110,24 +110,11 @@ class UIBattleTipsMessage : Client.GameUIPanel
             }
             else
             {
-                if (!content.IsTweening)
-                {
-                    // An early exit only happens once the 1 s minimum has passed and another entry
-                    // is waiting; dequeuing waits for the shrink to finish.
-                    if ((DateTime.Now - content.ShowTime).TotalSeconds >= MixShowTimeV && m_UiBattleTipsMessages.Count > 1)
-                    {
-                        content.IsTweening = true;
-                        m_tipsMessages.DOScaleX(2, 0.1f);
-                        m_tipsMessages.DOScaleY(0, 0.1f).OnComplete(() =>
-                        {
-                            m_UiBattleTipsMessages.Dequeue();
-                            m_tipsMessages.gameObject.SetActive(false);
-                        });
-                        return;
-                    }
-                }
-                // Dequeues once the shrink tween has finished, so the next entry starts after it.
-                if (!content.IsTweening && (DateTime.Now - content.ShowTime).TotalSeconds >= MaxShowTimeV)
+                // An entry ends at the 3 s maximum, or early once the 1 s minimum has passed and
+                // another entry is waiting. It is dequeued once the shrink tween has finished, so
+                // the next entry starts after it.
+                double shownSeconds = (DateTime.Now - content.ShowTime).TotalSeconds;
+                if (!content.IsTweening && (shownSeconds >= MaxShowTimeV || (shownSeconds >= MixShowTimeV && m_UiBattleTipsMessages.Count > 1)))
                 {
                     content.IsTweening = true;
                     m_tipsMessages.DOScaleX(2, 0.1f);
