@@ -515,8 +515,6 @@ namespace DevCommon.Snake.User
                 return result;
             }
 
-            CheckPerMonthIsClear();
-
             return result;
 
         }
